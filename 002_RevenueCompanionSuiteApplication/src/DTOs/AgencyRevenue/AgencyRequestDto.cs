@@ -1,0 +1,43 @@
+namespace RevenueCompanionSuite.Application.DTOs.AgencyRevenue
+{
+    /// <summary>
+    /// Pending agency creation request with its checker and authorizer counts and the module
+    /// approval setup it follows.
+    /// </summary>
+    public class AgencyRequestDto
+    {
+        public long Id { get; set; }
+
+        public string Mode { get; set; }
+
+        public string AgencyName { get; set; }
+
+        public string AgencyCode { get; set; }
+
+        public bool IsExternalParty { get; set; }
+
+        public int NoOfCheckersRequired { get; set; }
+
+        public int CountOfChecked { get; set; }
+
+        public int NoOfAuthorizersRequired { get; set; }
+
+        public int CountOfAuthorized { get; set; }
+
+        public int ModuleApprovalId { get; set; }
+
+        public DateTime? CreatedOn { get; set; }
+
+        public string CreatedBy { get; set; }
+
+        public DateTime? LastUpdated { get; set; }
+
+        public string UpdatedBy { get; set; }
+
+        public bool? IsDeleted { get; set; } = false;
+
+        public DateTime? DeletedOn { get; set; }
+
+        public string DeletedBy { get; set; }
+    }
+}

@@ -1,0 +1,22 @@
+namespace RevenueCompanionSuite.Application.DTOs.AgencyRevenue
+{
+    /// <summary>
+    /// Maps a revenue item to its IPSA agency code and revenue name.
+    /// </summary>
+    public class CreateIPSADto
+    {
+        public string DalrefenRevenueCode { get; set; }
+
+        public string DalrefenRevenueName { get; set; }
+
+        public string EconomicCode { get; set; }
+
+        public string IPSAAgencyCode { get; set; }
+
+        public string IPSARevenueName { get; set; }
+
+        public string IPSARevenueDescription { get; set; }
+
+        public bool IsExternalParty { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace RevenueCompanionSuite.Application.DTOs.MenuSetup;
+
+public class DeleteMenuSetupDTO
+{
+    public int MenuSetupId { get; set; }
+}

@@ -1,0 +1,30 @@
+namespace RevenueCompanionSuite.Application.DTOs.Modification
+{
+    /// <summary>
+    /// Payer search result. Unlike PayerRecord it uses typed ints and a DateTime.
+    /// </summary>
+    public class SearchPayerDTO
+    {
+#nullable disable 
+        public string UTIN { get; set; }
+        public string PayerName { get; set; }
+        public string Address { get; set; }
+        public string Email { get; set; }
+        public string TelephoneNumber { get; set; }
+        public string MerchantCode { get; set; }
+        public int LgaId { get; set; }
+        public string LgaName { get; set; }
+        public string PayerType { get; set; }
+        /// <summary>
+        /// StaffNumber is an int? here but a string on PayerRecord.
+        /// </summary>
+        public int? StaffNumber { get; set; }
+        public string CACNumber { get; set; }
+        public string RegTypeCode { get; set; }
+        public int RevenueOfficeID { get; set; }
+        public string RevenueOfficeName { get; set; }
+        public DateTime? DateCreated { get; set; }
+        public string TaxAgentReferenceNumber { get; set; }
+        public string JTBTin { get; set; }
+    }
+}

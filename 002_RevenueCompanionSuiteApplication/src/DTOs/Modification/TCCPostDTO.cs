@@ -1,0 +1,7 @@
+namespace RevenueCompanionSuite.Application.DTOs.Modification
+{
+    public class TCCPostDTO
+    {
+        public string BusinessType { get; set; }
+    }
+}

@@ -1,0 +1,60 @@
+using RevenueCompanionSuite.Application.DTOs.ModuleApproval;
+using RevenueCompanionSuite.Application.Interfaces;
+using RevenueCompanionSuite.Application.Constants;
+using RevenueCompanionSuite.Domain.Entities.Setting;
+using AutoMapper;
+using MediatR;
+using RevenueCompanionSuite.Application.Wrappers;
+
+namespace RevenueCompanionSuite.Application.Features.ModuleApproval.Query
+{
+    public class GetModuleApprovalByIdQuery : IRequest<Response<ModuleApprovalDTO>>
+    {
+	public string MerchantCode { get; set; } 
+	  public int ModuleId { get; set; }
+    }
+
+
+    /// <summary>
+    /// Returns the first approval config whose ModuleId matches, or a null-data response with
+    /// "Empty Record".
+    /// </summary>
+    public class GetModuleApprovalByIdQueryHandler : IRequestHandler<GetModuleApprovalByIdQuery, Response<ModuleApprovalDTO>>
+    {
+	private readonly IGenericRepositoryAsync<ModuleApprovalConfig> _repo;
+	private readonly IMapper _mapper;
+
+	public GetModuleApprovalByIdQueryHandler(IGenericRepositoryAsync<ModuleApprovalConfig> repo, IMapper mapper)
+	{
+	    _repo = repo;
+	    _mapper = mapper;
+	}
+
+	public async Task<Response<ModuleApprovalDTO>> Handle(GetModuleApprovalByIdQuery request, CancellationToken cancellationToken)
+        {
+	    // Every config row is loaded and scanned in memory.
+	    var data = await _repo.GetAllAsync();
+	    ModuleApprovalDTO vm = new ModuleApprovalDTO();
+	    bool NotFound = false;
+	    foreach (var dt in data)
+	    {
+		// Only the first match counts; the loop breaks, so duplicate ModuleId rows after it are
+		// never read.
+		if (dt.ModuleId == request.ModuleId)
+		{
+		    vm = _mapper.Map<ModuleApprovalDTO>(dt);
+		    NotFound = true;
+		    break;
+		}
+	    }
+	    // Despite its name, NotFound is true once a match was found, so false here means no row
+	    // matched.
+	    if (NotFound == false)
+	    {
+		return ApplicationConstants.NullResponse<ModuleApprovalDTO>(null, "Empty Record");
+	    }
+            return ApplicationConstants.SuccessMessage(vm, "Record Retrieved");
+        }
+	}
+
+}

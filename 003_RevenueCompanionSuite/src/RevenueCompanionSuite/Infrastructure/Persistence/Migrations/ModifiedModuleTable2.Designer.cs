@@ -1,0 +1,8 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+namespace RevenueCompanionSuite.Infrastructure.Persistence.Migrations
+{
+    public partial class ModifiedModuleTable2 : Migration
+    {
+    }
+}
