@@ -4,12 +4,8 @@ using RevenueCompanionSuite.Application.Constants;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Wrappers;
 using RevenueCompanionSuite.Domain.Entities;
-using RevenueCompanionSuite.Domain.Entities.Income;
-using RevenueCompanionSuite.Domain.Entities.Payroll;
 using RevenueCompanionSuite.Domain.Entities.Setting;
-using RevenueCompanionSuite.Domain.Enums;
 using RevenueCompanionSuite.Infrastructure.Persistence.Contexts;
-using RevenueCompanionSuite.WebApi.Utils;
 
 namespace RevenueCompanionSuite.WebApi.Controllers.v1.Shared
 {

@@ -1,0 +1,7 @@
+namespace RevenueCompanionSuite.Application.Interfaces
+{
+    public interface IDateTimeService
+    {
+        DateTime NowUtc { get; }
+    }
+}

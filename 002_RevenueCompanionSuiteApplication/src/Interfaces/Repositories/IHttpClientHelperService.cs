@@ -1,0 +1,12 @@
+namespace RevenueCompanionSuite.Application.Interfaces.Repositories
+{
+    public interface IHttpClientHelperService
+    {
+        Task<T> GetAsync<T>(string uri, string authToken, string param, Dictionary<string, string> keyValuePair = null);
+        Task<T> PostAsync<T>(string uri, T data, string authToken = "");
+        Task<TR> PostAsync<T, TR>(string uri, T data, string authToken = "", string SecretKey = "", string MerchantCode = "", Dictionary<string, string> keyValuePair = null);
+        Task<T> PutAsync<T>(string uri, T data, string authToken = "");
+        Task<TR> PutAsync<T, TR>(string uri, T data, string authToken = "");
+        Task DeleteAsync(string uri, string authToken = "");
+    }
+}

@@ -1,0 +1,15 @@
+using Microsoft.EntityFrameworkCore;
+using RevenueCompanionSuite.Domain.Entities.Setting;
+
+namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
+{
+    public class ApplicationDbContext : DbContext
+    {
+        public ApplicationDbContext(DbContextOptions<ApplicationDbContext> options) : base(options)
+        {
+        }
+
+        public DbSet<ApprovalRank> ApprovalRanking { get; set; }
+        public DbSet<Bank> Bank { get; set; }
+    }
+}

@@ -1,0 +1,52 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using RevenueCompanionSuite.Application.Interfaces;
+using RevenueCompanionSuite.Infrastructure.Persistence.Contexts;
+using RevenueCompanionSuite.Infrastructure.Persistence.Repositories;
+
+namespace RevenueCompanionSuite.Infrastructure.Persistence
+{
+    public static class ServiceRegistration
+    {
+        /// <summary>
+        /// "DatabaseProvider": "PostgreSQL" puts every context on PostgreSQL, which stands in for
+        /// SQL Server on machines that have none; otherwise SQL Server is used.
+        /// </summary>
+        public static bool UsesPostgreSql(this IConfiguration configuration) =>
+            string.Equals(configuration["DatabaseProvider"], "PostgreSQL", StringComparison.OrdinalIgnoreCase);
+
+        public static DbContextOptionsBuilder UseDatabase(this DbContextOptionsBuilder options, IConfiguration configuration, string connectionName)
+        {
+            var connectionString = configuration.GetConnectionString(connectionName);
+            return configuration.UsesPostgreSql() ? options.UseNpgsql(connectionString) : options.UseSqlServer(connectionString);
+        }
+
+        public static void AddPersistenceInfrastructure(this IServiceCollection services, IConfiguration configuration)
+        {
+            if (configuration.UsesPostgreSql())
+            {
+                AppContext.SetSwitch("Npgsql.EnableLegacyTimestampBehavior", true);
+                AppContext.SetSwitch("Npgsql.EnableStoredProcedureCompatMode", true);
+            }
+            services.AddDbContext<ApplicationDbContext>(options => options.UseDatabase(configuration, "DefaultConnection"));
+            services.AddTransient(typeof(IGenericRepositoryAsync<>), typeof(GenericRepositoryAsync<>));
+        }
+
+        /// <summary>
+        /// With PostgreSQL, creates each context's tables and then runs the stored-procedure script
+        /// that ships beside this class.
+        /// </summary>
+        public static void EnsurePostgreSqlSchema(this IServiceProvider services, IConfiguration configuration, params Type[] contextTypes)
+        {
+            if (!configuration.UsesPostgreSql()) return;
+            using var scope = services.CreateScope();
+            foreach (var contextType in contextTypes)
+                ((DbContext)scope.ServiceProvider.GetRequiredService(contextType)).Database.EnsureCreated();
+            var assembly = typeof(ServiceRegistration).Assembly;
+            var script = assembly.GetManifestResourceNames().Single(n => n.EndsWith("StoredProcedures.sql"));
+            using var reader = new StreamReader(assembly.GetManifestResourceStream(script));
+            scope.ServiceProvider.GetRequiredService<ApplicationDbContext>().Database.ExecuteSqlRaw(reader.ReadToEnd());
+        }
+    }
+}

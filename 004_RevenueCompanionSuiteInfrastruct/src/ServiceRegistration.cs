@@ -1,0 +1,24 @@
+using Microsoft.AspNetCore.Identity;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using RevenueCompanion.Infrastructure.Shared.Services;
+using RevenueCompanionSuite.Application.Interfaces;
+using RevenueCompanionSuite.Application.Interfaces.Repositories;
+using RevenueCompanionSuite.Infrastructure.Identity.Contexts;
+using RevenueCompanionSuite.Infrastructure.Identity.Models;
+using RevenueCompanionSuite.Infrastructure.Persistence;
+using RevenueCompanionSuite.Infrastructure.Shared.Services;
+
+namespace RevenueCompanionSuite.Infrastructure
+{
+    public static class ServiceRegistration
+    {
+        public static void AddInfrastructure(this IServiceCollection services, IConfiguration configuration)
+        {
+            services.AddDbContext<IdentityContext>(options => options.UseDatabase(configuration, "IdentityConnection"));
+            services.AddIdentityCore<ApplicationUser>().AddRoles<IdentityRole>().AddEntityFrameworkStores<IdentityContext>();
+            services.AddTransient<IDateTimeService, DateTimeService>();
+            services.AddTransient<IHttpClientHelperService, HttpClientHelperService>();
+        }
+    }
+}
