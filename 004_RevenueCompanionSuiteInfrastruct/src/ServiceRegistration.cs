@@ -19,6 +19,7 @@ namespace RevenueCompanionSuite.Infrastructure
             services.AddIdentityCore<ApplicationUser>().AddRoles<IdentityRole>().AddEntityFrameworkStores<IdentityContext>();
             services.AddTransient<IDateTimeService, DateTimeService>();
             services.AddTransient<IHttpClientHelperService, HttpClientHelperService>();
+            services.AddTransient<IModuleRepository, ModuleRepository>();
         }
     }
 }

@@ -2,8 +2,6 @@ using DevExtreme.AspNet.Data;
 using RevenueCompanionSuite.Application.Constants;
 using RevenueCompanionSuite.Application.DTOs;
 using RevenueCompanionSuite.Application.DTOs.ModuleApproval;
-using RevenueCompanionSuite.Application.DTOs.User;
-using RevenueCompanionSuite.Application.Features.Module.Command;
 using RevenueCompanionSuite.Application.Features.Module.Query;
 using RevenueCompanionSuite.Application.Features.ModuleApproval.Command;
 using RevenueCompanionSuite.Application.Features.ModuleApproval.Query;

@@ -1,8 +1,6 @@
 using RevenueCompanionSuite.Application.DTOs.ModuleApproval;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
 using RevenueCompanionSuite.Application.Wrappers;
-using RevenueCompanionSuite.Domain.Enums.Requests.Setting;
-using RevenueCompanionSuite.Domain.Enums.Service;
 using AutoMapper;
 using MediatR;
 

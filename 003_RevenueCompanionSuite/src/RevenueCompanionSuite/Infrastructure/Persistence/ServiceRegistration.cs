@@ -31,6 +31,7 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence
             }
             services.AddDbContext<ApplicationDbContext>(options => options.UseDatabase(configuration, "DefaultConnection"));
             services.AddTransient(typeof(IGenericRepositoryAsync<>), typeof(GenericRepositoryAsync<>));
+            services.AddTransient<GetModuleApprovalConfig>();
         }
 
         /// <summary>

@@ -11,5 +11,8 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
 
         public DbSet<ApprovalRank> ApprovalRanking { get; set; }
         public DbSet<Bank> Bank { get; set; }
+        public DbSet<AppModule> Module { get; set; }
+        public DbSet<ModuleApprovalConfig> ModuleApprovalConfig { get; set; }
+        public DbSet<UserMapping> UserMapping { get; set; }
     }
 }

@@ -1,0 +1,10 @@
+namespace RevenueCompanionSuite.Application.Enums
+{
+    public enum Roles
+    {
+        Administrator,
+        Initiator,
+        Validator,
+        Authorizer
+    }
+}
