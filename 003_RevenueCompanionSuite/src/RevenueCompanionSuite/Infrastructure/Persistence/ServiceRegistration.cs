@@ -2,6 +2,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using RevenueCompanionSuite.Application.Interfaces;
+using RevenueCompanionSuite.Application.Interfaces.Repositories;
 using RevenueCompanionSuite.Infrastructure.Persistence.Contexts;
 using RevenueCompanionSuite.Infrastructure.Persistence.Repositories;
 
@@ -31,6 +32,7 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence
             }
             services.AddDbContext<ApplicationDbContext>(options => options.UseDatabase(configuration, "DefaultConnection"));
             services.AddTransient(typeof(IGenericRepositoryAsync<>), typeof(GenericRepositoryAsync<>));
+            services.AddTransient<IProductRepositoryAsync, ProductRepositoryAsync>();
         }
 
         /// <summary>
