@@ -1,4 +1,5 @@
 using Microsoft.EntityFrameworkCore;
+using RevenueCompanionSuite.Domain.Entities;
 using RevenueCompanionSuite.Domain.Entities.Setting;
 
 namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
@@ -14,5 +15,6 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
         public DbSet<AppModule> Module { get; set; }
         public DbSet<ModuleApprovalConfig> ModuleApprovalConfig { get; set; }
         public DbSet<UserMapping> UserMapping { get; set; }
+        public DbSet<Product> Products { get; set; }
     }
 }
