@@ -27,6 +27,10 @@ namespace RevenueCompanionSuite.Tests
 
         public ProgramFixture()
         {
+            // Npgsql reads these once, at its first use; the fixture uses it (below) before the
+            // program's AddPersistenceInfrastructure sets them, so they are set here first.
+            AppContext.SetSwitch("Npgsql.EnableLegacyTimestampBehavior", true);
+            AppContext.SetSwitch("Npgsql.EnableStoredProcedureCompatMode", true);
             var appsettings = new ConfigurationBuilder()
                 .AddJsonFile(Path.Combine(AppContext.BaseDirectory, "appsettings.json")).Build();
             var prefix = Environment.GetEnvironmentVariable("RCS_TEST_DB_PREFIX") ?? "rcs_test";

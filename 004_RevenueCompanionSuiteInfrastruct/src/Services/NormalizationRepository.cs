@@ -19,7 +19,7 @@ using RevenueCompanionSuite.Application.DapperServices;
 using RevenueCompanionSuite.Application.DTOs.CreditNote;
 using RevenueCompanionSuite.Application.DTOs.Normalization;
 using RevenueCompanionSuite.Application.DTOs.PaymentNormalisation;
-using RevenueCompanionSuiteRevenueCompanionSuite.Application.DTOs.Shared;
+using RevenueCompanionSuite.Application.DTOs.Shared;
 using RevenueCompanionSuite.Application.Enums;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;

@@ -10,7 +10,7 @@ using Microsoft.Extensions.Options;
 using RevenueCompanionSuite.Application.Constants;
 using RevenueCompanionSuite.Application.DapperServices;
 using RevenueCompanionSuite.Application.DTOs.Modification;
-using RevenueCompanionSuiteRevenueCompanionSuite.Application.DTOs.Shared;
+using RevenueCompanionSuite.Application.DTOs.Shared;
 using RevenueCompanionSuite.Application.Enums;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;

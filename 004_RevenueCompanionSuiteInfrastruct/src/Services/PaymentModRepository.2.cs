@@ -22,7 +22,6 @@ using RevenueCompanionSuite.Domain.Entities.Modification;
 using RevenueCompanionSuite.Domain.Entities.Setup;
 using RevenueCompanionSuite.Infrastructure.Identity.Models;
 using RevenueCompanionSuite.Infrastructure.Persistence.Contexts;
-using RevenueCompanionSuiteRevenueCompanionSuite.Application.DTOs.Shared;
 using Serilog;
 using System;
 using System.Collections.Generic;

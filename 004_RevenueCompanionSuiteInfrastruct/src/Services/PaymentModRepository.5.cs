@@ -1,6 +1,5 @@
 using Dapper;
 using RevenueCompanionSuite.Application.DTOs.Shared;
-using RevenueCompanionSuiteRevenueCompanionSuite.Application.DTOs.Shared;
 using RevenueCompanionSuiteRevenueCompanionSuite.Application.DTOs.Generic;
 using Microsoft.EntityFrameworkCore; 
 using RevenueCompanionSuite.Application.Wrappers;

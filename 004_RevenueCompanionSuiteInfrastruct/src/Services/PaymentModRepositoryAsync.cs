@@ -12,7 +12,6 @@ using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Utilities.Numbers;
 using RevenueCompanionSuite.Application.Wrappers;
 using RevenueCompanionSuite.Domain.Entities.Modification;
-using RevenueCompanionSuiteRevenueCompanionSuite.Application.DTOs.Shared;
 using RevenueCompanionSuite.Infrastructure.Identity.Models;
 using RevenueCompanionSuite.Infrastructure.Persistence.Contexts;
 using Serilog;

@@ -29,7 +29,7 @@ using RevenueCompanionSuite.Domain.Settings;
 using RevenueCompanionSuite.Infrastructure.Identity.Models;
 using RevenueCompanionSuite.Infrastructure.Persistence.Contexts;
 using RevenueCompanionSuite.Infrastructure.Shared.Helpers;
-using RevenueCompanionSuiteRevenueCompanionSuite.Application.DTOs.Shared;
+using RevenueCompanionSuite.Application.DTOs.Shared;
 using Serilog;
 
 namespace RevenueCompanionSuite.Infrastructure.Shared.Services

@@ -7,7 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using RevenueCompanionSuite.Application.Constants;
 using RevenueCompanionSuite.Application.DTOs.Modification;
-using RevenueCompanionSuiteRevenueCompanionSuite.Application.DTOs.Shared;
+using RevenueCompanionSuite.Application.DTOs.Shared;
 using RevenueCompanionSuite.Application.Enums;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;

@@ -9,5 +9,7 @@ namespace RevenueCompanionSuite.Infrastructure.Identity.Models
         public string RoleId { get; set; }
         public string RankId { get; set; }
         public string MerchantCode { get; set; }
+        public string Title { get; set; }
+        public string DepartmentName { get; set; }
     }
 }

@@ -11,5 +11,6 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
 
         public DbSet<ApprovalRank> ApprovalRanking { get; set; }
         public DbSet<Bank> Bank { get; set; }
+        public DbSet<Audit> Audit { get; set; }
     }
 }
