@@ -16,5 +16,6 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
         public DbSet<ModuleApprovalConfig> ModuleApprovalConfig { get; set; }
         public DbSet<UserMapping> UserMapping { get; set; }
         public DbSet<Product> Products { get; set; }
+        public DbSet<Audit> Audit { get; set; }
     }
 }
