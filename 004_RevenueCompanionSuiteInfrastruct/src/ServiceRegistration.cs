@@ -2,12 +2,14 @@ using Microsoft.AspNetCore.Identity;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using RevenueCompanion.Infrastructure.Shared.Services;
+using RevenueCompanionSuite.Application.DapperServices;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
 using RevenueCompanionSuite.Infrastructure.Identity.Contexts;
 using RevenueCompanionSuite.Infrastructure.Identity.Models;
 using RevenueCompanionSuite.Infrastructure.Persistence;
 using RevenueCompanionSuite.Infrastructure.Shared.Services;
+using RevenueCompanionSuite.Domain.Settings;
 
 namespace RevenueCompanionSuite.Infrastructure
 {
@@ -19,6 +21,9 @@ namespace RevenueCompanionSuite.Infrastructure
             services.AddIdentityCore<ApplicationUser>().AddRoles<IdentityRole>().AddEntityFrameworkStores<IdentityContext>();
             services.AddTransient<IDateTimeService, DateTimeService>();
             services.AddTransient<IHttpClientHelperService, HttpClientHelperService>();
+            services.Configure<ExternalLinks>(configuration.GetSection("ExternalLinks"));
+            services.AddTransient<IDapper, DapperService>();
+            services.AddTransient<ITaxAgentRepository, TaxAgentRepository>();
         }
     }
 }

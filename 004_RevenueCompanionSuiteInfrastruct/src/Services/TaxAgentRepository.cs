@@ -7,7 +7,6 @@ using RevenueCompanionSuite.Application.DTOs.TaxAgent;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
 using RevenueCompanionSuite.Application.Wrappers;
-using RevenueCompanionSuite.Domain.Common;
 using RevenueCompanionSuite.Domain.Entities.TaxAgent;
 using RevenueCompanionSuite.Domain.Settings;
 using RevenueCompanionSuite.Infrastructure.Persistence.Contexts;

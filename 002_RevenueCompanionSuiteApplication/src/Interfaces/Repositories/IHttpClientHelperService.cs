@@ -2,7 +2,7 @@ namespace RevenueCompanionSuite.Application.Interfaces.Repositories
 {
     public interface IHttpClientHelperService
     {
-        Task<T> GetAsync<T>(string uri, string authToken, string param, Dictionary<string, string> keyValuePair = null);
+        Task<T> GetAsync<T>(string uri, string authToken = null, string param = null, Dictionary<string, string> keyValuePair = null);
         Task<T> PostAsync<T>(string uri, T data, string authToken = "");
         Task<TR> PostAsync<T, TR>(string uri, T data, string authToken = "", string SecretKey = "", string MerchantCode = "", Dictionary<string, string> keyValuePair = null);
         Task<T> PutAsync<T>(string uri, T data, string authToken = "");

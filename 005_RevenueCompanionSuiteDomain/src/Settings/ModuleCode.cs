@@ -1,0 +1,9 @@
+namespace RevenueCompanionSuite.Domain.Settings
+{
+    /// <summary>
+    /// The modules' codes and ids (settings section "ModuleCode").
+    /// </summary>
+    public class ModuleCode
+    {
+    }
+}
