@@ -66,7 +66,7 @@ namespace DevExtreme.AspNet.Data
             var sorts = (options.Sort ?? Array.Empty<SortingInfo>()).ToList();
             if (sorts.Count == 0 && options.PrimaryKey != null && source is not IOrderedEnumerable<T>)
                 sorts.AddRange(options.PrimaryKey.Select(k => new SortingInfo { Selector = k }));
-            IOrderedEnumerable<T> ordered = source as IOrderedEnumerable<T>;
+            IOrderedEnumerable<T> ordered = null;
             foreach (var s in sorts)
             {
                 Func<T, object> key = r => Value(r, s.Selector);
