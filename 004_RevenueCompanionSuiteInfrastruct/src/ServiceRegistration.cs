@@ -29,6 +29,7 @@ namespace RevenueCompanionSuite.Infrastructure
             services.AddTransient<IDapper, DapperService>();
             services.AddTransient<IAuditRepository, AuditRepository>();
             services.AddTransient<IAccountService, AccountService>();
+            services.AddTransient<ITaxAgentRepository, TaxAgentRepository>();
         }
     }
 }
