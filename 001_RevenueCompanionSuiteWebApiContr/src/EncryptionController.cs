@@ -1,13 +1,10 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
-using RevenueCompanionSuite.Application.DTOs.Account;
 using RevenueCompanionSuite.Application.DTOs.Encryption;
 using RevenueCompanionSuite.Application.Enums;
-using RevenueCompanionSuite.Application.Features.Queries.BusinessUnit.GetByIdBusinessUnit;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
 using RevenueCompanionSuite.Application.Interfaces.Services;
-using RevenueCompanionSuite.Application.Interfaces.Services.Account;
 using RevenueCompanionSuite.Application.Wrappers;
 using RevenueCompanionSuite.Domain.Entities.Security;
 

@@ -4,6 +4,7 @@ using Microsoft.Extensions.DependencyInjection;
 using RevenueCompanion.Infrastructure.Shared.Services;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
+using RevenueCompanionSuite.Application.Interfaces.Services;
 using RevenueCompanionSuite.Infrastructure.Identity.Contexts;
 using RevenueCompanionSuite.Infrastructure.Identity.Models;
 using RevenueCompanionSuite.Infrastructure.Persistence;
@@ -19,6 +20,7 @@ namespace RevenueCompanionSuite.Infrastructure
             services.AddIdentityCore<ApplicationUser>().AddRoles<IdentityRole>().AddEntityFrameworkStores<IdentityContext>();
             services.AddTransient<IDateTimeService, DateTimeService>();
             services.AddTransient<IHttpClientHelperService, HttpClientHelperService>();
+            services.AddTransient<IEncryptionService, EncryptionService>();
         }
     }
 }

@@ -1,4 +1,5 @@
 using Microsoft.EntityFrameworkCore;
+using RevenueCompanionSuite.Domain.Entities.Security;
 using RevenueCompanionSuite.Domain.Entities.Setting;
 
 namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
@@ -11,5 +12,6 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
 
         public DbSet<ApprovalRank> ApprovalRanking { get; set; }
         public DbSet<Bank> Bank { get; set; }
+        public DbSet<ApiKey> ApiKey { get; set; }
     }
 }
