@@ -23,14 +23,12 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         private readonly ApplicationDbContext _context;
         private readonly IMapper _mapper;
         private readonly IAuthenticatedUserService _authenticatedUserService;
-        private readonly IDateTimeService _dateTimeService;
 
-        public EncryptionService(ApplicationDbContext context, IMapper mapper, IAuthenticatedUserService authenticatedUserService, IDateTimeService dateTimeService)
+        public EncryptionService(ApplicationDbContext context, IMapper mapper, IAuthenticatedUserService authenticatedUserService)
         {
             _context = context;
             _mapper = mapper;
             _authenticatedUserService = authenticatedUserService;
-            _dateTimeService = dateTimeService;
         }
 
         /// <summary>
@@ -38,7 +36,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         /// </summary>
         private IQueryable<ApiKey> ActiveKeys(string apiKey, EncryptionKeyType encryptionKeyType)
         {
-            var now = _dateTimeService.NowUtc;
+            var now = DateTime.Now;
             return _context.ApiKey
                 .Where(k => k.ExternalApiId == apiKey && k.EncryptionKeyType == (int)encryptionKeyType
                     && k.IsActive && !k.IsCompromised && (k.ExpiresAt == null || k.ExpiresAt > now))
@@ -110,7 +108,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             var apiKey = new ApiKey
             {
                 Id = Guid.NewGuid(),
-                CreatedAt = _dateTimeService.NowUtc,
+                CreatedAt = DateTime.Now,
                 ExternalApiId = request.ExternalApiId,
                 ExternalApiName = request.ExternalApiName,
                 Version = request.Version,
@@ -138,7 +136,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             {
                 key.IsCompromised = true;
                 key.IsActive = false;
-                key.LastUpdatedAt = _dateTimeService.NowUtc;
+                key.LastUpdatedAt = DateTime.Now;
                 key.LastUpdatedBy = _authenticatedUserService.UserId;
             }
             await _context.SaveChangesAsync();
