@@ -5,6 +5,7 @@ using RevenueCompanion.Infrastructure.Shared.Services;
 using RevenueCompanionSuite.Application.DapperServices;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
+using RevenueCompanionSuite.Application.Interfaces.Services;
 using RevenueCompanionSuite.Infrastructure.Identity.Contexts;
 using RevenueCompanionSuite.Infrastructure.Identity.Models;
 using RevenueCompanionSuite.Infrastructure.Identity.Services;
@@ -30,6 +31,7 @@ namespace RevenueCompanionSuite.Infrastructure
             services.AddTransient<IAuditRepository, AuditRepository>();
             services.AddTransient<IAccountService, AccountService>();
             services.AddTransient<ITaxAgentRepository, TaxAgentRepository>();
+            services.AddTransient<IEncryptionService, EncryptionService>();
         }
     }
 }
