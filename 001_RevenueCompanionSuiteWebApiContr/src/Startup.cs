@@ -1,12 +1,14 @@
 using System.Text;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.IdentityModel.Tokens;
+using RevenueCompanion.Infrastructure.Persistence.Contexts;
 using RevenueCompanionSuite.Application;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Infrastructure;
 using RevenueCompanionSuite.Infrastructure.Identity.Contexts;
 using RevenueCompanionSuite.Infrastructure.Persistence;
 using RevenueCompanionSuite.Infrastructure.Persistence.Contexts;
+using RevenueCompanionSuite.Infrastructure.Persistence.DratetraContexts;
 using RevenueCompanionSuite.WebApi.Services;
 
 namespace RevenueCompanionSuite.WebApi
@@ -57,7 +59,9 @@ namespace RevenueCompanionSuite.WebApi
 
         public void Configure(IApplicationBuilder app)
         {
-            app.ApplicationServices.EnsurePostgreSqlSchema(Configuration, typeof(ApplicationDbContext), typeof(IdentityContext));
+            app.ApplicationServices.EnsurePostgreSqlSchema(Configuration, typeof(ApplicationDbContext), typeof(IdentityContext),
+                typeof(TaxsmartContext), typeof(PayValueContext), typeof(IcmaCollectionContext), typeof(AssessmentsContext), typeof(IReconcileContext),
+                typeof(PaymentNormalisationDataContext), typeof(RegistrationContext), typeof(DratetraCollectionContext));
             app.UseRouting();
             app.UseAuthentication();
             app.UseAuthorization();

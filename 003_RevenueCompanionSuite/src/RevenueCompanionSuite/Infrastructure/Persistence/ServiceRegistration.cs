@@ -1,9 +1,11 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using RevenueCompanion.Infrastructure.Persistence.Contexts;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
 using RevenueCompanionSuite.Infrastructure.Persistence.Contexts;
+using RevenueCompanionSuite.Infrastructure.Persistence.DratetraContexts;
 using RevenueCompanionSuite.Infrastructure.Persistence.Repositories;
 
 namespace RevenueCompanionSuite.Infrastructure.Persistence
@@ -31,6 +33,14 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence
                 AppContext.SetSwitch("Npgsql.EnableStoredProcedureCompatMode", true);
             }
             services.AddDbContext<ApplicationDbContext>(options => options.UseDatabase(configuration, "DefaultConnection"));
+            services.AddDbContext<TaxsmartContext>(options => options.UseDatabase(configuration, "TaxSmartConnection"));
+            services.AddDbContext<PayValueContext>(options => options.UseDatabase(configuration, "ECZPayValueConnection"));
+            services.AddDbContext<IcmaCollectionContext>(options => options.UseDatabase(configuration, "ICMAReports"));
+            services.AddDbContext<AssessmentsContext>(options => options.UseDatabase(configuration, "AssessmentsConnection"));
+            services.AddDbContext<IReconcileContext, ReconcileContext>(options => options.UseDatabase(configuration, "ReconcileConnection"));
+            services.AddDbContext<PaymentNormalisationDataContext>(options => options.UseDatabase(configuration, "PaymentNormalisationConnection"));
+            services.AddDbContext<RegistrationContext>(options => options.UseDatabase(configuration, "RegistrationConnection"));
+            services.AddDbContext<DratetraCollectionContext>(options => options.UseDatabase(configuration, "DratetraCollectionConnection"));
             services.AddTransient(typeof(IGenericRepositoryAsync<>), typeof(GenericRepositoryAsync<>));
             services.AddTransient<GetModuleApprovalConfig>();
             services.AddTransient<IProductRepositoryAsync, ProductRepositoryAsync>();

@@ -31,6 +31,10 @@ namespace RevenueCompanion.Infrastructure.Persistence.Contexts{
         /// </summary>
         public DbSet<AssessmentMergerRequest> AssessmentMergerRequest { get; set; }
         public DbSet<AssessmentMergerBillDetails> AssessmentMergerBillDetails { get; set; }
+        public virtual DbSet<Receipt> Receipts { get; set; }
+        public virtual DbSet<DomesticAssessment> Domestic_Assessments { get; set; }
+        public virtual DbSet<PayValuePaymentReferenceLog> PayValuePaymentReferenceLogs { get; set; }
+        public virtual DbSet<PayValueService> PayValueServices { get; set; }
         
         /// <summary>
         /// Intentionally empty: all mapping here relies on conventions.

@@ -20,6 +20,9 @@ namespace RevenueCompanion.Infrastructure.Persistence.Contexts
         public virtual DbSet<TaxPaymentAssessmentLog> TaxPaymentAssessmentLogs { get; set; }
         public virtual DbSet<Assessment> Assessments { get; set; }
         public virtual DbSet<PaymentNormalisation> PaymentNormalisation { get; set; }
+        public virtual DbSet<PaymentLogDetail> PaymentLogDetails { get; set; }
+        public virtual DbSet<PaymentLog> PaymentLogs { get; set; }
+        public virtual DbSet<Eupglobalmaster> Eupglobalmasters { get; set; }
 
 
         protected override void OnModelCreating(ModelBuilder modelBuilder)

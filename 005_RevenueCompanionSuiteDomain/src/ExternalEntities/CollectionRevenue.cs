@@ -1,0 +1,11 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace RevenueCompanionSuite.Domain.ExternalEntities
+{
+    public class CollectionRevenue
+    {
+        [Key]
+        public string RevenueCode { get; set; }
+        public string RevenueName { get; set; }
+    }
+}

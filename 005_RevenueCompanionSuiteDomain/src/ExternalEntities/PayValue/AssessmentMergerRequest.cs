@@ -1,0 +1,7 @@
+namespace RevenueCompanionSuite.Domain.ExternalEntities.PayValue
+{
+    public class AssessmentMergerRequest
+    {
+        public int Id { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RevenueCompanionSuite.Domain.ExternalEntities.PayValue
+{
+    public class BillAdditionalInfo
+    {
+        public int Id { get; set; }
+    }
+}

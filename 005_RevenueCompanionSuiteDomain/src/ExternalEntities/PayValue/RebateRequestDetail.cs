@@ -1,0 +1,7 @@
+namespace RevenueCompanionSuite.Domain.ExternalEntities.PayValue
+{
+    public class RebateRequestDetail
+    {
+        public int Id { get; set; }
+    }
+}
