@@ -32,6 +32,8 @@ namespace RevenueCompanionSuite.Infrastructure
             services.AddTransient<IAccountService, AccountService>();
             services.AddTransient<ITaxAgentRepository, TaxAgentRepository>();
             services.AddTransient<IEncryptionService, EncryptionService>();
+            services.AddTransient<IPaymentModRepository, PaymentModRepository>();
+            services.AddTransient<IExternalApiService, ExternalApiService>();
         }
     }
 }

@@ -34,6 +34,8 @@ namespace RevenueCompanionSuite.Application.Constants
             return response;
         }
 
+        public static Response<object> SuccessMessage(string message, object data) => Create(true, SuccessStatusCode, data, message);
+
         public static Response<string> FailureMessage(string message) => Create<string>(false, BadRequestStatusCode, null, message);
         public static Response<T> FailureMessage<T>(T data, string message) => Create(false, BadRequestStatusCode, data, message);
         public static Response<T> FailureMessage<T>(int statusCode, string message) => Create<T>(false, statusCode, default, message);

@@ -11,5 +11,10 @@ namespace RevenueCompanionSuite.Application.DapperServices
         T Get<T>(string sp, object param, CommandType commandType);
         List<T> GetAll<T>(string sp, object param, CommandType commandType);
         int Execute(string sp, object param, CommandType commandType, string connectionName);
+        /// <summary>
+        /// Inserts every item as a row of the table, a column per property; the key column is
+        /// left to the database when keyIsIdentity.
+        /// </summary>
+        Task ExecuteBulkInsert<T>(IEnumerable<T> items, string tableName, string keyColumn, bool keyIsIdentity);
     }
 }

@@ -16,6 +16,7 @@ namespace RevenueCompanionSuite.Application.Wrappers
         public List<string> Errors { get; set; }
         public T Data { get; set; }
         public int StatusCode { get; set; }
+        public int StatusId { get; set; }
         public string ResponseCode { get; set; }
         public int TotalCount { get; set; }
         public int TransCount { get; set; }

@@ -1,4 +1,5 @@
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
+using RevenueCompanionSuite.Domain.Entities.Modification;
 using RevenueCompanionSuite.Domain.Entities.Setting;
 using RevenueCompanionSuite.Infrastructure.Persistence.Contexts;
 
@@ -20,6 +21,19 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         public async Task CreateAudit(string userId, string description)
         {
             await _context.Audit.AddAsync(new Audit { UserId = userId, Description = description, CreatedOn = DateTime.Now });
+            await _context.SaveChangesAsync();
+        }
+
+        public async Task<RequestEtaxLog> CreateEtaxLog(RequestEtaxLog log)
+        {
+            await _context.RequestEtaxLog.AddAsync(log);
+            await _context.SaveChangesAsync();
+            return log;
+        }
+
+        public async Task UpdateEtaxLog(RequestEtaxLog log)
+        {
+            _context.RequestEtaxLog.Update(log);
             await _context.SaveChangesAsync();
         }
     }

@@ -44,5 +44,12 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             using var connection = Connection(connectionName);
             return connection.Execute(sp, param, commandType: commandType);
         }
+
+        public async Task ExecuteBulkInsert<T>(IEnumerable<T> items, string tableName, string keyColumn, bool keyIsIdentity)
+        {
+            var columns = typeof(T).GetProperties().Select(p => p.Name).Where(c => !keyIsIdentity || c != keyColumn).ToList();
+            using var connection = Connection("DefaultConnection");
+            await connection.ExecuteAsync($"INSERT INTO {tableName} ({string.Join(", ", columns)}) VALUES ({string.Join(", ", columns.Select(c => "@" + c))})", items);
+        }
     }
 }

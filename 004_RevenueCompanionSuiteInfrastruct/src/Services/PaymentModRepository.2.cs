@@ -1,23 +1,16 @@
 using Microsoft.AspNetCore.Http;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Storage;
-using MimeKit;
 using RevenueCompanionSuite.Application.Constants;
 using RevenueCompanionSuite.Application.DTOs.Account;
-using RevenueCompanionSuite.Application.DTOs.Identity;
 using RevenueCompanionSuite.Application.DTOs.Modification;
 using RevenueCompanionSuite.Application.DTOs.Shared;
-using RevenueCompanionSuite.Application.DTOs.User;
 using RevenueCompanionSuite.Application.Exceptions;
-using RevenueCompanionSuite.Application.Extensions;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
 using RevenueCompanionSuite.Application.Wrappers;
 using RevenueCompanionSuite.Domain.Common;
 using RevenueCompanionSuite.Domain.Constants;
-using RevenueCompanionSuite.Domain.Entities.Accounting;
-using RevenueCompanionSuite.Domain.Entities.Dashboard;
-using RevenueCompanionSuite.Domain.Entities.IdentitySetup;
 using RevenueCompanionSuite.Domain.Entities.Modification;
 using RevenueCompanionSuite.Domain.Entities.Setup;
 using RevenueCompanionSuite.Infrastructure.Identity.Models;
@@ -307,7 +300,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 {
                     Comment = item.Comment,
                     CreatedBy = item.CreatedBy,
-                    CreatedOn = item.CreatedOn.ToString("dd/MM/yyyy HH:mm"),
+                    CreatedOn = item.CreatedOn,
                     Fullname =  item.CreatedBy,
                     RoleName = item.RoleName,
                     Title = item.RoleName

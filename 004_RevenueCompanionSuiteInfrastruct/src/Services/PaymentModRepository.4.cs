@@ -14,6 +14,7 @@ using RevenueCompanionSuite.Domain.Settings;
 using RevenueCompanionSuite.Infrastructure.Identity.Models;
 using RevenueCompanionSuite.Infrastructure.Persistence.Contexts;
 using Serilog;
+using RevenueCompanionSuite.Application.Enums;
 
 namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 {

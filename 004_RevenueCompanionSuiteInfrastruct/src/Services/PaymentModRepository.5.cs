@@ -1,14 +1,11 @@
 using Dapper;
 using RevenueCompanionSuite.Application.DTOs.Shared;
-using RevenueCompanionSuiteRevenueCompanionSuite.Application.DTOs.Generic;
 using Microsoft.EntityFrameworkCore; 
 using RevenueCompanionSuite.Application.Wrappers;
 using RevenueCompanionSuite.Domain.Common;
 using RevenueCompanionSuite.Domain.Entities.Modification;
 using RevenueCompanionSuite.Domain.Entities.Setting;
 using RevenueCompanionSuite.Domain.Settings;
-using RevenueCompanionSuite.Domain.Entities.Configuration;
-using RevenueCompanionSuite.Infrastructure.Persistence.Context;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +13,7 @@ using System.Threading.Tasks;
 using Serilog;
 using RevenueCompanionSuite.Application.DTOs.ExternalCompanionSuiteUrl.Request;
 using RevenueCompanionSuite.Application.Interfaces;
+using RevenueCompanionSuite.Application.Enums;
 
 namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 {
@@ -201,8 +199,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         // The payment row is inserted before its item, and both go through Dapper
                         // outside the EF context, so they are not part of the SaveChangesAsync
                         // below and are not rolled back if it fails.
-                        await _dapperRepository.ExecuteBulkInsert(payments, "Tbl_Payment", "PaymentId", true);
-                        await _dapperRepository.ExecuteBulkInsert(paymentItems, "Tbl_PaymentItems", "PaymentItemId", true);
+                        await _dapper.ExecuteBulkInsert(payments, "Tbl_Payment", "PaymentId", true);
+                        await _dapper.ExecuteBulkInsert(paymentItems, "Tbl_PaymentItems", "PaymentItemId", true);
 
                         // Any existing CSV document for this reference is fetched before the new
                         // one is added, so the query cannot return the new entity.

@@ -8,7 +8,6 @@ using RevenueCompanionSuite.Application.Constants;
 using RevenueCompanionSuite.Application.Enums;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Wrappers;
-using RevenueCompanionSuite.Domain.Entities.Identity;
 using RevenueCompanionSuite.Domain.Entities.Modification;
 using RevenueCompanionSuite.Domain.Entities.Setup;
 using RevenueCompanionSuite.Infrastructure.Identity.Contexts;

@@ -2,7 +2,6 @@ using RevenueCompanionSuite.Application.Constants;
 using RevenueCompanionSuite.Application.DTOs.Modification;
 using RevenueCompanionSuite.Application.Enums;
 using RevenueCompanionSuite.Application.Interfaces;
-using RevenueCompanionSuite.Application.Interfaces.Common;
 using RevenueCompanionSuite.Application.Interfaces.Services;
 using Dapper;
 using Microsoft.AspNetCore.Identity;

@@ -5,7 +5,6 @@ using RevenueCompanionSuite.Application.DTOs.Shared;
 using RevenueCompanionSuite.Application.Exceptions;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
-using RevenueCompanionSuite.Application.Parameters;
 using RevenueCompanionSuite.Application.Wrappers;
 using RevenueCompanionSuite.Domain.Common;
 using RevenueCompanionSuite.Domain.ExternalEntities;
@@ -25,7 +24,6 @@ using System.Net.Http.Headers;
 using System.Text.Json;
 using System.Threading.Tasks;
 using RevenueCompanionSuite.Domain.Entities.Modification;
-using RevenueCompanionSuite.Domain.Enums;
 using RevenueCompanion.Infrastructure.Persistence.Contexts;
 using Serilog;
 using RevenueCompanionSuite.Application.Enums;
@@ -48,12 +46,14 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         private readonly IHttpClientHelperService _httpClientHelperService;
         private readonly IAuthenticatedUserService _authenticatedUserService;
         private readonly IAuditRepository _auditrepository;
+        private readonly IExternalApiService _externalApiService;
         private readonly string _caller;
         private ModuleCode _modulecode { get; }
         public ExternalLinks ExternalLink { get; }
         public PaymentModRepository(ILogger<string> logger, IOptions<ConnectionStrings> connectionString, IMapper mapper, IDapper dapper, ApplicationDbContext context
            , IOptions<ModuleCode> modulecode, IcmaCollectionContext icmaCollectionContext, IOptions<ExternalLinks> externalLinks, IHttpClientHelperService httpClientHelperService,
-           IAuthenticatedUserService authenticatedUserService, IAuditRepository auditrepository, IdentityContext indentitycontext)
+           IAuthenticatedUserService authenticatedUserService, IAuditRepository auditrepository, IdentityContext indentitycontext,
+           IExternalApiService externalApiService)
         {
             _logger = logger;
             myconnectionString = connectionString;
@@ -71,6 +71,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             _modulecode = modulecode.Value;
             _auditrepository = auditrepository;
             _indentitycontext = indentitycontext;
+            _externalApiService = externalApiService;
 
         }
 
@@ -113,6 +114,23 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             catch (Exception e)
             {
                 Log.Error(e.Message, "An error has occured on ReceiptModRepository, SearchReceipt");
+                throw;
+            }
+        }
+
+        public async Task<Response<GetAgencyDTO>> GetAllAgencyid(int agencyId)
+        {
+            try
+            {
+                var model = await _icmaCollectionContext.CollectionAgency.FirstOrDefaultAsync(x => x.AgencyId == agencyId);
+
+                if (model == null)
+                    return ApplicationConstants.NotFoundMessage<GetAgencyDTO>(null, "Record Not Found for agency");
+                return ApplicationConstants.SuccessMessage(_mapper.Map<GetAgencyDTO>(model), "successful");
+            }
+            catch (Exception e)
+            {
+                Log.Error(e.Message, "An error has occured on ReceiptModRepository, GetAllAgencyid");
                 throw;
             }
         }
@@ -358,88 +376,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             }
         }
 
-        /// <summary>
-        /// Only a user with an approval detail row for this payment may read it. Anyone else gets
-        /// an ApiException, which is caught below and turned into a null return.
-        /// </summary>
-        public async Task<Response<object>> GetPaymentModifiedRecordByPaymentId(string paymentId)
-        {
-            try
-            {
-                var response = new List<string>();
-                var userId = _authenticatedUserService.UserId;
-                
-                var approver = await _context.PaymentApprovalDetail.Where(x => x.PaymentId == paymentId && x.UserId == userId).FirstOrDefaultAsync();
-
-                if (approver == null) throw new ApiException("not authorized");
-
-                DynamicParameters parameters = new DynamicParameters();
-                // ActionType 6 returns the stored modification, whose TransactionValues holds a
-                // PaymentDTO as JSON.
-                parameters.Add("@ActionType", 6);
-                parameters.Add("@UserRankId", int.Parse(_authenticatedUserService.RankId));
-                parameters.Add("@UserId", _authenticatedUserService.UserId);
-                parameters.Add("@RoleName", _authenticatedUserService.RoleName);
-                parameters.Add("@PaymentId", paymentId);
-
-                var modPayment = _dapper.Get<TransactionListDTO>(AssignedConstants.Sp_PaymentModification, parameters, commandType: CommandType.StoredProcedure);
-                var test = modPayment.TransactionValues;
-
-                var getPayments = JsonConvert.DeserializeObject<PaymentDTO>(test);
-
-                // A fresh parameter set is used so that nothing from ActionType 6 carries over
-                // into ActionType 7.
-                parameters = new DynamicParameters();
-                parameters.Add("@ActionType", 7);
-                parameters.Add("@PaymentIds", getPayments.PaymentTaxLines);
-                parameters.Add("@UserRankId", int.Parse(_authenticatedUserService.RankId));
-                parameters.Add("@UserId", _authenticatedUserService.UserId);
-                parameters.Add("@RoleName", _authenticatedUserService.RoleName);
-                parameters.Add("@ModuleId", GetModuleId());
-                parameters.Add("@PaymentId", paymentId);
-
-                // ActionType 7 returns the calculated values for each tax code of this payment.
-                var calculateTax = _dapper.GetAll<TaxCalculations>(AssignedConstants.Sp_PaymentModification, parameters, commandType: CommandType.StoredProcedure);
-
-
-                // Merges by TaxCode. A code already on the payment gets the calculated value and
-                // document link. A new code is appended with its assessed value set to the
-                // calculated value. For example, stored lines A and B plus calculated lines B and
-                // C give A, B updated, and C added.
-                foreach (var tax in calculateTax)
-                {
-                    if (getPayments.PaymentTaxLines.Any(x => x.TaxCode == tax.TaxCode))
-                    {
-                        // Find returns the first line with this code, so if codes repeat only that
-                        // first line is updated.
-                        var find = getPayments.PaymentTaxLines.Find(x => x.TaxCode == tax.TaxCode);
-                        find.CalculatedValue = tax.CalculatedValue;
-                        find.DocumentLink = tax.DocumentLink;
-                    }
-                    else
-                    {
-                        getPayments.PaymentTaxLines.Add(new PaymentTax
-                        {
-                            AssessedValue = tax.CalculatedValue,
-                            AdditionalInformation = tax.AdditionalInformation,
-                            CalculatedValue = tax.CalculatedValue,
-                            TaxCode = tax.TaxCode,
-                            DocumentLink = tax.DocumentLink
-                        });
-                    }
-
-                }
-
-                return ApplicationConstants.SuccessMessage(getPayments);
-            }
-            catch (Exception e)
-            {
-                Log.Error(e, "Error occured while performing operation");
-                // Errors are logged and null is returned, including the not-authorized case, so
-                // callers must handle null.
-                return null;
-            }
-        }
 
     }
 }

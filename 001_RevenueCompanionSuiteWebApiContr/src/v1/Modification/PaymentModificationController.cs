@@ -59,7 +59,7 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.Modification
             {
                 return BadRequest();
             }
-            var response = await _receiptModRepository.CreatePaymentEditRecord(payment);
+            var response = await _receiptModRepository.CreatePaymentModifyRecord(payment);
             return Ok(response);
         }
 

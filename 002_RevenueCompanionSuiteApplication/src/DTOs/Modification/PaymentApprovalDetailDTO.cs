@@ -20,5 +20,7 @@ namespace RevenueCompanionSuite.Application.DTOs.Modification
         public int Status { get; set; }
         public string CreatedBy { get; set; }
         public DateTime ActedUponOn { get; set; }
+        public string Fullname { get; set; }
+        public string Title { get; set; }
     }
 }

@@ -15,6 +15,18 @@ namespace RevenueCompanionSuite.Application.DTOs.Modification
         public UploadDocument? Document { get; set; }
         public string Reason { get; set; }
         public string CreatedBy { get; set; }
+        public string ReceiptNo { get; set; }
+        public decimal Amount { get; set; }
+        public int ReasonId { get; set; }
+        public string ReasonDescription { get; set; }
+        public string PayerId { get; set; }
+        public string PayerName { get; set; }
+        public string Location { get; set; }
+        public decimal VATRate { get; set; }
+        public string PaymentDate { get; set; }
+        public string Organization { get; set; }
+        public string OfficerUserId { get; set; }
+        public List<ModificationTaxLine> ModificationTaxLines { get; set; }
     }
 
     /// <summary>

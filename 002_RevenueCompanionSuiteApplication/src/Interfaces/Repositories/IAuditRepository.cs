@@ -1,3 +1,5 @@
+using RevenueCompanionSuite.Domain.Entities.Modification;
+
 namespace RevenueCompanionSuite.Application.Interfaces.Repositories
 {
     public interface IAuditRepository
@@ -6,5 +8,10 @@ namespace RevenueCompanionSuite.Application.Interfaces.Repositories
         /// Records what a user did.
         /// </summary>
         Task CreateAudit(string userId, string description);
+        /// <summary>
+        /// Records an eTax look-up and gives the stored entry back; UpdateEtaxLog stores its outcome.
+        /// </summary>
+        Task<RequestEtaxLog> CreateEtaxLog(RequestEtaxLog log);
+        Task UpdateEtaxLog(RequestEtaxLog log);
     }
 }

@@ -1,3 +1,5 @@
+using RevenueCompanionSuite.Application.DTOs.Shared;
+
 namespace RevenueCompanionSuite.Application.Interfaces.Repositories
 {
     public interface IHttpClientHelperService
@@ -8,5 +10,7 @@ namespace RevenueCompanionSuite.Application.Interfaces.Repositories
         Task<T> PutAsync<T>(string uri, T data, string authToken = "");
         Task<TR> PutAsync<T, TR>(string uri, T data, string authToken = "");
         Task DeleteAsync(string uri, string authToken = "");
+        Task<T> SendRequest<T>(string route, Dictionary<string, string> parameters);
+        Task<ExternalApiResponse> SendEtaxGet(string route);
     }
 }

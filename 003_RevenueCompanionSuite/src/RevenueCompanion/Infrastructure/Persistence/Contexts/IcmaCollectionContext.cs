@@ -16,5 +16,6 @@ namespace RevenueCompanion.Infrastructure.Persistence.Contexts
         public virtual DbSet<CollectionRevenue> CollectionRevenue { get; set; }
         public virtual DbSet<VehicleIncomePaymentReport> VehicleIncomePaymentReports { get; set; }
         public virtual DbSet<Taxpayer> Taxpayers { get; set; }
+        public virtual DbSet<CollectionAgency> CollectionAgency { get; set; }
     }
 }

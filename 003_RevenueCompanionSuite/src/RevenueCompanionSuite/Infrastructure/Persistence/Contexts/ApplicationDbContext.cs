@@ -1,7 +1,9 @@
 using Microsoft.EntityFrameworkCore;
 using RevenueCompanionSuite.Domain.Entities;
+using RevenueCompanionSuite.Domain.Entities.Modification;
 using RevenueCompanionSuite.Domain.Entities.Security;
 using RevenueCompanionSuite.Domain.Entities.Setting;
+using RevenueCompanionSuite.Domain.Entities.Setup;
 
 namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
 {
@@ -19,5 +21,16 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
         public DbSet<Product> Products { get; set; }
         public DbSet<Audit> Audit { get; set; }
         public DbSet<ApiKey> ApiKey { get; set; }
+        public DbSet<ModificationType> ModificationType { get; set; }
+        public DbSet<ModificationRequestType> ModificationRequestType { get; set; }
+        public DbSet<PaymentReason> PaymentReason { get; set; }
+        public DbSet<RequestEntity> RequestEntity { get; set; }
+        public DbSet<RequestEntityType> RequestEntityType { get; set; }
+        public DbSet<TerminalRequest> TerminalRequest { get; set; }
+        public DbSet<CentralBankModifierStaging> CentralBankModifierStaging { get; set; }
+        public DbSet<Payment> Payment { get; set; }
+        public DbSet<PaymentApprovalDetail> PaymentApprovalDetail { get; set; }
+        public DbSet<PaymentDocument> PaymentDocument { get; set; }
+        public DbSet<RequestEtaxLog> RequestEtaxLog { get; set; }
     }
 }

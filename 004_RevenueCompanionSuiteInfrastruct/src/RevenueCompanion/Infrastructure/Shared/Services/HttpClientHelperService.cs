@@ -1,7 +1,10 @@
+using Microsoft.Extensions.Options;
 using Newtonsoft.Json;
 using Polly;
 using RevenueCompanionSuite.Application.DTOs.HighNetWorth;
+using RevenueCompanionSuite.Application.DTOs.Shared;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
+using RevenueCompanionSuite.Domain.Settings;
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -285,6 +288,55 @@ namespace RevenueCompanion.Infrastructure.Shared.Services
                 client.DefaultRequestHeaders.Add("browserUrl", param);
             }
             return client;
+        }
+
+        private readonly ExternalLinks _externalLinks;
+
+        public HttpClientHelperService(IOptions<ExternalLinks> externalLinks)
+        {
+            _externalLinks = externalLinks.Value;
+        }
+
+        /// <summary>
+        /// Posts the parameters as form fields to an eTax route (under ExternalLinks:EtaxUrl). A
+        /// non-success status or any exception returns default(T), as in PostAsync&lt;T&gt;.
+        /// </summary>
+        public async Task<T> SendRequest<T>(string route, Dictionary<string, string> parameters)
+        {
+            try
+            {
+                HttpClient httpClient = CreateHttpClient();
+                HttpResponseMessage httpResponseMessage = await httpClient.PostAsync(_externalLinks.EtaxUrl + route, new FormUrlEncodedContent(parameters));
+                if (httpResponseMessage.IsSuccessStatusCode)
+                {
+                    string result = await httpResponseMessage.Content.ReadAsStringAsync().ConfigureAwait(continueOnCapturedContext: false);
+                    return JsonConvert.DeserializeObject<T>(result);
+                }
+                return default;
+            }
+            catch (Exception)
+            {
+                return default;
+            }
+        }
+
+        /// <summary>
+        /// Gets an eTax route (under ExternalLinks:EtaxUrl). The reply body is read for every
+        /// status, as in PutAsync&lt;T, TR&gt;; any exception returns null.
+        /// </summary>
+        public async Task<ExternalApiResponse> SendEtaxGet(string route)
+        {
+            try
+            {
+                HttpClient httpClient = CreateHttpClient();
+                HttpResponseMessage httpResponseMessage = await httpClient.GetAsync(_externalLinks.EtaxUrl + route);
+                string result = await httpResponseMessage.Content.ReadAsStringAsync().ConfigureAwait(continueOnCapturedContext: false);
+                return JsonConvert.DeserializeObject<ExternalApiResponse>(result);
+            }
+            catch (Exception)
+            {
+                return default;
+            }
         }
     }
 }
