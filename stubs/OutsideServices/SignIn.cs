@@ -37,7 +37,8 @@ namespace OutsideServices
                     new(ClaimTypes.Email, user.Email),
                     new("roleId", user.RoleId ?? ""),
                     new("rankId", user.RankId ?? ""),
-                    new("merchantCode", user.MerchantCode ?? "")
+                    new("merchantCode", user.MerchantCode ?? ""),
+                    new("scheme", user.Scheme ?? "")
                 };
                 claims.AddRange((await users.GetRolesAsync(user)).Select(role => new Claim(ClaimTypes.Role, role)));
                 var jwt = configuration.GetSection("JWTSettings");

@@ -62,15 +62,15 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     {
                         if (result.data is not null)
                         {
-                            if (result.data["assessmentNo"] is not null)
+                            if ((string)result.data["assessmentNo"] is not null)
                             {
                                 return ApplicationConstants.FailureMessage(
                                     $"This payment {payment.PaymentRefNo} can not be modified, it was paid using Assessment Reference {result.data["assessmentNo"]}, kindly contact the administrator.");
                             }
-                            if ((result.data["payerID"] is not null) || (result.data["payerUtin"] is not null))
+                            if (((string)result.data["payerID"] is not null) || ((string)result.data["payerUtin"] is not null))
                             {
                                 // get ObjectUniqueReference
-                                var UniqueReference = result.data["payerUtin"] is not null ? result.data["payerUtin"] : result.data["payerID"];
+                                var UniqueReference = (string)result.data["payerUtin"] is not null ? result.data["payerUtin"] : result.data["payerID"];
 
                                 return ApplicationConstants.FailureMessage(
                                     $"This payment {payment.PaymentRefNo} can not be modified, it has  been Normalised to a payer with  Payer ID {UniqueReference}, kindly request for de-normalisation and try again.");

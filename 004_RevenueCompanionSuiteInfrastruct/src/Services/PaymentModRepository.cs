@@ -208,13 +208,13 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 {
                     // Status 1 means no data came back. Status 2 means data was returned.
                     logResponse.RequestStatus = 1;
-                    logResponse.Description = getPayment.GetType().GetProperty(GlobalSettingsConstants.ResponseCode_DisplayMessage).ToString();
+                    logResponse.Description = getPayment.GetType().GetProperty(GlobalSettingsConstants.ResponseCode_DisplayMessage).GetValue(getPayment)?.ToString();
                     await _auditrepository.UpdateEtaxLog(logResponse);
                 }
                 else
                 {
                     logResponse.RequestStatus = 2;
-                    logResponse.ResponseMessage = getPayment.GetType().GetProperty(GlobalSettingsConstants.Response).ToString();
+                    logResponse.ResponseMessage = getPayment.GetType().GetProperty(GlobalSettingsConstants.Response).GetValue(getPayment)?.ToString();
                     await _auditrepository.UpdateEtaxLog(logResponse);
 
                 }

@@ -11,5 +11,6 @@ namespace RevenueCompanionSuite.Infrastructure.Identity.Models
         public string MerchantCode { get; set; }
         public string Title { get; set; }
         public string DepartmentName { get; set; }
+        public string Scheme { get; set; }
     }
 }
