@@ -30,6 +30,7 @@ namespace RevenueCompanionSuite.Infrastructure
             services.AddTransient<IAuditRepository, AuditRepository>();
             services.AddTransient<IAccountService, AccountService>();
             services.AddTransient<ITaxAgentRepository, TaxAgentRepository>();
+            services.AddTransient<IHighNetWorth, HighNetWorthService>();
         }
     }
 }
