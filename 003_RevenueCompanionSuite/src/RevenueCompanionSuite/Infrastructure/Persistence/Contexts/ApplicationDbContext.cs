@@ -1,6 +1,7 @@
 using Microsoft.EntityFrameworkCore;
 using RevenueCompanionSuite.Domain.Entities;
 using RevenueCompanionSuite.Domain.Entities.Security;
+using RevenueCompanionSuite.Domain.Entities.HighNetWorth;
 using RevenueCompanionSuite.Domain.Entities.Setting;
 
 namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
@@ -19,5 +20,7 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
         public DbSet<Product> Products { get; set; }
         public DbSet<Audit> Audit { get; set; }
         public DbSet<ApiKey> ApiKey { get; set; }
+        public DbSet<HighNetworthRequest> HighNetworthRequest { get; set; }
+        public DbSet<HighNetworthApprovalDetails> HighNetworthApprovalDetails { get; set; }
     }
 }
