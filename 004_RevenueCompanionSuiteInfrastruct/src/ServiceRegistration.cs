@@ -30,6 +30,9 @@ namespace RevenueCompanionSuite.Infrastructure
             services.AddTransient<IAuditRepository, AuditRepository>();
             services.AddTransient<IAccountService, AccountService>();
             services.AddTransient<ITaxAgentRepository, TaxAgentRepository>();
+            services.Configure<MailSettings>(configuration.GetSection("MailSettings"));
+            services.AddTransient<IEmailService, EmailService>();
+            services.AddTransient<IAgencyRevenueRepository, AgencyRevenueRepository>();
         }
     }
 }

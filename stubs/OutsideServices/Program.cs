@@ -16,6 +16,7 @@ namespace OutsideServices
             var app = builder.Build();
             app.MapSignIn();
             app.MapTaxAgents();
+            app.MapAgencyRevenue();
             return app;
         }
     }

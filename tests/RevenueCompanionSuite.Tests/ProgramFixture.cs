@@ -37,6 +37,11 @@ namespace RevenueCompanionSuite.Tests
             var listener = new TcpListener(System.Net.IPAddress.Loopback, 0);
             listener.Start();
             var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            // The stand-in's mail server takes another free port.
+            var mail = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            mail.Start();
+            Settings["MailSettings:Port"] = ((System.Net.IPEndPoint)mail.LocalEndpoint).Port.ToString();
+            mail.Stop();
             listener.Stop();
             foreach (var (key, value) in appsettings.AsEnumerable().Where(kv => kv.Value != null))
             {

@@ -3,10 +3,8 @@ using Microsoft.Extensions.Options;
 using RevenueCompanionSuite.Application.Constants;
 using RevenueCompanionSuite.Application.DapperServices;
 using RevenueCompanionSuite.Application.DTOs.AgencyRevenue;
-using RevenueCompanionSuite.Application.DTOs.Request;
 using RevenueCompanionSuite.Application.Enums;
 using RevenueCompanionSuite.Application.Exceptions;
-using RevenueCompanionSuite.Application.Extensions;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
 using RevenueCompanionSuite.Application.Wrappers;
@@ -25,7 +23,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Security.Cryptography;
 using IPSRequest = RevenueCompanionSuite.Domain.Entities.AgentRevenue.IPSARequest;
-using RevenueCompanionSuite.Domain.Constants;
 
 
 namespace RevenueCompanionSuite.Infrastructure.Shared.Services

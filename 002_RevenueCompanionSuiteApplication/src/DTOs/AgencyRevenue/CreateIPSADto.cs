@@ -5,9 +5,9 @@ namespace RevenueCompanionSuite.Application.DTOs.AgencyRevenue
     /// </summary>
     public class CreateIPSADto
     {
-        public string DalrefenRevenueCode { get; set; }
+        public string InterswitchRevenueCode { get; set; }
 
-        public string DalrefenRevenueName { get; set; }
+        public string InterswitchRevenueName { get; set; }
 
         public string EconomicCode { get; set; }
 

@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using RevenueCompanionSuite.Domain.Entities;
+using RevenueCompanionSuite.Domain.Entities.AgentRevenue;
 using RevenueCompanionSuite.Domain.Entities.Setting;
 
 namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
@@ -17,5 +18,9 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
         public DbSet<UserMapping> UserMapping { get; set; }
         public DbSet<Product> Products { get; set; }
         public DbSet<Audit> Audit { get; set; }
+        public DbSet<AgencyRequest> AgencyRequest { get; set; }
+        public DbSet<AgencySupportingDocument> AgencySupportingDocument { get; set; }
+        public DbSet<RevenueRequest> RevenueRequest { get; set; }
+        public DbSet<IPSARequest> IPSARequest { get; set; }
     }
 }
