@@ -33,6 +33,9 @@ namespace RevenueCompanionSuite.Infrastructure
             services.AddTransient<ITaxAgentRepository, TaxAgentRepository>();
             services.AddTransient<IEncryptionService, EncryptionService>();
             services.AddTransient<IHighNetWorth, HighNetWorthService>();
+            services.Configure<MailSettings>(configuration.GetSection("MailSettings"));
+            services.AddTransient<IEmailService, EmailService>();
+            services.AddTransient<IAgencyRevenueRepository, AgencyRevenueRepository>();
         }
     }
 }

@@ -17,6 +17,7 @@ namespace OutsideServices
             app.MapSignIn();
             app.MapHighNetWorth();
             app.MapTaxAgents();
+            app.MapAgencyRevenue();
             return app;
         }
     }

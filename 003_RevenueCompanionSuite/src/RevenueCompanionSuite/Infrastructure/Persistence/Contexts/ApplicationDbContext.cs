@@ -2,6 +2,7 @@ using Microsoft.EntityFrameworkCore;
 using RevenueCompanionSuite.Domain.Entities;
 using RevenueCompanionSuite.Domain.Entities.Security;
 using RevenueCompanionSuite.Domain.Entities.HighNetWorth;
+using RevenueCompanionSuite.Domain.Entities.AgentRevenue;
 using RevenueCompanionSuite.Domain.Entities.Setting;
 
 namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
@@ -22,5 +23,9 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
         public DbSet<ApiKey> ApiKey { get; set; }
         public DbSet<HighNetworthRequest> HighNetworthRequest { get; set; }
         public DbSet<HighNetworthApprovalDetails> HighNetworthApprovalDetails { get; set; }
+        public DbSet<AgencyRequest> AgencyRequest { get; set; }
+        public DbSet<AgencySupportingDocument> AgencySupportingDocument { get; set; }
+        public DbSet<RevenueRequest> RevenueRequest { get; set; }
+        public DbSet<IPSARequest> IPSARequest { get; set; }
     }
 }
