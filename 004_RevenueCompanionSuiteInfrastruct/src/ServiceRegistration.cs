@@ -1,3 +1,4 @@
+using CreditNote.Infrastructure.Persistence.Repositories;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -30,6 +31,7 @@ namespace RevenueCompanionSuite.Infrastructure
             services.AddTransient<IAuditRepository, AuditRepository>();
             services.AddTransient<IAccountService, AccountService>();
             services.AddTransient<ITaxAgentRepository, TaxAgentRepository>();
+            services.AddTransient<ICreditNoteRepository, CreditNoteRepository>();
         }
     }
 }

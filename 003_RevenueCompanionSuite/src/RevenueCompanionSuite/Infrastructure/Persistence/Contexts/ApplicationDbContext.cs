@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using RevenueCompanionSuite.Domain.Entities;
+using RevenueCompanionSuite.Domain.Entities.CreditNoteEntities;
 using RevenueCompanionSuite.Domain.Entities.Setting;
 
 namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
@@ -17,5 +18,8 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
         public DbSet<UserMapping> UserMapping { get; set; }
         public DbSet<Product> Products { get; set; }
         public DbSet<Audit> Audit { get; set; }
+        public DbSet<CreditNoteRequest> CreditNote { get; set; }
+        public DbSet<CreditNoteApprovalDetail> CreditNoteApprovalDetail { get; set; }
+        public DbSet<Document> Document { get; set; }
     }
 }

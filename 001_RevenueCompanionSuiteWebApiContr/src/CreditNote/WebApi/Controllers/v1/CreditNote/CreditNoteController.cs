@@ -6,7 +6,6 @@ using RevenueCompanionSuite.Application.DTOs.CreditNote;
 using RevenueCompanionSuite.Application.Enums;
 using RevenueCompanionSuite.Application.Helpers;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
-using RevenueCompanionSuite.Application.Interfaces.Services;
 using RevenueCompanionSuite.Application.Wrappers;
 using System;
 using System.Collections.Generic;
