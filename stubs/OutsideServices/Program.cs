@@ -15,6 +15,7 @@ namespace OutsideServices
             SignIn.AddServices(builder.Services, builder.Configuration);
             var app = builder.Build();
             app.MapSignIn();
+            app.MapProcessRequest();
             app.MapTaxAgents();
             return app;
         }

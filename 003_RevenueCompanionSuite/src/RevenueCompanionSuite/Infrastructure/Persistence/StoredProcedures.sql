@@ -2,3 +2,86 @@
 -- functions returning the rows the code reads, the stored procedures the program calls.
 -- It runs at start, after each context's tables are created.
 SELECT 1;
+
+-- Credit notes (issue 4): Sp_Dashboard and Sp_CreditNote, which CreditNoteRepository calls.
+-- The names of the users are in the Identity database, which these functions cannot reach, so
+-- they give user ids. Parameters are named with the function's name, as columns share them.
+
+-- The dashboard counts: the users who took part in credit notes by the role they acted in, and
+-- the requests a role sees (an Initiator, RoleId 1, only its own) that are not deleted, by
+-- outcome; "StatusId" is the status of a declined request.
+create or replace function Sp_Dashboard("StatusId" int, "UserId" text, "RoleId" int)
+returns table("NoOfUsers" int, "NoOfInititors" int, "NoOfValidators" int, "NoOfAuthorizer" int,
+    "NoOfCreditNoteRequest" int, "TotalApprovedCreditNoteRequest" int,
+    "TotalDeclinedCreditNoteRequest" int, "TotalPendingCreditNoteRequest" int)
+language sql as $$
+    with actor as (
+        select "CreatedBy" as "UserId", 'initiator' as "Role" from "CreditNote"
+        union
+        select "UserId", lower("RoleName") from "CreditNoteApprovalDetail"),
+    note as (
+        select "StatusId", coalesce("IsApproved", false) as "IsApproved" from "CreditNote"
+        where not "IsDeleted" and (sp_dashboard."RoleId" <> 1 or "CreatedBy" = sp_dashboard."UserId"))
+    select
+        (select count(distinct "UserId") from actor)::int,
+        (select count(distinct "UserId") from actor where "Role" = 'initiator')::int,
+        (select count(distinct "UserId") from actor where "Role" = 'validator')::int,
+        (select count(distinct "UserId") from actor where "Role" = 'authorizer')::int,
+        (select count(*) from note)::int,
+        (select count(*) from note where "IsApproved")::int,
+        (select count(*) from note where "StatusId" = sp_dashboard."StatusId")::int,
+        (select count(*) from note where not "IsApproved" and "StatusId" <> sp_dashboard."StatusId")::int
+$$;
+
+-- ActionType 1: the merchant's requests, deleted or not as "IsDeletedFilter" says, that the role
+-- sees (an initiator only its own), with the latest validator's and authorizer's action.
+-- ActionType 2: the same for the one request "CreditNoteRequestId".
+create or replace function Sp_CreditNote("ActionType" int, "ModuleId" int, "MerchantCode" text,
+    "IsDeletedFilter" boolean, "RoleName" text, "UserId" text, "MainTable" text, "UserRankId" int,
+    "CreditNoteRequestId" text default null)
+returns table("CreditNoteId" text, "PayerName" text, "PayerAddress" text, "RevenueCode" text,
+    "RevenueName" text, "Agency" text, "AgencyCode" text, "Amount" numeric, "PaymentDate" timestamp,
+    "PaymentPeriod" text, "BankName" text, "BankCode" text, "BankBranch" text, "BranchCode" text,
+    "Purpose" text, "CreditDocumentSource" text, "OriginCreditNoteId" text, "ParentCreditNoteId" text,
+    "RejectCounter" int, "StatusId" int, "Status" text, "NoOfCheckersRequired" int,
+    "CountOfChecked" int, "NoOfAuthorizersRequired" int, "CountOfAuthorized" int,
+    "CreatedOn" timestamp, "InitiatorUserId" text, "InitiatorComment" text, "ValidatorUserId" text,
+    "ValidatorComment" text, "DateValidated" timestamp, "AuthorizerUserId" text,
+    "AuthorizerComment" text, "DateAuthorized" timestamp)
+language sql as $$
+    select c."CreditNoteId", c."PayerName", c."PayerAddress", c."RevenueCode", c."RevenueName",
+        c."Agency", c."AgencyCode", c."Amount", c."PaymentDate", c."PaymentPeriod", c."BankName",
+        c."BankCode", c."BankBranch", c."BranchCode", c."Purpose", c."CreditDocumentSource",
+        c."OriginCreditNoteId", c."PreviousCreditNoteId", c."RejectCounter", c."StatusId",
+        case c."StatusId" when 1 then 'Pending Validation' when 2 then 'Pending Authorization'
+            when 3 then 'Pending Authorization' when 4 then 'Approved' when 5 then 'Rejected' end,
+        c."NoOfCheckersRequired", c."CountOfChecked", c."NoOfAuthorizersRequired",
+        c."CountOfAuthorized", c."CreatedOn", c."CreatedBy", c."InitiatorComment",
+        v."UserId", v."Comment", v."ActedUponOn", a."UserId", a."Comment", a."ActedUponOn"
+    from "CreditNote" c
+    left join lateral (select d."UserId", d."Comment", d."ActedUponOn" from "CreditNoteApprovalDetail" d
+        where d."CreditNoteId" = c."CreditNoteId" and lower(d."RoleName") = 'validator'
+        order by d."ApprovalDetailId" desc limit 1) v on true
+    left join lateral (select d."UserId", d."Comment", d."ActedUponOn" from "CreditNoteApprovalDetail" d
+        where d."CreditNoteId" = c."CreditNoteId" and lower(d."RoleName") = 'authorizer'
+        order by d."ApprovalDetailId" desc limit 1) a on true
+    where c."MerchantCode" = sp_creditnote."MerchantCode"
+        and c."IsDeleted" = sp_creditnote."IsDeletedFilter"
+        and (sp_creditnote."RoleName" <> 'initiator' or c."CreatedBy" = sp_creditnote."UserId")
+        and (sp_creditnote."ActionType" <> 2 or c."CreditNoteId" = sp_creditnote."CreditNoteRequestId")
+$$;
+
+-- ActionType 3, sent with the request id alone: the request's approval steps.
+create or replace function Sp_CreditNote("ActionType" int, "CreditNoteRequestId" text)
+returns table("ApprovalDetailId" int, "CreditNoteId" text, "Comment" text, "RoleName" text,
+    "ApprovalRankingId" int, "UserId" text, "ActedUponOn" timestamp, "CreatedOn" timestamp,
+    "CreatedBy" text, "Guid" uuid, "MerchantCode" text, "RevenueCode" text, "RevenueName" text,
+    "PaymentPeriod" text, "Amount" numeric, "BankCode" text)
+language sql as $$
+    select d."ApprovalDetailId", d."CreditNoteId", d."Comment", d."RoleName", d."ApprovalRankingId",
+        d."UserId", d."ActedUponOn", d."CreatedOn", d."CreatedBy", d."Guid", d."MerchantCode",
+        c."RevenueCode", c."RevenueName", c."PaymentPeriod", c."Amount", c."BankCode"
+    from "CreditNoteApprovalDetail" d
+    join "CreditNote" c on c."CreditNoteId" = d."CreditNoteId"
+    where d."CreditNoteId" = sp_creditnote."CreditNoteRequestId"
+$$;
