@@ -121,7 +121,8 @@ namespace RevenueCompanionSuite.Tests
 
             var (_, reply) = await Post(client, $"ValidateRequest?Comment=Looks%20right&CreditNoteRequestId={note.CreditNoteId}", null);
             Assert.Equal("Success", (string)reply["message"]);
-            Assert.Equal((1, 2), ((await Note(note.CreditNoteId)).CountOfChecked, (await Note(note.CreditNoteId)).StatusId));
+            var row = await Note(note.CreditNoteId);
+            Assert.Equal((1, 2), (row.CountOfChecked, row.StatusId));
             var check = await InDb(db => db.CreditNoteApprovalDetail.SingleAsync(d => d.CreditNoteId == note.CreditNoteId));
             Assert.Equal(("Validator", "Looks right"), (check.RoleName, check.Comment));
         }

@@ -35,7 +35,8 @@ $$;
 
 -- ActionType 1: the merchant's requests, deleted or not as "IsDeletedFilter" says, that the role
 -- sees (an initiator only its own), with the latest validator's and authorizer's action.
--- ActionType 2: the same for the one request "CreditNoteRequestId".
+-- ActionType 2: the same for the one request "CreditNoteRequestId". "ModuleId", "MainTable" and
+-- "UserRankId" come with both; the credit-note table alone decides what is listed.
 create or replace function Sp_CreditNote("ActionType" int, "ModuleId" int, "MerchantCode" text,
     "IsDeletedFilter" boolean, "RoleName" text, "UserId" text, "MainTable" text, "UserRankId" int,
     "CreditNoteRequestId" text default null)
