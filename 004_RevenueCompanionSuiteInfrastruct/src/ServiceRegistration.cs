@@ -1,3 +1,4 @@
+using CreditNote.Infrastructure.Persistence.Repositories;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -36,6 +37,7 @@ namespace RevenueCompanionSuite.Infrastructure
             services.Configure<MailSettings>(configuration.GetSection("MailSettings"));
             services.AddTransient<IEmailService, EmailService>();
             services.AddTransient<IAgencyRevenueRepository, AgencyRevenueRepository>();
+            services.AddTransient<ICreditNoteRepository, CreditNoteRepository>();
         }
     }
 }

@@ -3,6 +3,7 @@ using RevenueCompanionSuite.Domain.Entities;
 using RevenueCompanionSuite.Domain.Entities.Security;
 using RevenueCompanionSuite.Domain.Entities.HighNetWorth;
 using RevenueCompanionSuite.Domain.Entities.AgentRevenue;
+using RevenueCompanionSuite.Domain.Entities.CreditNoteEntities;
 using RevenueCompanionSuite.Domain.Entities.Setting;
 
 namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
@@ -27,5 +28,8 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
         public DbSet<AgencySupportingDocument> AgencySupportingDocument { get; set; }
         public DbSet<RevenueRequest> RevenueRequest { get; set; }
         public DbSet<IPSARequest> IPSARequest { get; set; }
+        public DbSet<CreditNoteRequest> CreditNote { get; set; }
+        public DbSet<CreditNoteApprovalDetail> CreditNoteApprovalDetail { get; set; }
+        public DbSet<Document> Document { get; set; }
     }
 }
