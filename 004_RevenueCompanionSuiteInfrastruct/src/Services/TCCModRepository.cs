@@ -11,10 +11,7 @@ using RevenueCompanionSuite.Application.DTOs.Shared;
 using RevenueCompanionSuite.Application.Enums;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
-using RevenueCompanionSuite.Application.Requests.TCC;
 using RevenueCompanionSuite.Application.Wrappers;
-using RevenueCompanionSuite.Domain.Common;
-using RevenueCompanionSuite.Domain.Entities.Log;
 using RevenueCompanionSuite.Domain.Entities.Modification;
 using RevenueCompanionSuite.Infrastructure.Identity.Contexts;
 using RevenueCompanionSuite.Infrastructure.Identity.Models;
@@ -25,7 +22,6 @@ using System.Data;
 using Dapper;
 using RevenueCompanion.Infrastructure.Persistence.Contexts;
 using Microsoft.Extensions.Options;
-using RevenueCompanionSuite.Application.Configurations;
 using RevenueCompanionSuite.Application.DapperServices;
 using Microsoft.Extensions.Logging;
 using RevenueCompanionSuite.Domain.Settings;
@@ -253,7 +249,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                                     ActedUponOn = d.ActedUponOn
 
                                                 }).ToListAsync();
-                var document = await _context.PayerDocument.FirstOrDefaultAsync(x => x.PayerId.Equals(TCCId));
+                var document = await _context.TCCDocument.FirstOrDefaultAsync(x => x.TCCId.Equals(TCCId));
 
                 if (TCC.Count > 0 && document != null)
                 {

@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using RevenueCompanionSuite.Domain.Entities;
+using RevenueCompanionSuite.Domain.Entities.Modification;
 using RevenueCompanionSuite.Domain.Entities.Security;
 using RevenueCompanionSuite.Domain.Entities.Setting;
 
@@ -19,5 +20,8 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
         public DbSet<Product> Products { get; set; }
         public DbSet<Audit> Audit { get; set; }
         public DbSet<ApiKey> ApiKey { get; set; }
+        public DbSet<TCC> TCC { get; set; }
+        public DbSet<TCCApprovalDetail> TCCApprovalDetail { get; set; }
+        public DbSet<TCCDocument> TCCDocument { get; set; }
     }
 }
