@@ -15,6 +15,7 @@ namespace OutsideServices
             SignIn.AddServices(builder.Services, builder.Configuration);
             var app = builder.Build();
             app.MapSignIn();
+            app.MapTCCModification();
             app.MapTaxAgents();
             return app;
         }
