@@ -83,6 +83,8 @@ namespace RevenueCompanionSuite.Tests
 
         private Task<TCC> Change(string tccId) => InDb(db => db.TCC.AsNoTracking().SingleAsync(t => t.TCCId == tccId));
 
+        private async Task<T> State<T>(string tccId, Func<TCC, T> pick) => pick(await Change(tccId));
+
         private static async Task<(HttpStatusCode Status, JObject Body)> Post(HttpClient client, string path, object body)
         {
             var reply = await client.PostAsJsonAsync(Api + path, body);
@@ -180,11 +182,11 @@ namespace RevenueCompanionSuite.Tests
             var validator = await _program.SignedInClient("tcc-checker2@example.org", "Validator");
 
             await Post(validator, "ValidateTCC", new { TCCId = tccId, Comment = "One" });
-            Assert.Equal((1, 1), ((await Change(tccId)).StatusId, (await Change(tccId)).CountOfChecked));
+            Assert.Equal((1, 1), await State(tccId, t => (t.StatusId, t.CountOfChecked)));
             await Post(validator, "ValidateTCC", new { TCCId = tccId, Comment = "Two" });
             var (_, done) = await Post(validator, "ValidateTCC", new { TCCId = tccId, Comment = "Three" });
             Assert.Equal("Number of required checker has been completed", (string)done["data"]);
-            Assert.Equal((2, 2), ((await Change(tccId)).StatusId, (await Change(tccId)).CountOfChecked));
+            Assert.Equal((2, 2), await State(tccId, t => (t.StatusId, t.CountOfChecked)));
         }
 
         [Fact]
@@ -197,11 +199,11 @@ namespace RevenueCompanionSuite.Tests
             Assert.Equal("Comment must be provided to complete this action",
                 (string)(await Post(authorizer, "TCCApproval", new { TCCId = tccId, IsApproved = true })).Body["message"]);
             await Post(authorizer, "TCCApproval", new { TCCId = tccId, IsApproved = true, Remark = "Fine" });
-            Assert.Equal((2, 1), ((await Change(tccId)).StatusId, (await Change(tccId)).CountOfAuthorized));
+            Assert.Equal((2, 1), await State(tccId, t => (t.StatusId, t.CountOfAuthorized)));
             Assert.Equal("Two Step Ltd", await BusinessName("TCC-A2"));
 
             await Post(authorizer, "TCCApproval", new { TCCId = tccId, IsApproved = true });
-            Assert.Equal((4, 2), ((await Change(tccId)).StatusId, (await Change(tccId)).CountOfAuthorized));
+            Assert.Equal((4, 2), await State(tccId, t => (t.StatusId, t.CountOfAuthorized)));
             Assert.Equal("Three Step Ltd", await BusinessName("TCC-A2"));
         }
 
@@ -213,7 +215,7 @@ namespace RevenueCompanionSuite.Tests
 
             var (status, reply) = await Post(authorizer, "TCCApproval", new { TCCId = tccId, IsApproved = true });
             Assert.Equal((HttpStatusCode.BadRequest, "bad request"), (status, (string)reply["message"]));
-            Assert.Equal((2, 0), ((await Change(tccId)).StatusId, (await Change(tccId)).CountOfAuthorized));
+            Assert.Equal((2, 0), await State(tccId, t => (t.StatusId, t.CountOfAuthorized)));
             Assert.False(await InDb(db => db.TCCApprovalDetail.AnyAsync(d => d.TCCId == tccId)));
         }
 
@@ -225,7 +227,7 @@ namespace RevenueCompanionSuite.Tests
             var authorizer = await _program.SignedInClient("tcc-authorizer4@example.org", "Authorizer");
 
             await Post(authorizer, "TCCApproval", new { TCCId = tccId, IsApproved = false, Remark = "Not the payer's name" });
-            Assert.Equal((5, false), ((await Change(tccId)).StatusId, (await Change(tccId)).IsApproved));
+            Assert.Equal((5, false), await State(tccId, t => (t.StatusId, t.IsApproved)));
             var (status, reply) = await Post(authorizer, "TCCApproval", new { TCCId = done, IsApproved = true });
             Assert.Equal(HttpStatusCode.Conflict, status);
             Assert.StartsWith("Approval can't be processed", (string)reply["message"]);
