@@ -17,6 +17,7 @@ namespace OutsideServices
             app.MapSignIn();
             app.MapHighNetWorth();
             app.MapProcessRequest();
+            app.MapTCCModification();
             app.MapTaxAgents();
             app.MapAgencyRevenue();
             return app;

@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using RevenueCompanionSuite.Domain.Entities;
+using RevenueCompanionSuite.Domain.Entities.Modification;
 using RevenueCompanionSuite.Domain.Entities.Security;
 using RevenueCompanionSuite.Domain.Entities.HighNetWorth;
 using RevenueCompanionSuite.Domain.Entities.AgentRevenue;
@@ -31,5 +32,8 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
         public DbSet<CreditNoteRequest> CreditNote { get; set; }
         public DbSet<CreditNoteApprovalDetail> CreditNoteApprovalDetail { get; set; }
         public DbSet<Document> Document { get; set; }
+        public DbSet<TCC> TCC { get; set; }
+        public DbSet<TCCApprovalDetail> TCCApprovalDetail { get; set; }
+        public DbSet<TCCDocument> TCCDocument { get; set; }
     }
 }
