@@ -32,6 +32,7 @@ namespace RevenueCompanionSuite.Infrastructure
             services.AddTransient<IAccountService, AccountService>();
             services.AddTransient<ITaxAgentRepository, TaxAgentRepository>();
             services.AddTransient<IEncryptionService, EncryptionService>();
+            services.AddTransient<IPayerModRespository, PayerModRespository>();
         }
     }
 }

@@ -8,7 +8,6 @@ using RevenueCompanionSuite.Application.DTOs.Shared;
 using RevenueCompanionSuite.Application.Wrappers;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Domain.Entities;
-using RevenueCompanionSuite.Domain.Enums;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
 using RevenueCompanionSuite.Domain.Entities.Modification;
@@ -149,7 +148,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             {
                 // The identifier is appended directly to the configured base address, so that
                 // address must end where the identifier belongs.
-                var getResponse = await ExternalApiCallAsync($"{_exernalAPIs.ValidateIRN}{utin}", HttpVerbEnum.GET);
+                var getResponse = await ExternalApiCallAsync($"{ExternalLink.ValidateIRN}{utin}", HttpVerbEnum.GET);
                 return getResponse;
             }
             catch (Exception ex)
@@ -159,6 +158,15 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 Log.Error(ex, "Error occurred while performing operation");
                 return null;
             }
+        }
+
+        /// <summary>
+        /// Calls an outside service with the given method and reads its reply as
+        /// ExternalApiResponse.
+        /// </summary>
+        private async Task<ExternalApiResponse> ExternalApiCallAsync(string url, HttpVerbEnum verb)
+        {
+            return await _httpClientHelperService.GetAsync<ExternalApiResponse>(url);
         }
     }
 }

@@ -12,7 +12,6 @@ using RevenueCompanionSuite.Infrastructure.Persistence.Contexts;
 using RevenueCompanionSuite.Domain.Entities.Modification;
 using RevenueCompanionSuite.Infrastructure.Identity.Contexts;
 using static RevenueCompanionSuite.Application.Constants.ApplicationConstants;
-using RevenueCompanionSuite.Application.Services;
 using System.Security.Claims;
 using RevenueCompanionSuite.Infrastructure.Identity.Models;
 

@@ -2,22 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using RevenueCompanionSuite.Application.DTOs.Division;
 using RevenueCompanionSuite.Infrastructure.Persistence.Contexts;
-using RevenueCompanionSuite.Domain.Entities.Configuration;
 using Microsoft.EntityFrameworkCore;
 using RevenueCompanionSuite.Domain.Entities.Setting;
 using RevenueCompanionSuite.Application.Wrappers;
-using RevenueCompanionSuite.Application.Response.Route;
 using RevenueCompanionSuite.Domain.Settings;
 using RevenueCompanionSuite.Application.Constants;
+using RevenueCompanionSuite.Application.Enums;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Infrastructure.Identity.Contexts;
 using RevenueCompanionSuite.Domain.Entities.Modification;
 using RevenueCompanionSuite.Application.DTOs.Modification;
-using RevenueCompanionSuite.Domain.Entities.Taxpayer;
-using RevenueCompanionSuite.Application.Extensions;
-using RevenueCompanionSuite.Domain.Entities.Parameter;
 using RevenueCompanionSuite.Infrastructure.Identity.Models;
 
 namespace RevenueCompanionSuite.Infrastructure.Shared.Services
@@ -194,7 +189,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         {
 
             int moduleId = GetModuleId();
-            var users = _context.Users.Where(u => u.RoleId == _authenticatedUserService.RoleId).FirstOrDefault();
+            var users = _indentitycontext.Users.Where(u => u.RoleId == _authenticatedUserService.RoleId).FirstOrDefault();
 
             if (users.RoleId.Equals("1"))
             {

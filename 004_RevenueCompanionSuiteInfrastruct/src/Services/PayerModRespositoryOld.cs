@@ -15,8 +15,6 @@ using RevenueCompanionSuite.Application.Enums;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
 using RevenueCompanionSuite.Application.Wrappers;
-using RevenueCompanionSuite.Domain.Common;
-using RevenueCompanionSuite.Domain.Entities.Administrator;
 using RevenueCompanionSuite.Domain.Entities.Modification;
 using RevenueCompanionSuite.Domain.ExternalEntities;
 using RevenueCompanionSuite.Domain.Settings;

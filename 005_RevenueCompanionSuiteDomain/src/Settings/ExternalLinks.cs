@@ -12,5 +12,6 @@ namespace RevenueCompanionSuite.Domain.Settings
         public string TCCServiceUrl { get; set; }
         public string EtaxUserName { get; set; }
         public string EtaxPassword { get; set; }
+        public string ValidateIRN { get; set; }
     }
 }

@@ -22,6 +22,26 @@ namespace RevenueCompanionSuite.Application.DTOs.Modification
         public string PayerType { get; set; }
         public string Reason { get; set; }
         public string CreatedBy { get; set; }
+        public string PayerId { get; set; }
+        public string PayerUtin { get; set; }
+        public PayerRecord ExistingData { get; set; }
+        public PayerRecord ModifiedData { get; set; }
+        public int ActionType { get; set; }
+        public int StatusId { get; set; }
+        public string Status { get; set; }
+        public bool IsApproved { get; set; }
+        public int NoOfCheckersRequired { get; set; }
+        public int NoOfAuthorizersRequired { get; set; }
+        public bool IsChecker { get; set; }
+        public bool IsAuthorizer { get; set; }
+        public string IdentificationNumber { get; set; }
+        public string Email { get; set; }
+        public string BusinessName { get; set; }
+        public string IndustryName { get; set; }
+        public int Year { get; set; }
+        public string FirstName { get; set; }
+        public string LastName { get; set; }
+        public bool IsSelectedAssessment { get; set; }
     }
 
     /// <summary>
@@ -62,6 +82,8 @@ namespace RevenueCompanionSuite.Application.DTOs.Modification
         public int? BusinessTypeId { get; set; }
         public int? TownId { get; set; }
         public string TownName { get; set; }
+        public int? BankBranchId { get; set; }
+        public string RevenueOffice { get; set; }
     }
 
     /// <summary>

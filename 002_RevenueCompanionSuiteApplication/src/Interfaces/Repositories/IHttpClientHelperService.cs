@@ -8,5 +8,6 @@ namespace RevenueCompanionSuite.Application.Interfaces.Repositories
         Task<T> PutAsync<T>(string uri, T data, string authToken = "");
         Task<TR> PutAsync<T, TR>(string uri, T data, string authToken = "");
         Task DeleteAsync(string uri, string authToken = "");
+        Task<TR> GetAsync<T, TR>(string uri, string authToken = "");
     }
 }

@@ -9,5 +9,6 @@ namespace RevenueCompanionSuite.Domain.Entities.Setting
         [Key]
         public int ApprovalRankingId { get; set; }
         public string Name { get; set; }
+        public int ModuleId { get; set; }
     }
 }

@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using RevenueCompanionSuite.Domain.Entities;
+using RevenueCompanionSuite.Domain.Entities.Modification;
 using RevenueCompanionSuite.Domain.Entities.Security;
 using RevenueCompanionSuite.Domain.Entities.Setting;
 
@@ -19,5 +20,9 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
         public DbSet<Product> Products { get; set; }
         public DbSet<Audit> Audit { get; set; }
         public DbSet<ApiKey> ApiKey { get; set; }
+        public DbSet<ApprovalStatus> ApprovalStatus { get; set; }
+        public DbSet<Payer> Payer { get; set; }
+        public DbSet<PayerApprovalDetail> PayerApprovalDetail { get; set; }
+        public DbSet<PayerDocument> PayerDocument { get; set; }
     }
 }

@@ -286,5 +286,16 @@ namespace RevenueCompanion.Infrastructure.Shared.Services
             }
             return client;
         }
+        /// <summary>
+        /// T names the payload the reply carries. The reply body is read as TR for every status,
+        /// as in PostAsync&lt;T, TR&gt;; a failed call throws to the caller.
+        /// </summary>
+        public async Task<TR> GetAsync<T, TR>(string uri, string authToken = "")
+        {
+            HttpClient httpClient = CreateHttpClient(authToken);
+            HttpResponseMessage httpResponseMessage = await httpClient.GetAsync(uri);
+            string result = await httpResponseMessage.Content.ReadAsStringAsync().ConfigureAwait(continueOnCapturedContext: false);
+            return JsonConvert.DeserializeObject<TR>(result);
+        }
     }
 }

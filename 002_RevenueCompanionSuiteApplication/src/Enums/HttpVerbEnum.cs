@@ -1,0 +1,10 @@
+namespace RevenueCompanionSuite.Application.Enums
+{
+    /// <summary>
+    /// The HTTP method an outside call is made with.
+    /// </summary>
+    public enum HttpVerbEnum
+    {
+        GET
+    }
+}
