@@ -5,7 +5,7 @@ namespace RevenueCompanionSuite.Domain.Entities.Modification
 {
     /// <summary>
     /// A request to change a payer's registration details, with its approval progress.
-    /// PayerId is given to the row when it is saved.
+    /// PayerId is generated for a new row.
     /// </summary>
     public class Payer
     {
