@@ -39,6 +39,7 @@ namespace RevenueCompanionSuite.Infrastructure
             services.AddTransient<IAgencyRevenueRepository, AgencyRevenueRepository>();
             services.AddTransient<ICreditNoteRepository, CreditNoteRepository>();
             services.AddTransient<ITCCModRepository, TCCModRepository>();
+            services.AddTransient<IPayerModRespository, PayerModRespository>();
         }
     }
 }

@@ -35,5 +35,9 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
         public DbSet<TCC> TCC { get; set; }
         public DbSet<TCCApprovalDetail> TCCApprovalDetail { get; set; }
         public DbSet<TCCDocument> TCCDocument { get; set; }
+        public DbSet<ApprovalStatus> ApprovalStatus { get; set; }
+        public DbSet<Payer> Payer { get; set; }
+        public DbSet<PayerApprovalDetail> PayerApprovalDetail { get; set; }
+        public DbSet<PayerDocument> PayerDocument { get; set; }
     }
 }
