@@ -1,3 +1,4 @@
+using CreditNote.Infrastructure.Persistence.Repositories;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -32,6 +33,13 @@ namespace RevenueCompanionSuite.Infrastructure
             services.AddTransient<IAccountService, AccountService>();
             services.AddTransient<ITaxAgentRepository, TaxAgentRepository>();
             services.AddTransient<IEncryptionService, EncryptionService>();
+            services.AddTransient<IHighNetWorth, HighNetWorthService>();
+            services.Configure<MailSettings>(configuration.GetSection("MailSettings"));
+            services.AddTransient<IEmailService, EmailService>();
+            services.AddTransient<IAgencyRevenueRepository, AgencyRevenueRepository>();
+            services.AddTransient<ICreditNoteRepository, CreditNoteRepository>();
+            services.AddTransient<ITCCModRepository, TCCModRepository>();
+            services.AddTransient<IPayerModRespository, PayerModRespository>();
             services.AddTransient<IPaymentModRepository, PaymentModRepository>();
             services.AddTransient<IExternalApiService, ExternalApiService>();
         }

@@ -15,8 +15,12 @@ namespace OutsideServices
             SignIn.AddServices(builder.Services, builder.Configuration);
             var app = builder.Build();
             app.MapSignIn();
+            app.MapHighNetWorth();
+            app.MapProcessRequest();
+            app.MapTCCModification();
             app.MapTaxAgents();
             app.MapPaymentModification();
+            app.MapAgencyRevenue();
             return app;
         }
     }

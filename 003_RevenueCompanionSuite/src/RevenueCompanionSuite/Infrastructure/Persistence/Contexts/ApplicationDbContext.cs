@@ -2,6 +2,9 @@ using Microsoft.EntityFrameworkCore;
 using RevenueCompanionSuite.Domain.Entities;
 using RevenueCompanionSuite.Domain.Entities.Modification;
 using RevenueCompanionSuite.Domain.Entities.Security;
+using RevenueCompanionSuite.Domain.Entities.HighNetWorth;
+using RevenueCompanionSuite.Domain.Entities.AgentRevenue;
+using RevenueCompanionSuite.Domain.Entities.CreditNoteEntities;
 using RevenueCompanionSuite.Domain.Entities.Setting;
 using RevenueCompanionSuite.Domain.Entities.Setup;
 
@@ -21,6 +24,22 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
         public DbSet<Product> Products { get; set; }
         public DbSet<Audit> Audit { get; set; }
         public DbSet<ApiKey> ApiKey { get; set; }
+        public DbSet<HighNetworthRequest> HighNetworthRequest { get; set; }
+        public DbSet<HighNetworthApprovalDetails> HighNetworthApprovalDetails { get; set; }
+        public DbSet<AgencyRequest> AgencyRequest { get; set; }
+        public DbSet<AgencySupportingDocument> AgencySupportingDocument { get; set; }
+        public DbSet<RevenueRequest> RevenueRequest { get; set; }
+        public DbSet<IPSARequest> IPSARequest { get; set; }
+        public DbSet<CreditNoteRequest> CreditNote { get; set; }
+        public DbSet<CreditNoteApprovalDetail> CreditNoteApprovalDetail { get; set; }
+        public DbSet<Document> Document { get; set; }
+        public DbSet<TCC> TCC { get; set; }
+        public DbSet<TCCApprovalDetail> TCCApprovalDetail { get; set; }
+        public DbSet<TCCDocument> TCCDocument { get; set; }
+        public DbSet<ApprovalStatus> ApprovalStatus { get; set; }
+        public DbSet<Payer> Payer { get; set; }
+        public DbSet<PayerApprovalDetail> PayerApprovalDetail { get; set; }
+        public DbSet<PayerDocument> PayerDocument { get; set; }
         public DbSet<ModificationType> ModificationType { get; set; }
         public DbSet<ModificationRequestType> ModificationRequestType { get; set; }
         public DbSet<PaymentReason> PaymentReason { get; set; }

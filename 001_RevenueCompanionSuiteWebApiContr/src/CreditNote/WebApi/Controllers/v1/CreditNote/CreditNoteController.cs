@@ -6,7 +6,6 @@ using RevenueCompanionSuite.Application.DTOs.CreditNote;
 using RevenueCompanionSuite.Application.Enums;
 using RevenueCompanionSuite.Application.Helpers;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
-using RevenueCompanionSuite.Application.Interfaces.Services;
 using RevenueCompanionSuite.Application.Wrappers;
 using System;
 using System.Collections.Generic;
@@ -125,7 +124,7 @@ public class CreditNoteController : ControllerBase
     {
 
         var response = await _repo.GetList(IsDeletedFilter);
-        var data = response.Data;
+        var data = response?.Data;
 
         Response<List<CreditNoteResponseDTO>> rs = new Response<List<CreditNoteResponseDTO>>();
         List<CreditNoteResponseDTO> res = new List<CreditNoteResponseDTO>();
