@@ -203,7 +203,8 @@ namespace RevenueCompanionSuite.Tests
             var (status, reply) = await Post(authorizer, "PaymentApproval", new { PaymentId = paymentId, IsApproved = true });
             Assert.Equal(HttpStatusCode.BadRequest, status);
             Assert.Contains("paid using Assessment Reference AS-77", (string)reply["message"]);
-            Assert.Equal((2, 0), ((await Change(paymentId)).StatusId, (await Change(paymentId)).CountOfAuthorized));
+            var payment = await Change(paymentId);
+            Assert.Equal((2, 0), (payment.StatusId, payment.CountOfAuthorized));
             Assert.Equal("ADA OBI", (string)(await HeldPayment("PM-A2"))["payerName"]);
         }
 
