@@ -38,6 +38,7 @@ namespace RevenueCompanionSuite.Infrastructure
             services.AddTransient<IEmailService, EmailService>();
             services.AddTransient<IAgencyRevenueRepository, AgencyRevenueRepository>();
             services.AddTransient<ICreditNoteRepository, CreditNoteRepository>();
+            services.AddTransient<INormalizationRepository, NormalizationRepository>();
         }
     }
 }

@@ -24,7 +24,6 @@ using RevenueCompanionSuite.Application.Enums;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
 using RevenueCompanionSuite.Application.Wrappers;
-using RevenueCompanionSuite.Domain.Common;
 using RevenueCompanionSuite.Domain.Entities;
 using RevenueCompanionSuite.Domain.Entities.Assessment;
 using RevenueCompanionSuite.Domain.Entities.PaymentNormalisation;
@@ -171,7 +170,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     }
                 }
 
-                return true;
+                return getConfig != null;
             }
             catch (Exception ex)
             {
@@ -314,6 +313,11 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             }
         }
 
+        public Task<RepositoryResponseDTO<bool>> DisApproveNormalizationRequest(int NormalizationRequestId, string comment)
+        {
+            return ApproveNormalizationRequest(NormalizationRequestId, false, comment, null);
+        }
+
         public async Task<Response<SearchFromAssessmentDTO>> GetAssessmentInfoByAssessmentRef(string assessmentRef, string paymentRefNo)
         {
             try
@@ -450,29 +454,29 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             }
         }
 
-        public async Task<object> GetNormalizationRequestsNotAttendedToByUser(string userId)
+        public async Task<List<NormalizationRequestDTO>> GetNormalizationRequestsNotAttendedToByUser(string userId)
         {
-            var Approval = await _context.ApprovalDetail.Join(_context.NormalizationRequest, a => a.NormalizationRequestId, c => c.NormalizationRequestId, (a, c) => new { a, c }
-                             ).Where(h => h.a.UserId == userId)
-                             .Select(h => new
+            var Approval = await _context.NormalizationRequest
+                             .Where(c => !_context.ApprovalDetail.Any(a => a.NormalizationRequestId == c.NormalizationRequestId && a.UserId == userId))
+                             .Select(c => new NormalizationRequestDTO
                              {
-                                 h.c.ActualAmount,
-                                 h.c.AmountUsed,
-                                 h.c.CountOfChecked,
-                                 h.c.CountOfAuthorized,
-                                 h.c.ModuleApprovalId,
-                                 h.c.DateRequested,
-                                 h.c.Balance,
-                                 h.c.NormalizationRequestId,
-                                 h.c.DateApproved,
-                                 h.c.IsApproved,
-                                 h.c.MerchantCode,
-                                 h.c.NoOfAuthorizersRequired,
-                                 h.c.NoOfCheckersRequired,
-                                 h.c.PaymentReferenceNumber,
-                                 RequestedBy = h.c.RequestedByName,
-                                 h.c.AssessmentReferenceNumber,
-                                 h.c.IsApprovalSequence
+                                 ActualAmount = c.ActualAmount,
+                                 AmountUsed = c.AmountUsed,
+                                 CountOfChecked = c.CountOfChecked,
+                                 CountOfAuthorized = c.CountOfAuthorized,
+                                 ModuleApprovalId = c.ModuleApprovalId,
+                                 DateRequested = c.DateRequested,
+                                 Balance = c.Balance,
+                                 NormalizationRequestId = c.NormalizationRequestId,
+                                 DateApproved = c.DateApproved,
+                                 IsApproved = c.IsApproved,
+                                 MerchantCode = c.MerchantCode,
+                                 NoOfAuthorizersRequired = c.NoOfAuthorizersRequired,
+                                 NoOfCheckersRequired = c.NoOfCheckersRequired,
+                                 PaymentReferenceNumber = c.PaymentReferenceNumber,
+                                 RequestedBy = c.RequestedByName,
+                                 AssessmentReferenceNumber = c.AssessmentReferenceNumber,
+                                 IsApprovalSequence = c.IsApprovalSequence
                              })
                              .OrderByDescending(c => c.DateApproved)
                              .ToListAsync();
@@ -543,7 +547,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 if (reconciliationInfo.UsedByPlatform != null)
                 {
                     var getnormalization = await _context.NormalizationRequest.Where(c => c.PaymentReferenceNumber == paymentRef).ToListAsync();
-                    if (getnormalization.Any(c => c.IsApproved == false))
+                    if (getnormalization.Any(c => c.IsApproved == null))
                     {
                         return GetResponse((int)HttpStatusCode.BadRequest, "One or more occurence of the payment ref no is awaiting approval, please contact the approving officer", false);
                     }
@@ -962,7 +966,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     revenueName = assessment.RevenueName,
                     agencyCode = assessment.AgencyCode,
                     agencyName = assessment.AgencyName,
-                    paymentPeriod = requestObject.PaymentPeriod,
+                    paymentPeriod = PaymentPeriod,
                     payerAddress = extCollection.PayerAddress,
                     bankCode = extCollection.BankCode,
                     bankName = extCollection.BankName,

@@ -5,5 +5,15 @@ namespace RevenueCompanionSuite.Application.DTOs.CreditNote
     /// </summary>
     public class NormalizationDTO
     {
+        public int NormalizationRequestId { get; set; }
+        public string PaymentReferenceNumber { get; set; }
+        public string AssessmentReferenceNumber { get; set; }
+        public double ActualAmount { get; set; }
+        public double AmountUsed { get; set; }
+        public double Balance { get; set; }
+        public string RequestedBy { get; set; }
+        public DateTime DateRequested { get; set; }
+        public int StatusId { get; set; }
+        public string Status { get; set; }
     }
 }

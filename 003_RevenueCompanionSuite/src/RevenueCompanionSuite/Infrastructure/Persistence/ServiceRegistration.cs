@@ -59,7 +59,11 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence
             var assembly = typeof(ServiceRegistration).Assembly;
             var script = assembly.GetManifestResourceNames().Single(n => n.EndsWith("StoredProcedures.sql"));
             using var reader = new StreamReader(assembly.GetManifestResourceStream(script));
-            scope.ServiceProvider.GetRequiredService<ApplicationDbContext>().Database.ExecuteSqlRaw(reader.ReadToEnd());
+            var sql = reader.ReadToEnd();
+            scope.ServiceProvider.GetRequiredService<ApplicationDbContext>().Database.ExecuteSqlRaw(sql);
+            // Sp_AutoReconcileNormalizedPayment runs on the payment normalisation database, so the
+            // script's part between the two lines naming that database runs there too.
+            scope.ServiceProvider.GetRequiredService<PaymentNormalisationDataContext>().Database.ExecuteSqlRaw(sql.Split("-- On the payment normalisation database:")[1]);
         }
     }
 }

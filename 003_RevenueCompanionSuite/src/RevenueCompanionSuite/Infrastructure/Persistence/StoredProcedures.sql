@@ -86,3 +86,45 @@ language sql as $$
     join "CreditNote" c on c."CreditNoteId" = d."CreditNoteId"
     where d."CreditNoteId" = sp_creditnote."CreditNoteRequestId"
 $$;
+
+-- Payment normalisation (issue 5): Sp_Normalization, which NormalizationRepository's request list
+-- calls, and Sp_AutoReconcileNormalizedPayment, which it runs on the payment normalisation
+-- database (ModuleCode:PaymentNormalisationsConnection) before listing the agent payers' requests;
+-- the part between the two lines naming that database runs there too.
+
+-- ActionType 1: the merchant's requests that the role sees (an initiator only its own), of
+-- "StatusId" when it is given. ActionType 2: the same for the one request
+-- "NormalizationRequestId". "ModuleId" and "UserRankId" come with both; the request table alone
+-- decides what is listed.
+create or replace function Sp_Normalization("ActionType" int, "ModuleId" int, "MerchantCode" text,
+    "RoleName" text, "UserId" text, "StatusId" int, "UserRankId" int, "NormalizationRequestId" int default null)
+returns table("NormalizationRequestId" int, "PaymentReferenceNumber" text, "AssessmentReferenceNumber" text,
+    "ActualAmount" double precision, "AmountUsed" double precision, "Balance" double precision,
+    "RequestedBy" text, "DateRequested" timestamp, "StatusId" int, "Status" text)
+language sql as $$
+    select n."NormalizationRequestId", n."PaymentReferenceNumber", n."AssessmentReferenceNumber",
+        n."ActualAmount", n."AmountUsed", n."Balance", n."RequestedByName", n."DateRequested", n."StatusId",
+        case n."StatusId" when 1 then 'Pending Validation' when 2 then 'Pending Authorization'
+            when 3 then 'Authorized' when 4 then 'Approved' when 5 then 'Rejected' end
+    from "Request"."NormalizationRequest" n
+    where n."MerchantCode" = sp_normalization."MerchantCode"
+        and (sp_normalization."RoleName" <> 'initiator' or n."CreatedBy" = sp_normalization."UserId")
+        and (sp_normalization."StatusId" is null or n."StatusId" = sp_normalization."StatusId")
+        and (sp_normalization."ActionType" <> 2 or n."NormalizationRequestId" = sp_normalization."NormalizationRequestId")
+    order by n."DateRequested" desc
+$$;
+
+-- On the payment normalisation database:
+-- The merchant's requests still awaiting approval for a payment that another request has already
+-- normalised (approved) are closed as approved by the auto-reconciliation.
+create or replace function Sp_AutoReconcileNormalizedPayment("MerchantCode" text)
+returns void language plpgsql as $$
+begin
+    update "NormalisationRequests" p set "IsApproved" = true, "ApprovedBy" = 'Auto reconciliation',
+        "ApprovedComments" = 'Payment already normalised', "ApprovedDate" = localtimestamp
+    where p."MerchantCode" = sp_autoreconcilenormalizedpayment."MerchantCode" and p."IsApproved" is null
+        and exists (select 1 from "NormalisationRequests" d
+            where d."PaymentRefNumber" = p."PaymentRefNumber" and d."IsApproved");
+end
+$$;
+-- On the payment normalisation database:

@@ -5,6 +5,7 @@ using RevenueCompanionSuite.Domain.Entities.HighNetWorth;
 using RevenueCompanionSuite.Domain.Entities.AgentRevenue;
 using RevenueCompanionSuite.Domain.Entities.CreditNoteEntities;
 using RevenueCompanionSuite.Domain.Entities.Setting;
+using RevenueCompanionSuite.Domain.Entities.Assessment;
 
 namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
 {
@@ -31,5 +32,8 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
         public DbSet<CreditNoteRequest> CreditNote { get; set; }
         public DbSet<CreditNoteApprovalDetail> CreditNoteApprovalDetail { get; set; }
         public DbSet<Document> Document { get; set; }
+        public DbSet<NormalizationRequest> NormalizationRequest { get; set; }
+        public DbSet<ApprovalDetail> ApprovalDetail { get; set; }
+        public DbSet<UserRevenue> UserRevenue { get; set; }
     }
 }
