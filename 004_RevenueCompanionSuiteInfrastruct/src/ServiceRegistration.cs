@@ -42,6 +42,7 @@ namespace RevenueCompanionSuite.Infrastructure
             services.AddTransient<IPayerModRespository, PayerModRespository>();
             services.AddTransient<IPaymentModRepository, PaymentModRepository>();
             services.AddTransient<IExternalApiService, ExternalApiService>();
+            services.AddTransient<INormalizationRepository, NormalizationRepository>();
         }
     }
 }

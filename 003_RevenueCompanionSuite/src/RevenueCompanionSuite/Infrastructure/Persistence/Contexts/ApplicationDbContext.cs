@@ -7,6 +7,7 @@ using RevenueCompanionSuite.Domain.Entities.AgentRevenue;
 using RevenueCompanionSuite.Domain.Entities.CreditNoteEntities;
 using RevenueCompanionSuite.Domain.Entities.Setting;
 using RevenueCompanionSuite.Domain.Entities.Setup;
+using RevenueCompanionSuite.Domain.Entities.Assessment;
 
 namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
 {
@@ -51,5 +52,8 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
         public DbSet<PaymentApprovalDetail> PaymentApprovalDetail { get; set; }
         public DbSet<PaymentDocument> PaymentDocument { get; set; }
         public DbSet<RequestEtaxLog> RequestEtaxLog { get; set; }
+        public DbSet<NormalizationRequest> NormalizationRequest { get; set; }
+        public DbSet<ApprovalDetail> ApprovalDetail { get; set; }
+        public DbSet<UserRevenue> UserRevenue { get; set; }
     }
 }
