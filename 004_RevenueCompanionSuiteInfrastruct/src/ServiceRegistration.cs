@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Identity;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using RevenueCompanion.Infrastructure.Shared.Services;
+using RevenueCompanionSuite.Application.Constants.Settings;
 using RevenueCompanionSuite.Application.DapperServices;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
@@ -38,6 +39,9 @@ namespace RevenueCompanionSuite.Infrastructure
             services.AddTransient<IEmailService, EmailService>();
             services.AddTransient<IAgencyRevenueRepository, AgencyRevenueRepository>();
             services.AddTransient<ICreditNoteRepository, CreditNoteRepository>();
+            services.AddTransient<INotificationService, NotificationService>();
+            services.AddTransient<IDenormalizationRespository, DenormalizationRespository>();
+            DbConnectionString.PaymentConnectionString = configuration.GetConnectionString("PaymentConnection");
         }
     }
 }

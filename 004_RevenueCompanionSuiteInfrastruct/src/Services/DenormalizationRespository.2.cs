@@ -3,6 +3,7 @@ using Microsoft.Extensions.Logging;
 using RevenueCompanionSuite.Application.Constants;
 using RevenueCompanionSuite.Application.DTOs.Denormalization;
 using RevenueCompanionSuite.Application.Enums;
+using Enums = RevenueCompanionSuite.Application.Enums;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Wrappers;
 using RevenueCompanionSuite.Domain.Entities.Modification;

@@ -24,7 +24,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
      /// Approves a denormalization request for one payment reference and returns a message-only
      /// response with no data on success.
      /// </summary>
-     public async Task<Response<string>> ApproveDenormalizationRequestAsync(string paymentRefno)
+     public async Task<Response<string>> DenormalizationAsync(string paymentRefno)
 {
     var response = new Response<string>();
 
@@ -123,7 +123,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 if (existingRequest != null)
                 {
                     return(Response<Domain.Entities.PaymentDenormalization.DenormalizationRequest>)
-                        ApplicationConstants.FailureMessage("Request already exists");
+                        ApplicationConstants.FailureMessage<DenormalizationRequest>(null, "Request already exists");
                 }
 
                 // Add and save new request
@@ -138,7 +138,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 Log.Error(ex, "Error occurred while performing operation: Create Denormalization Request");
 
                 return (Response<Domain.Entities.PaymentDenormalization.DenormalizationRequest>)
-                    ApplicationConstants.FailureMessage("Unable to create Denormalization Request at this time");
+                    ApplicationConstants.FailureMessage<DenormalizationRequest>(null, "Unable to create Denormalization Request at this time");
             }
         }
 
@@ -162,7 +162,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 if (requests == null || requests.Count == 0)
                 {
                     return (Response<List<Domain.Entities.PaymentDenormalization.DenormalizationRequest>>)
-                        ApplicationConstants.FailureMessage("No requests found");
+                        ApplicationConstants.FailureMessage<List<DenormalizationRequest>>(null, "No requests found");
                 }
 
                 return (Response<List<Domain.Entities.PaymentDenormalization.DenormalizationRequest>>)
@@ -171,7 +171,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             catch (Exception ex)
             {
                 Log.Error(ex, "Error occurred while performing operation: Get all denormalization requests");
-                return ApplicationConstants.FailureMessage("Unable to validate denormalization request at this time");
+                return ApplicationConstants.FailureMessage<List<DenormalizationRequest>>(null, "Unable to validate denormalization request at this time");
             }
         }
 
@@ -201,13 +201,13 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     .ToListAsync();
 
                 return result == null || result.Count == 0
-                    ? ApplicationConstants.FailureMessage("No Records Found")
+                    ? ApplicationConstants.FailureMessage<List<ApprovedDenormalizationDto>>(null, "No Records Found")
                     : (Response<List<ApprovedDenormalizationDto>>)ApplicationConstants.SuccessMessage(result);
             }
             catch (Exception ex)
             {
                 Log.Error(ex, "Error occurred while fetching denormalized payments.");
-                return ApplicationConstants.FailureMessage("Unable to retrieve denormalized payments at this time.");
+                return ApplicationConstants.FailureMessage<List<ApprovedDenormalizationDto>>(null, "Unable to retrieve denormalized payments at this time.");
             }
         }
 

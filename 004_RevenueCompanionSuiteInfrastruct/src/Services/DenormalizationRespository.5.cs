@@ -1,6 +1,5 @@
 using Microsoft.EntityFrameworkCore;
 using RevenueCompanionSuite.Domain.Common;
-using RevenueCompanionSuite.Domain.Entities.Payment;
 using RevenueCompanionSuite.Domain.Entities.PaymentDenormalization;
 using RevenueCompanionSuite.Application.Enums;
 using RevenueCompanionSuite.Domain.Entities.Modification;
@@ -9,8 +8,6 @@ using RevenueCompanionSuite.Application.DTOs.Denormalization;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Wrappers;
 using Serilog;
-using RevenueCompanionSuite.Application.Interfaces.Services.Setup;
-using RevenueCompanionSuite.Domain.Entities.Setup;
 using AutoMapper;
 using System.Collections.Generic;
 
@@ -19,57 +16,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 {
     public partial class DenormalizationRespository : IDenormalizationRespository
     {
-        /// <summary>
-        /// Returns every approved request with its reviewer history sorted by CreatedDate, oldest
-        /// first.
-        /// </summary>
-        public async Task<Response<List<ApprovedDenormalizationDto>>> GetApprovedDenormalizationRequest()
-        {
-            try
-            {
-                // The whole projection runs as one query. Each request's approval details are
-                // loaded with it, so there is no separate query per request.
-                var approvedRequest =
-                    await _context.DenormalizationRequests
-                        .Where(s => s.StatusId == (int)ApprovalStatusEnum.Approved)
-                        .Select(s => new ApprovedDenormalizationDto()
-                        {
-                            DenormalizationRequestId = s.DenormalizationRequestId,
-                            PayerId = s.PayerId,
-                            PayerName = s.PayerName,
-                            RevenueName = s.RevenueName,
-                            PaymentRefNumber = s.PaymentRefNumber,
-                            Status = ((ApprovalStatusEnum)s.StatusId).ToString(),
-                            RequestedBy = s.RequestedBy,
-                            RequestedDate = s.RequestedDate,
-                            DenormalizationApprovalDetailsDtos = s.DenormalizationApprovalDetail
-                                .Select(t => new DenormalizationApprovalDetailsDto()
-                                {
-                                    DenormalizationApprovalDetailId = t.DenormalizationApprovalDetailApprovalId,
-                                    Comment = t.Comment,
-                                    RoleName = t.RoleName,
-                                    FullName = t.CreatedBy,
-                                    Status = ((ApprovalStatusEnum)t.Status).ToString(),
-                                    CreatedDate = t.CreatedOn
-                                })
-                            .OrderBy(x => x.CreatedDate)
-                            .ToList()
-                        })
-                        .ToListAsync();
-
-                // An empty list is a success with a "No record found" message, not a failure.
-                return ApplicationConstants.SuccessMessage(approvedRequest, approvedRequest.Any() ? "List retrieved" : "No record found");
-
-            }
-            catch (Exception ex)
-            {
-                // Any exception, including one from the database, is logged and turned into a
-                // failure response with null data, so callers never see the exception.
-                Log.Error(ex, $"Error occurred while performing operation: {nameof(GetApprovedDenormalizationRequest)}");
-                return ApplicationConstants.FailureMessage<List<ApprovedDenormalizationDto>>(null, "Unable to retrieve approved denormalization requests");
-            }
-        }
-
         /// <summary>
         /// Returns only the first approved request raised by userId, even when the user has
         /// several. Because there is no OrderBy, which one comes back is not fixed. The approval

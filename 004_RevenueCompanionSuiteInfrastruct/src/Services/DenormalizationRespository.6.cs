@@ -2,7 +2,6 @@ using AutoMapper;
 using Microsoft.EntityFrameworkCore;
 using RevenueCompanionSuite.Application.DTOs.Denormalization;
 using RevenueCompanionSuite.Application.Interfaces;
-using RevenueCompanionSuite.Application.Parameters;
 using RevenueCompanionSuite.Application.Wrappers;
 using RevenueCompanionSuite.Domain.Entities.Modification;
 using System;
@@ -12,9 +11,7 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using RevenueCompanionSuite.Application.Filters;
 using RevenueCompanionSuite.Domain.Entities.PaymentDenormalization;
-using RevenueCompanionSuite.Application.DTOs.Assessment;
 using RevenueCompanionSuite.Domain.Entities.Assessment;
-using RevenueCompanionSuite.Application.DTOs.Identity;
 using RevenueCompanionSuite.Application.Enums;
 using Microsoft.EntityFrameworkCore.Metadata.Internal;
 using Serilog;
@@ -24,55 +21,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 {
     public partial class DenormalizationRespository : IDenormalizationRespository
     {
-        /// <summary>
-        /// Returns the first approved request, or a success response carrying null when none is
-        /// approved. No OrderBy is applied before FirstOrDefaultAsync, so which approved request
-        /// comes back is up to the database.
-        /// </summary>
-        public async Task<Response<ApprovedDenormalizationDto>> GetApprovedDenormalizationRequest()
-        {
-            try
-            {
-                // Both the request and its approval trail are projected in a single query, so
-                // Include is not needed. The trail is sorted by CreatedOn so callers get the
-                // approvals in the order they happened, oldest first.
-                var denormalizationRequest = await _context.DenormalizationRequests
-                    .Where(s => s.StatusId == (int)ApprovalStatusEnum.Approved)
-                    .Select(s=> new ApprovedDenormalizationDto
-                    {
-                        DenormalizationRequestId = s.DenormalizationRequestId,
-                        PayerId = s.PayerId,
-                        PayerName = s.PayerName,
-                        RevenueName   = s.RevenueName,
-                        PaymentRefNumber=s.PaymentRefNumber,
-                        Status = ((ApprovalStatusEnum)s.StatusId).ToString(),
-                        RequestedBy = s.RequestedBy,
-                        RequestedDate = s.RequestedDate,
-                        DenormalizationApprovalDetailsDtos= s.DenormalizationApprovalDetail.Select(t=>new DenormalizationApprovalDetailsDto
-                        {
-                            Comment = t.Comment,
-                            RoleName =  t.RoleName,
-                            FullName =  t.CreatedBy ,
-                            Status = ((ApprovalStatusEnum)t.Status).ToString(),
-                            CreatedDate = t.CreatedOn
-                        }).ToList().OrderBy(x => x.CreatedDate).ToList()
-                    }
-                    ).FirstOrDefaultAsync();
-                // The same message is used for the single-item result so that both overloads
-                // answer alike.
-                return ApplicationConstants.SuccessMessage(denormalizationRequest, "List retrieved");
-            }
-            catch (Exception ex)
-            {
-                // Errors are logged and turned into a failure response, so callers never see the
-                // exception. They have to check the response to tell a failure apart from an empty
-                // result.
-                Log.Error(ex, $"Error occurred while performing operation: {nameof(GetApprovedDenormalizationRequest)}");
-                return ApplicationConstants.FailureMessage<ApprovedDenormalizationDto>(null, "Unable to retrieve approved denormalization requests");
-            }
-
-        }
-
         /// <summary>
         /// The DenormalizationId argument is not used in the filter, so this returns every approved
         /// request. When none match, the result is an empty list, not null.

@@ -14,10 +14,8 @@ using RevenueCompanionSuite.Domain.Entities.Setting;
 using Microsoft.EntityFrameworkCore;
 using RevenueCompanionSuite.Application.Constants.Settings;
 using Microsoft.AspNetCore.Identity;
-using RevenueCompanionSuite.Application.DTOs.UserModule.Users;
 using RevenueCompanionSuite.Domain.Entities.Modification;
 using RevenueCompanionSuite.Infrastructure.Identity.Contexts;
-using RevenueCompanionSuite.Application.Models;
 using Dapper;
 using RevenueCompanionSuite.Domain.Entities.Payments;
 using RevenueCompanionSuite.Application.DTOs.Notification;
@@ -184,7 +182,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                     // With an approval record, the status text depends on whether
                                     // the request's approval was rejected. With no approval
                                     // record, the payment counts as denormalized outright.
-                                    statustext = CheckDenorma.DenormalizationApproval.Status == Domain.Enums.ApprovalStatusEnum.Rejected ? "Denormalization Rejected" : "Denormalization Request Saved";
+                                    statustext = CheckDenorma.DenormalizationApproval.Status == (int)ApprovalStatusEnum.Rejected ? "Denormalization Rejected" : "Denormalization Request Saved";
                                 }
                                 else
                                 {
@@ -386,18 +384,18 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         }
                         else
                         {
-                            return ApplicationConstants.FailureMessage(default, "No record found");
+                            return ApplicationConstants.FailureMessage<SearchPaymentResponseDto>(null, "No record found");
                         }
 
                     }
                     else
                     {
-                        return ApplicationConstants.FailureMessage(default, "No record found");
+                        return ApplicationConstants.FailureMessage<SearchPaymentResponseDto>(null, "No record found");
                     }
                 }
                 else
                 {
-                    return ApplicationConstants.FailureMessage(default, "No record found");
+                    return ApplicationConstants.FailureMessage<SearchPaymentResponseDto>(null, "No record found");
                 }
             }
             catch (Exception Ex)

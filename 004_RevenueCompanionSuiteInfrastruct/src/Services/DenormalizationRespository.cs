@@ -6,6 +6,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
+using Npgsql;
 using RevenueCompanion.Infrastructure.Persistence.Contexts;
 using RevenueCompanionSuite.Application.Constants;
 using RevenueCompanionSuite.Application.DTOs.Account;
@@ -22,7 +23,9 @@ using RevenueCompanionSuite.Domain.Enums.Denormalization;
 using RevenueCompanionSuite.Domain.Settings;
 using RevenueCompanionSuite.Infrastructure.Identity.Contexts;
 using RevenueCompanionSuite.Infrastructure.Identity.Models;
+using RevenueCompanionSuite.Infrastructure.Persistence;
 using RevenueCompanionSuite.Infrastructure.Persistence.Contexts;
+using RevenueCompanionSuite.Infrastructure.Persistence.DratetraContexts;
 using Serilog;
 using System;
 using System.Collections.Generic;
@@ -50,9 +53,11 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         private readonly IAuthenticatedUserService _authenticatedUserService;
         private readonly ModuleCode _modulecode;
         private readonly string _callerId;
+        private readonly DratetraCollectionContext _dratetraCollectionContext;
+        private readonly INotificationService _notificationService;
 
         public DenormalizationRespository(ILogger<string> logger, IOptions<ConnectionStrings> connectionString, IMapper mapper, IcmaCollectionContext icmaCollectionContext, ApplicationDbContext context, TaxsmartContext taxsmartContext, PayValueContext payValueContext, IOptions<ModuleCode> modulecode, IHttpClientHelperService httpClientHelperService,
-    IConfiguration config, IdentityContext indentitycontext, IAuthenticatedUserService authenticatedUserService)
+    IConfiguration config, IdentityContext indentitycontext, IAuthenticatedUserService authenticatedUserService, DratetraCollectionContext dratetraCollectionContext, INotificationService notificationService)
         {
             _logger = logger;
             _mapper = mapper;
@@ -66,6 +71,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             _authenticatedUserService = authenticatedUserService;
             _callerId = _authenticatedUserService.UserId;
             _modulecode = modulecode.Value;
+            _dratetraCollectionContext = dratetraCollectionContext;
+            _notificationService = notificationService;
         }
 
         /// <summary>
@@ -413,7 +420,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             var collectionReport = _context.DenormalizationAuditViews.OrderBy(a => a.CreatedOn).FirstOrDefault(c => c.PaymentReference == paymentRef);
             // The final answer depends on the PayValue catalog and its validation, whichever
             // catalog received the audit row.
-            return await ValidatePayValueFlow(paymentRef, payvalueDb, databases, collectionReport);
+            return await ValidatePayValueFlow(paymentRef, payvalueDb, databases, _mapper.Map<SearchPaymentResponseDto>(collectionReport));
         }
 
         /// <summary>
@@ -424,6 +431,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         {
             var connectionString = _config.GetConnectionString(connectionName);
             if (string.IsNullOrWhiteSpace(connectionString)) return null;
+            if (_config.UsesPostgreSql()) return new NpgsqlConnectionStringBuilder(connectionString).Database;
             var builder = new SqlConnectionStringBuilder(connectionString);
             return builder.InitialCatalog; // This is the database name
         }

@@ -1,3 +1,5 @@
+using RevenueCompanionSuite.Domain.Entities.PaymentDenormalization;
+
 namespace RevenueCompanionSuite.Application.DTOs.Denormalization
 {
     /// <summary>
@@ -33,5 +35,25 @@ namespace RevenueCompanionSuite.Application.DTOs.Denormalization
         public string Validator { get; set; }
 
         public virtual ICollection<DenormalizationApprovalDetailsDto> DenormalizationApprovalDetailsDtos { get; set; }
+
+        public DenormalizationRequest DenormalizationRequest { get; set; }
+
+        public DenormalizationAuditView DenormalizationAudit { get; set; }
+
+        public List<DenormalizationApprovalDetail> DenormalizationApprovalDetails { get; set; }
+
+        public string AssessmentReferenceNumber { get; set; }
+
+        public string AgencyCode { get; set; }
+
+        public string PaymentMethod { get; set; }
+
+        public DateTime? DatePaid { get; set; }
+
+        public DateTime CreatedOn { get; set; }
+
+        public string CurrencyCode { get; set; }
+
+        public decimal AmountPaid { get; set; }
     }
 }

@@ -9,5 +9,17 @@ namespace RevenueCompanionSuite.Application.DTOs.Denormalization
         public string PaymentRefNumber { get; set; }
 
         public string ReasonForDenormilisation { get; set; }
+
+        public string PaymentReference { get; set; }
+
+        public string PayValuePaymentReference { get; set; }
+
+        public string PaymentType { get; set; }
+
+        public int NumberOfValidator { get; set; }
+
+        public decimal AmountPaid { get; set; }
+
+        public int? RequestedBalanceDays { get; set; }
     }
 }

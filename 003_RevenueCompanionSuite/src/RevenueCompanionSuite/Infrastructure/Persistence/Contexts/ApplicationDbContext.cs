@@ -5,6 +5,11 @@ using RevenueCompanionSuite.Domain.Entities.HighNetWorth;
 using RevenueCompanionSuite.Domain.Entities.AgentRevenue;
 using RevenueCompanionSuite.Domain.Entities.CreditNoteEntities;
 using RevenueCompanionSuite.Domain.Entities.Setting;
+using RevenueCompanionSuite.Domain.Entities.PaymentDenormalization;
+using RevenueCompanionSuite.Domain.Entities.Modification;
+using RevenueCompanionSuite.Domain.Entities.Assessment;
+using RevenueCompanionSuite.Domain.ExternalEntities;
+using RevenueCompanionSuite.Domain.ExternalEntities.PayValue;
 
 namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
 {
@@ -31,5 +36,16 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
         public DbSet<CreditNoteRequest> CreditNote { get; set; }
         public DbSet<CreditNoteApprovalDetail> CreditNoteApprovalDetail { get; set; }
         public DbSet<Document> Document { get; set; }
+        public DbSet<DenormalizationRequest> DenormalizationRequests { get; set; }
+        public DbSet<DenormalizationApprovalDetail> DenormalizationApprovalDetails { get; set; }
+        public DbSet<DenormalizationAuditView> DenormalizationAuditViews { get; set; }
+        public DbSet<DenormalizationParameter> DenormalizationParameters { get; set; }
+        public DbSet<Approval> Approvals { get; set; }
+        public DbSet<AuditLogModification> AuditLogModifications { get; set; }
+        public DbSet<VehicleIncomePaymentReport> VehicleIncomePaymentReports { get; set; }
+        public DbSet<Receipt> Receipts { get; set; }
+        public DbSet<PayValuePaymentReferenceLog> PayValuePaymentReferenceLogs { get; set; }
+        public DbSet<Domain.Entities.Payments.Payment> Payments { get; set; }
+        public DbSet<NormalizationRequest> NormalizationRequest { get; set; }
     }
 }
