@@ -42,6 +42,8 @@ namespace RevenueCompanionSuite.Infrastructure
             services.AddTransient<INotificationService, NotificationService>();
             services.AddTransient<IDenormalizationRespository, DenormalizationRespository>();
             DbConnectionString.PaymentConnectionString = configuration.GetConnectionString("PaymentConnection");
+            services.AddTransient<ITCCModRepository, TCCModRepository>();
+            services.AddTransient<IPayerModRespository, PayerModRespository>();
         }
     }
 }

@@ -86,3 +86,62 @@ language sql as $$
     join "CreditNote" c on c."CreditNoteId" = d."CreditNoteId"
     where d."CreditNoteId" = sp_creditnote."CreditNoteRequestId"
 $$;
+
+-- TCC modification (issue 7): Sp_TCCModification, which TCCModRepository calls.
+
+-- ActionType 1: the certificate changes still in their approval that the role acts on (a
+-- validator those waiting for their checkers, an authorizer those waiting for their authorizers,
+-- any other role both). ActionType 2: the same for the one change "TCCId".
+create or replace function Sp_TCCModification("ActionType" int, "RoleName" text, "UserId" text,
+    "UserRankId" int, "ModuleId" int, "TCCId" text default null)
+returns table("TCCId" text, "TCCNo" text, "ExistingDetails" text, "ModifiedDetails" text,
+    "ModifiedField" text, "Reason" text, "CreatedBy" text, "CreatedOn" timestamp,
+    "NoOfCheckersRequired" int, "NoOfAuthorizersRequired" int, "StatusId" int)
+language sql as $$
+    select t."TCCId", t."TCCNo", t."ExistingDetails", t."ModifiedDetails", t."ModifiedField",
+        t."Reason", t."CreatedBy", t."CreatedOn", t."NoOfCheckersRequired",
+        t."NoOfAuthorizersRequired", t."StatusId"
+    from "TCC" t
+    where t."StatusId" in (1, 2)
+        and (sp_tccmodification."RoleName" <> 'validator' or t."StatusId" = 1)
+        and (sp_tccmodification."RoleName" <> 'authorizer' or t."StatusId" = 2)
+        and (sp_tccmodification."ActionType" <> 2 or t."TCCId" = sp_tccmodification."TCCId")
+    order by t."CreatedOn" desc
+$$;
+
+-- ActionType 3, sent with the change's id alone: its approval steps.
+create or replace function Sp_TCCModification("ActionType" int, "TCCId" text)
+returns table("TCCApprovalId" text, "TCCId" text, "Comment" text, "RoleName" text, "UserId" text,
+    "ApprovalRankingId" int, "CreatedBy" text, "CreatedOn" timestamp, "ActedUponOn" timestamp)
+language sql as $$
+    select d."TCCApprovalId", d."TCCId", d."Comment", d."RoleName", d."UserId",
+        d."ApprovalRankingId", d."CreatedBy", d."CreatedOn", d."ActedUponOn"
+    from "TCCApprovalDetail" d
+    where d."TCCId" = sp_tccmodification."TCCId"
+$$;
+
+-- Payer modification (PayerModRespository): ActionType 1 lists the payer requests still under
+-- process (StatusId neither 4, approved, nor 5, rejected), ActionType 2 gives one of them by
+-- PayerId, ActionType 3 the approval details of a request. The role, rank and module the code
+-- sends do not narrow the list here. PayerId, UserId and RoleName come out in lower case because
+-- parameters already carry those names; Dapper matches column names in any case.
+create or replace function Sp_PayerModification("ActionType" int, "RoleName" text default null,
+    "UserId" text default null, "UserRankId" int default null, "ModuleId" int default null,
+    "PayerId" text default null)
+returns table(payerid text, "PayerUTIN" text, "ExistingDetails" text, "ModifiedDetails" text,
+    "ModifiedField" text, "Reason" text, "CreatedBy" text, "CreatedOn" timestamp, "UpdatedOn" timestamp,
+    "NoOfCheckersRequired" int, "NoOfAuthorizersRequired" int, "StatusId" int, "PayerApprovalId" text,
+    "Comment" text, rolename text, userid text, "ApprovalRankingId" int, "ActedUponOn" timestamp)
+language sql as $$
+    select p."PayerId", p."PayerUtin", p."ExistingDetails", p."ModifiedDetails", p."ModifiedField",
+        p."Reason", p."CreatedBy", p."CreatedOn", p."ModifiedOn", p."NoOfCheckersRequired",
+        p."NoOfAuthorizersRequired", p."StatusId", null, null, null, null, null, null
+    from "Payer" p
+    where Sp_PayerModification."ActionType" in (1, 2) and p."StatusId" not in (4, 5)
+        and (Sp_PayerModification."ActionType" = 1 or p."PayerId" = Sp_PayerModification."PayerId")
+    union all
+    select d."PayerId", null, null, null, null, null, d."CreatedBy", d."CreatedOn", null, null, null, null,
+        d."PayerApprovalId"::text, d."Comment", d."RoleName", d."UserId", d."ApprovalRankingId", d."ActedUponOn"
+    from "PayerApprovalDetail" d
+    where Sp_PayerModification."ActionType" = 3 and d."PayerId" = Sp_PayerModification."PayerId"
+$$;

@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using RevenueCompanionSuite.Domain.Entities;
+using RevenueCompanionSuite.Domain.Entities.Modification;
 using RevenueCompanionSuite.Domain.Entities.Security;
 using RevenueCompanionSuite.Domain.Entities.HighNetWorth;
 using RevenueCompanionSuite.Domain.Entities.AgentRevenue;
@@ -47,5 +48,12 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
         public DbSet<PayValuePaymentReferenceLog> PayValuePaymentReferenceLogs { get; set; }
         public DbSet<Domain.Entities.Payments.Payment> Payments { get; set; }
         public DbSet<NormalizationRequest> NormalizationRequest { get; set; }
+        public DbSet<TCC> TCC { get; set; }
+        public DbSet<TCCApprovalDetail> TCCApprovalDetail { get; set; }
+        public DbSet<TCCDocument> TCCDocument { get; set; }
+        public DbSet<ApprovalStatus> ApprovalStatus { get; set; }
+        public DbSet<Payer> Payer { get; set; }
+        public DbSet<PayerApprovalDetail> PayerApprovalDetail { get; set; }
+        public DbSet<PayerDocument> PayerDocument { get; set; }
     }
 }
