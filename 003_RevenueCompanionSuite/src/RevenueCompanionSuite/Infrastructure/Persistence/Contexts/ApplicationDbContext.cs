@@ -8,6 +8,9 @@ using RevenueCompanionSuite.Domain.Entities.CreditNoteEntities;
 using RevenueCompanionSuite.Domain.Entities.Setting;
 using RevenueCompanionSuite.Domain.Entities.Setup;
 using RevenueCompanionSuite.Domain.Entities.Assessment;
+using RevenueCompanionSuite.Domain.Entities.PaymentDenormalization;
+using RevenueCompanionSuite.Domain.ExternalEntities;
+using RevenueCompanionSuite.Domain.ExternalEntities.PayValue;
 
 namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
 {
@@ -34,6 +37,17 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
         public DbSet<CreditNoteRequest> CreditNote { get; set; }
         public DbSet<CreditNoteApprovalDetail> CreditNoteApprovalDetail { get; set; }
         public DbSet<Document> Document { get; set; }
+        public DbSet<DenormalizationRequest> DenormalizationRequests { get; set; }
+        public DbSet<DenormalizationApprovalDetail> DenormalizationApprovalDetails { get; set; }
+        public DbSet<DenormalizationAuditView> DenormalizationAuditViews { get; set; }
+        public DbSet<DenormalizationParameter> DenormalizationParameters { get; set; }
+        public DbSet<Approval> Approvals { get; set; }
+        public DbSet<AuditLogModification> AuditLogModifications { get; set; }
+        public DbSet<VehicleIncomePaymentReport> VehicleIncomePaymentReports { get; set; }
+        public DbSet<Receipt> Receipts { get; set; }
+        public DbSet<PayValuePaymentReferenceLog> PayValuePaymentReferenceLogs { get; set; }
+        public DbSet<Domain.Entities.Payments.Payment> Payments { get; set; }
+        public DbSet<NormalizationRequest> NormalizationRequest { get; set; }
         public DbSet<TCC> TCC { get; set; }
         public DbSet<TCCApprovalDetail> TCCApprovalDetail { get; set; }
         public DbSet<TCCDocument> TCCDocument { get; set; }
@@ -52,7 +66,6 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
         public DbSet<PaymentApprovalDetail> PaymentApprovalDetail { get; set; }
         public DbSet<PaymentDocument> PaymentDocument { get; set; }
         public DbSet<RequestEtaxLog> RequestEtaxLog { get; set; }
-        public DbSet<NormalizationRequest> NormalizationRequest { get; set; }
         public DbSet<ApprovalDetail> ApprovalDetail { get; set; }
         public DbSet<UserRevenue> UserRevenue { get; set; }
     }
