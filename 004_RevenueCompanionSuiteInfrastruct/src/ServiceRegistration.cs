@@ -47,6 +47,7 @@ namespace RevenueCompanionSuite.Infrastructure
             services.AddTransient<IPaymentModRepository, PaymentModRepository>();
             services.AddTransient<IExternalApiService, ExternalApiService>();
             services.AddTransient<INormalizationRepository, NormalizationRepository>();
+            services.AddTransient<IPaymentSplittingRepository, PaymentSplittingRepository>();
         }
     }
 }

@@ -15,6 +15,7 @@ namespace OutsideServices
             SignIn.AddServices(builder.Services, builder.Configuration);
             var app = builder.Build();
             app.MapSignIn();
+            app.MapPaymentSplitting();
             app.MapHighNetWorth();
             app.MapProcessRequest();
             app.MapTCCModification();

@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Http;
 using RevenueCompanionSuite.Application.DTOs.CreditNote;
 using RevenueCompanionSuite.Application.DTOs.PaymentSplitting;
 using RevenueCompanionSuite.Application.Enums;
-using RevenueCompanionSuite.Application.Requests;
 using RevenueCompanionSuite.Application.Wrappers;
 using System.Threading.Tasks;
 

@@ -8,7 +8,6 @@ using RevenueCompanionSuite.Application.Constants;
 using RevenueCompanionSuite.Application.DTOs.CreditNote;
 using RevenueCompanionSuite.Application.DTOs.PaymentSplitting;
 using RevenueCompanionSuite.Application.Exceptions;
-using RevenueCompanionSuite.Application.Features.Categories.Queries.GetAllCategories;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
 using RevenueCompanionSuite.Application.Wrappers;
 using RevenueCompanionSuite.Domain.Entities;

@@ -220,3 +220,23 @@ begin
 end
 $$;
 -- On the payment normalisation database:
+
+-- Payment splitting (issue 12): Sp_PaymentSplitting, which PaymentSplittingRepository calls.
+-- ActionType 1 (and 4): the merchant's splits awaiting approval, parents only (a rejected one,
+-- IsApproved false, is left out; an approved one has left the table). ActionType 2: the same for
+-- the one split "Id". Role, user, rank and module come with each call and do not narrow the list;
+-- the code drops those the user has acted on. Id comes out in lower case because a parameter
+-- already carries that name; Dapper matches column names in any case.
+create or replace function Sp_PaymentSplitting("ActionType" int, "ModuleId" int, "MerchantCode" text,
+    "RoleName" text, "UserId" text, "UserRankId" int, "Id" text default null)
+returns table(id text, "ParentID" text, "PaymentRefNo" text, "ReceiptNo" text, "IcmaReceipt" text,
+    "PayerId" text, "PayerName" text, "AmountPaid" numeric, "RevenueCode" text, "StatusId" int)
+language sql as $$
+    select t."Id", t."ParentID", t."PaymentRefNo", t."ReceiptNo", t."IcmaReceipt", t."PayerId",
+        t."PayerName", t."AmountPaid", t."RevenueCode", t."StatusId"
+    from "TempSplitReceipt" t
+    where t."ParentID" is null and t."IsApproved" is distinct from false
+        and t."MerchantCode" = sp_paymentsplitting."MerchantCode"
+        and (sp_paymentsplitting."ActionType" <> 2 or t."Id" = sp_paymentsplitting."Id")
+    order by t."CreatedOn" desc
+$$;

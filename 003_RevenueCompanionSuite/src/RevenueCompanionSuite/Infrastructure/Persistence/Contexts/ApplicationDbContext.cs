@@ -9,6 +9,7 @@ using RevenueCompanionSuite.Domain.Entities.Setting;
 using RevenueCompanionSuite.Domain.Entities.Setup;
 using RevenueCompanionSuite.Domain.Entities.Assessment;
 using RevenueCompanionSuite.Domain.Entities.PaymentDenormalization;
+using RevenueCompanionSuite.Domain.Entities.PaymentSplitting;
 using RevenueCompanionSuite.Domain.ExternalEntities;
 using RevenueCompanionSuite.Domain.ExternalEntities.PayValue;
 
@@ -68,5 +69,8 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence.Contexts
         public DbSet<RequestEtaxLog> RequestEtaxLog { get; set; }
         public DbSet<ApprovalDetail> ApprovalDetail { get; set; }
         public DbSet<UserRevenue> UserRevenue { get; set; }
+        public DbSet<TempSplitReceipt> TempSplitReceipt { get; set; }
+        public DbSet<SplitReceipt> SplitReceipt { get; set; }
+        public DbSet<SplitPaymentApprovalDetail> SplitPaymentApprovalDetail { get; set; }
     }
 }
