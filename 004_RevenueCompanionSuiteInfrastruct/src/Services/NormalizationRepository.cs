@@ -966,7 +966,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     revenueName = assessment.RevenueName,
                     agencyCode = assessment.AgencyCode,
                     agencyName = assessment.AgencyName,
-                    paymentPeriod = PaymentPeriod,
+                    paymentPeriod = requestObject.PaymentPeriod,
                     payerAddress = extCollection.PayerAddress,
                     bankCode = extCollection.BankCode,
                     bankName = extCollection.BankName,
