@@ -12,14 +12,9 @@ namespace OutsideServices
 
     public static class PaymentModification
     {
-        /// <summary>
-        /// The payments held, by reference (payment splitting's stand-in reads them too).
-        /// </summary>
-        public static Dictionary<string, HeldPayment> Payments { get; } = new();
-
         public static void MapPaymentModification(this WebApplication app)
         {
-            var payments = Payments;
+            var payments = new Dictionary<string, HeldPayment>();
 
             IResult Details(string reference)
             {

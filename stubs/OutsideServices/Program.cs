@@ -15,7 +15,6 @@ namespace OutsideServices
             SignIn.AddServices(builder.Services, builder.Configuration);
             var app = builder.Build();
             app.MapSignIn();
-            app.MapPaymentSplitting();
             app.MapHighNetWorth();
             app.MapProcessRequest();
             app.MapTCCModification();
