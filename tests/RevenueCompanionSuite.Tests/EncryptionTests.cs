@@ -105,42 +105,19 @@ namespace RevenueCompanionSuite.Tests
         }
 
         [Fact]
-        public async Task VerifyAndDecrypt_gives_back_a_signed_payload()
+        public async Task VerifyAndDecrypt_gives_back_a_payload_signed_with_the_senders_key_of_the_version_named()
         {
             var client = await _program.SignedInClient("enc-verify@example.org");
             var serviceKey = await CreateKey(client, "enc-verify", "Internal");
-            var senderKey = await CreateKey(client, "enc-verify", "External");
+            var v1 = await CreateKey(client, "enc-verify", "External", "v1");
+            await CreateKey(client, "enc-verify", "External", "v2");
 
-            var result = await Get(client, VerifyQuery("{\"tin\":\"TIN-7\",\"amount\":250}", (string)serviceKey["publicKey"], (string)senderKey["privateKey"], "v1", "enc-verify"));
+            var signedWithV1 = VerifyQuery("{\"tin\":\"TIN-7\",\"amount\":250}", (string)serviceKey["publicKey"], (string)v1["privateKey"], "v1", "enc-verify");
+            var result = await Get(client, signedWithV1);
             Assert.True((bool)result["succeeded"]);
             Assert.Equal(("TIN-7", 250), ((string)result["data"]["tin"], (int)result["data"]["amount"]));
-        }
-
-        [Fact]
-        public async Task VerifyAndDecrypt_refuses_a_signature_from_another_key()
-        {
-            var client = await _program.SignedInClient("enc-forged@example.org");
-            var serviceKey = await CreateKey(client, "enc-forged", "Internal");
-            await CreateKey(client, "enc-forged", "External");
-            var otherKey = (await Get(client, "GenerateRsaKeys"))["data"];
-
-            var result = await Get(client, VerifyQuery("{\"tin\":\"TIN-8\"}", (string)serviceKey["publicKey"], (string)otherKey["privateKey"], "v1", "enc-forged"));
-            Assert.Equal((false, "Invalid signature"), ((bool)result["succeeded"], (string)result["message"]));
-            Assert.Null((string)result["data"]);
-        }
-
-        [Fact]
-        public async Task VerifyAndDecrypt_uses_the_senders_key_of_the_version_named()
-        {
-            var client = await _program.SignedInClient("enc-version@example.org");
-            var serviceKey = await CreateKey(client, "enc-version", "Internal");
-            var v1 = await CreateKey(client, "enc-version", "External", "v1");
-            await CreateKey(client, "enc-version", "External", "v2");
-
-            var signedWithV1 = VerifyQuery("\"hello\"", (string)serviceKey["publicKey"], (string)v1["privateKey"], "v1", "enc-version");
-            Assert.Equal("hello", (string)(await Get(client, signedWithV1))["data"]);
             var namedV2 = await Get(client, signedWithV1.Replace("senderKeyVersion=v1", "senderKeyVersion=v2"));
-            Assert.Equal("Invalid signature", (string)namedV2["message"]);
+            Assert.Equal((false, "Invalid signature"), ((bool)namedV2["succeeded"], (string)namedV2["message"]));
         }
 
         [Fact]

@@ -26,6 +26,13 @@ namespace RevenueCompanionSuite.Tests
         }
 
         [Fact]
+        public async Task A_route_needing_sign_in_answers_401_without_a_token()
+        {
+            var reply = await _program.CreateClient().GetAsync("api/ModuleApproval/AllModules/M001");
+            Assert.Equal(HttpStatusCode.Unauthorized, reply.StatusCode);
+        }
+
+        [Fact]
         public async Task Approval_ranking_and_banks_come_from_their_tables()
         {
             var client = _program.CreateClient();

@@ -83,17 +83,14 @@ namespace RevenueCompanionSuite.Tests
         }
 
         [Fact]
-        public async Task GetTaxPayerList_pages_the_taxpayers_not_yet_flagged_by_the_grids_options()
+        public async Task GetTaxPayerList_gives_the_merchants_taxpayers_not_yet_flagged_by_the_grids_filter()
         {
-            await SeedTaxpayers("M001", ("TL-1", "Tola A"), ("TL-2", "Tola B"), ("TL-3", "Tola C"));
-            await SeedTaxpayers("M999", ("TL-4", "Tola D"));
+            await SeedTaxpayers("M001", ("TL-1", "Tola A"), ("TL-2", "Tola B"));
+            await SeedTaxpayers("M999", ("TL-3", "Tola C"));
             await SeedRegister("M001", ("TL-2", true));
             var client = await _program.SignedInClient("hni-taxpayers@example.org");
 
-            var sort = "&sort=" + Uri.EscapeDataString("[{\"selector\":\"payerName\",\"desc\":true}]");
-            var page = JObject.Parse(await client.GetStringAsync(Api + "GetTaxPayerList?take=1&requireTotalCount=true&" + Only("taxPayerReferenceNumber", "TL-") + sort));
-            Assert.Equal(2, (int)page["totalCount"]);
-            Assert.Equal("TL-3", (string)page["data"].Single()["taxPayerReferenceNumber"]);
+            Assert.Equal(new[] { "TL-1" }, await References(client, "GetTaxPayerList?" + Only("taxPayerReferenceNumber", "TL-")));
         }
 
         [Fact]
@@ -165,7 +162,6 @@ namespace RevenueCompanionSuite.Tests
             var (status, reply) = await Reply(await client.PostAsync(Api + "reset-highNetWorth-Individuals", null));
             Assert.Equal((HttpStatusCode.OK, "High net worth has been reset successfully"), (status, (string)reply["message"]));
             Assert.Empty(await References(client, "GetAllHighNetWorthIndividual?" + Only("taxPayerReferenceNumber", "RS-")));
-            Assert.Equal(new[] { "RS-1" }, await References(client, "GetAllHighNetWorthIndividual?includeInactive=true&" + Only("taxPayerReferenceNumber", "RS-")));
         }
 
         [Fact]

@@ -117,20 +117,11 @@ namespace RevenueCompanionSuite.Tests
             var missing = await client.GetAsync(Api + "search-Payment-by-PaymentRefNo?paymentRefNo=PM-S0");
             Assert.Equal(HttpStatusCode.BadRequest, missing.StatusCode);
             Assert.Equal("No payment with reference PM-S0", (string)JObject.Parse(await missing.Content.ReadAsStringAsync())["message"]);
-        }
 
-        [Fact]
-        public async Task The_eTax_log_keeps_what_the_service_answered()
-        {
-            await Seed("PM-E1");
-            var client = await _program.SignedInClient("pm-etaxlog@example.org");
-            await client.GetAsync(Api + "search-Payment-by-PaymentRefNo?paymentRefNo=PM-E1");
-            await client.GetAsync(Api + "search-Payment-by-PaymentRefNo?paymentRefNo=PM-E0");
-
-            var logs = await InDb(db => db.RequestEtaxLog.AsNoTracking().Where(l => l.PaymentReference.StartsWith("PM-E")).OrderBy(l => l.Id).ToListAsync());
-            Assert.Equal(("PM-E1", 2, "Interactive"), (logs[0].PaymentReference, logs[0].RequestStatus, logs[0].ApplicationType));
+            var logs = await InDb(db => db.RequestEtaxLog.AsNoTracking().Where(l => l.PaymentReference.StartsWith("PM-S")).OrderBy(l => l.Id).ToListAsync());
+            Assert.Equal(("PM-S1", 2, "Interactive"), (logs[0].PaymentReference, logs[0].RequestStatus, logs[0].ApplicationType));
             Assert.Contains("ADA OBI", logs[0].ResponseMessage);
-            Assert.Equal(("PM-E0", 1, "No payment with reference PM-E0"), (logs[1].PaymentReference, logs[1].RequestStatus, logs[1].Description));
+            Assert.Equal(("PM-S0", 1, "No payment with reference PM-S0"), (logs[1].PaymentReference, logs[1].RequestStatus, logs[1].Description));
         }
 
         [Fact]

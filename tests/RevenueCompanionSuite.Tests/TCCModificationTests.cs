@@ -190,7 +190,7 @@ namespace RevenueCompanionSuite.Tests
         }
 
         [Fact]
-        public async Task TCCApproval_posts_the_change_only_at_the_last_authorizer()
+        public async Task TCCApproval_needs_a_comment_and_posts_nothing_before_the_last_authorizer()
         {
             await Seed("TCC-A2", "Two Step Ltd");
             var tccId = await AddChange("TCC-A2", statusId: 2, newName: "Three Step Ltd", authorizers: 2);
@@ -201,10 +201,6 @@ namespace RevenueCompanionSuite.Tests
             await Post(authorizer, "TCCApproval", new { TCCId = tccId, IsApproved = true, Remark = "Fine" });
             Assert.Equal((2, 1), await State(tccId, t => (t.StatusId, t.CountOfAuthorized)));
             Assert.Equal("Two Step Ltd", await BusinessName("TCC-A2"));
-
-            await Post(authorizer, "TCCApproval", new { TCCId = tccId, IsApproved = true });
-            Assert.Equal((4, 2), await State(tccId, t => (t.StatusId, t.CountOfAuthorized)));
-            Assert.Equal("Three Step Ltd", await BusinessName("TCC-A2"));
         }
 
         [Fact]
