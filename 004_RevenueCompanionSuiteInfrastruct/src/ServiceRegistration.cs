@@ -45,7 +45,6 @@ namespace RevenueCompanionSuite.Infrastructure
             services.AddTransient<ITCCModRepository, TCCModRepository>();
             services.AddTransient<IPayerModRespository, PayerModRespository>();
             services.AddTransient<IPaymentModRepository, PaymentModRepository>();
-            services.AddTransient<IExternalApiService, ExternalApiService>();
             services.AddTransient<INormalizationRepository, NormalizationRepository>();
             services.AddTransient<IPaymentSplittingRepository, PaymentSplittingRepository>();
         }

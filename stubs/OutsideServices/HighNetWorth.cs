@@ -69,7 +69,6 @@ namespace OutsideServices
             app.MapPost("/api/TaxSmart/update-high-net-worth-individuals", (HttpRequest request, List<HniUpdate> updates) =>
             {
                 var merchant = request.Headers["Tss-Merchant"].ToString();
-                if (string.IsNullOrEmpty(merchant)) return Results.BadRequest(Reply(false, "Tss-Merchant header is required"));
                 lock (register)
                 {
                     var outcomes = updates.Select(u =>

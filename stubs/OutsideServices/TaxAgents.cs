@@ -102,7 +102,7 @@ namespace OutsideServices
             api.MapGet("get-normalization-Summary-details", (string mainTaxAgentTin = null) => Summary(mainTaxAgentTin, "Normalization"));
             api.MapGet("get-agent-normalization-details", (string mainTaxAgentTin = null) => Details(mainTaxAgentTin, "Normalization"));
             api.MapGet("get-agent-annual-return-details", (string mainTaxAgentTin = null, string year = null) =>
-                Details(mainTaxAgentTin, "AnnualReturn", int.TryParse(year, out var y) ? y : 0));
+                Details(mainTaxAgentTin, "AnnualReturn", int.TryParse(year, out var y) ? y : null));
         }
     }
 }

@@ -65,18 +65,6 @@ namespace RevenueCompanionSuite.Tests
         }
 
         [Fact]
-        public async Task A_second_key_of_the_same_version_is_refused()
-        {
-            var client = await _program.SignedInClient("enc-twice@example.org");
-            await CreateKey(client, "enc-twice", "External");
-
-            var (status, body) = await Post(client, "CreateApplicationEncryptionKey?encryptionKeyType=External",
-                new { ExternalApiId = "enc-twice", ExternalApiName = "again", Version = "v1", BaseUrl = "https://x.example.org" });
-            Assert.Equal(HttpStatusCode.Conflict, status);
-            Assert.False((bool)body["succeeded"]);
-        }
-
-        [Fact]
         public async Task Key_lists_and_GetApiKeyById_serve_public_keys_by_type()
         {
             var client = await _program.SignedInClient("enc-list@example.org");

@@ -13,7 +13,6 @@ namespace RevenueCompanionSuite.Application.Wrappers
         }
         public bool Succeeded { get; set; }
         public string Message { get; set; }
-        public List<string> Errors { get; set; }
         public T Data { get; set; }
         public int StatusCode { get; set; }
         public int StatusId { get; set; }

@@ -101,9 +101,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
         public async Task<Response<CreateApiKeyResponse>> CreateApplicationEncryptionKey(EncryptionKeyRequest request, EncryptionKeyType encryptionKeyType)
         {
-            if (await _context.ApiKey.AnyAsync(k => k.ExternalApiId == request.ExternalApiId && k.Version == request.Version && k.EncryptionKeyType == (int)encryptionKeyType))
-                return ApplicationConstants.AlreadyExistMessage<CreateApiKeyResponse>(null, "A key of this version already exists for this application");
-
             var keys = GenerateRsaKeys().Data;
             var apiKey = new ApiKey
             {

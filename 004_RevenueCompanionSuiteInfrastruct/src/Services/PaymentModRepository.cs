@@ -52,8 +52,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         public ExternalLinks ExternalLink { get; }
         public PaymentModRepository(ILogger<string> logger, IOptions<ConnectionStrings> connectionString, IMapper mapper, IDapper dapper, ApplicationDbContext context
            , IOptions<ModuleCode> modulecode, IcmaCollectionContext icmaCollectionContext, IOptions<ExternalLinks> externalLinks, IHttpClientHelperService httpClientHelperService,
-           IAuthenticatedUserService authenticatedUserService, IAuditRepository auditrepository, IdentityContext indentitycontext,
-           IExternalApiService externalApiService)
+           IAuthenticatedUserService authenticatedUserService, IAuditRepository auditrepository, IdentityContext indentitycontext)
         {
             _logger = logger;
             myconnectionString = connectionString;
@@ -71,7 +70,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             _modulecode = modulecode.Value;
             _auditrepository = auditrepository;
             _indentitycontext = indentitycontext;
-            _externalApiService = externalApiService;
 
         }
 

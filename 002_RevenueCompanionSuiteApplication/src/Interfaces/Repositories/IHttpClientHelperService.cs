@@ -7,9 +7,6 @@ namespace RevenueCompanionSuite.Application.Interfaces.Repositories
         Task<T> GetAsync<T>(string uri, string authToken = null, string param = null, Dictionary<string, string> keyValuePair = null);
         Task<T> PostAsync<T>(string uri, T data, string authToken = "");
         Task<TR> PostAsync<T, TR>(string uri, T data, string authToken = "", string SecretKey = "", string MerchantCode = "", Dictionary<string, string> keyValuePair = null);
-        Task<T> PutAsync<T>(string uri, T data, string authToken = "");
-        Task<TR> PutAsync<T, TR>(string uri, T data, string authToken = "");
-        Task DeleteAsync(string uri, string authToken = "");
         Task<TR> GetAsync<T, TR>(string uri, string authToken = "");
         Task<T> SendRequest<T>(string route, Dictionary<string, string> parameters);
         Task<ExternalApiResponse> SendEtaxGet(string route);

@@ -1,7 +1,6 @@
 -- PostgreSQL stands in for SQL Server on machines that have none: this script creates, as
 -- functions returning the rows the code reads, the stored procedures the program calls.
 -- It runs at start, after each context's tables are created.
-SELECT 1;
 
 -- Credit notes (issue 4): Sp_Dashboard and Sp_CreditNote, which CreditNoteRepository calls.
 -- The names of the users are in the Identity database, which these functions cannot reach, so

@@ -21,7 +21,7 @@ namespace RevenueCompanion.Infrastructure.Shared.Services
     /// </summary>
     public class HttpClientHelperService : IHttpClientHelperService
     {
-        public async Task<T> GetAsync<T>(string uri, string authToken = null, string param = null, Dictionary<string, string> keyValuePair = null)
+        public async Task<T> GetAsync<T>(string uri, string authToken, string param, Dictionary<string, string> keyValuePair = null)
         {
             try
             {
