@@ -18,14 +18,7 @@ namespace RevenueCompanionSuite.Tests
             _program = program;
         }
 
-        private async Task<T> InDb<T>(Func<ApplicationDbContext, Task<T>> work)
-        {
-            using var scope = _program.Services.CreateScope();
-            var db = scope.ServiceProvider.GetRequiredService<ApplicationDbContext>();
-            var result = await work(db);
-            await db.SaveChangesAsync();
-            return result;
-        }
+        private Task<T> InDb<T>(Func<ApplicationDbContext, Task<T>> work) => _program.In(work);
 
         private Task<int> AddModule(string code) => InDb(async db =>
         {

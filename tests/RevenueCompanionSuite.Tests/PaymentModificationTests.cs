@@ -27,14 +27,7 @@ namespace RevenueCompanionSuite.Tests
             _program = program;
         }
 
-        private async Task<T> InDb<T, TContext>(Func<TContext, Task<T>> work) where TContext : DbContext
-        {
-            using var scope = _program.Services.CreateScope();
-            var db = scope.ServiceProvider.GetRequiredService<TContext>();
-            var result = await work(db);
-            await db.SaveChangesAsync();
-            return result;
-        }
+        private Task<T> InDb<T, TContext>(Func<TContext, Task<T>> work) where TContext : DbContext => _program.In(work);
 
         private Task<T> InDb<T>(Func<ApplicationDbContext, Task<T>> work) => InDb<T, ApplicationDbContext>(work);
 

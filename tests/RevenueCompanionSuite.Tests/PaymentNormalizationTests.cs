@@ -29,14 +29,7 @@ namespace RevenueCompanionSuite.Tests
         /// <summary>
         /// Works on one of the program's databases (the application's or a host's) and saves.
         /// </summary>
-        private async Task<T> In<TContext, T>(Func<TContext, Task<T>> work)
-        {
-            using var scope = _program.Services.CreateScope();
-            var db = scope.ServiceProvider.GetRequiredService<TContext>();
-            var result = await work(db);
-            await ((DbContext)(object)db).SaveChangesAsync();
-            return result;
-        }
+        private Task<T> In<TContext, T>(Func<TContext, Task<T>> work) => _program.In(work);
 
         private Task Put<TContext>(Action<TContext> put) => In<TContext, int>(db => { put(db); return Task.FromResult(0); });
 

@@ -24,14 +24,7 @@ namespace RevenueCompanionSuite.Tests
             _program = program;
         }
 
-        private async Task<T> In<TContext, T>(Func<TContext, Task<T>> work)
-        {
-            using var scope = _program.Services.CreateScope();
-            var db = scope.ServiceProvider.GetRequiredService<TContext>();
-            var result = await work(db);
-            await ((DbContext)(object)db).SaveChangesAsync();
-            return result;
-        }
+        private Task<T> In<TContext, T>(Func<TContext, Task<T>> work) => _program.In(work);
 
         /// <summary>
         /// Gives the payment-splitting module (code PSP in the settings) this many authorizers, or

@@ -78,6 +78,19 @@ namespace RevenueCompanionSuite.Tests
         }
 
         /// <summary>
+        /// Works on one of the program's databases (the application's or a host's) through its
+        /// context, then saves.
+        /// </summary>
+        public async Task<T> In<TContext, T>(Func<TContext, Task<T>> work)
+        {
+            using var scope = Services.CreateScope();
+            var db = scope.ServiceProvider.GetRequiredService<TContext>();
+            var result = await work(db);
+            await ((Microsoft.EntityFrameworkCore.DbContext)(object)db).SaveChangesAsync();
+            return result;
+        }
+
+        /// <summary>
         /// Puts a user into the Identity database, in the given role, and returns its id.
         /// </summary>
         public async Task<string> AddUser(string email, string role = null, string rankId = "1", string merchantCode = "M001")

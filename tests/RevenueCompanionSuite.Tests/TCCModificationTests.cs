@@ -21,14 +21,7 @@ namespace RevenueCompanionSuite.Tests
             _program = program;
         }
 
-        private async Task<T> InDb<T>(Func<ApplicationDbContext, Task<T>> work)
-        {
-            using var scope = _program.Services.CreateScope();
-            var db = scope.ServiceProvider.GetRequiredService<ApplicationDbContext>();
-            var result = await work(db);
-            await db.SaveChangesAsync();
-            return result;
-        }
+        private Task<T> InDb<T>(Func<ApplicationDbContext, Task<T>> work) => _program.In(work);
 
         /// <summary>
         /// The approval settings of the modification module ("MOD"), put in when no test has yet.
