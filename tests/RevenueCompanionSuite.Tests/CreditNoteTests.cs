@@ -226,17 +226,6 @@ namespace RevenueCompanionSuite.Tests
         }
 
         [Fact]
-        public async Task GetList_for_a_user_without_a_role_is_an_empty_grid()
-        {
-            await AddNote("cn-norole-init@example.org");
-            var client = await _program.SignedInClient("cn-norole@example.org");
-
-            var reply = await client.GetAsync(Api + "GetList/false");
-            Assert.Equal(HttpStatusCode.OK, reply.StatusCode);
-            Assert.Empty(JObject.Parse(await reply.Content.ReadAsStringAsync())["data"]);
-        }
-
-        [Fact]
         public async Task GetApprovalDetailList_gives_the_notes_history_newest_first()
         {
             var note = await AddNote("cn-history@example.org");

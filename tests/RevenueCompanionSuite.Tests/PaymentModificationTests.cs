@@ -178,6 +178,24 @@ namespace RevenueCompanionSuite.Tests
         }
 
         [Fact]
+        public async Task With_two_authorizers_required_the_second_approval_completes_the_change()
+        {
+            await Seed("PM-A3");
+            var paymentId = await AddChange("PM-A3", statusId: 2, p => (p.NoOfAuthorizersRequired, p.CountOfChecked) = (2, 1));
+            var first = await _program.SignedInClient("pm-first-authorizer@example.org", "Authorizer");
+            var second = await _program.SignedInClient("pm-second-authorizer@example.org", "Authorizer");
+
+            await Post(first, "PaymentApproval", new { PaymentId = paymentId, IsApproved = true, Remark = "Right payer" });
+            var payment = await Change(paymentId);
+            Assert.Equal((2, 1, "ADA OBI"), (payment.StatusId, payment.CountOfAuthorized, (string)(await HeldPayment("PM-A3"))["payerName"]));
+            var (_, approved) = await Post(second, "PaymentApproval", new { PaymentId = paymentId, IsApproved = true });
+            Assert.Equal("Approval was successfully performed", (string)approved["message"]);
+            payment = await Change(paymentId);
+            Assert.Equal((4, true, 2), (payment.StatusId, payment.IsApproved, payment.CountOfAuthorized));
+            Assert.Equal("ADA OBI-EZE", (string)(await HeldPayment("PM-A3"))["payerName"]);
+        }
+
+        [Fact]
         public async Task PaymentApproval_refuses_a_payment_made_against_an_assessment()
         {
             await Seed("PM-A2", assessmentNo: "AS-77");

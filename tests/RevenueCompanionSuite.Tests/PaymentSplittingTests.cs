@@ -149,20 +149,23 @@ namespace RevenueCompanionSuite.Tests
         }
 
         [Fact]
-        public async Task A_checker_validates_and_an_authorizer_rejection_leaves_the_payment_free_to_split_again()
+        public async Task A_checker_validates_then_one_authorizer_finishes_and_a_rejection_frees_the_payment()
         {
-            await Configure(authorizers: 2);
+            await Configure(authorizers: 1);
             await PutPayment("SP-R1");
+            await PutPayment("SP-R2");
             var (_, id) = await Split("SP-R1");
+            var (_, rejectedId) = await Split("SP-R2");
 
             var validated = await Authorize(id, "split-checker@example.org", "Checker");
-            var rejected = await Authorize(id, "split-authorizer@example.org", "Authorizer", approve: false);
-
-            Assert.Equal(("Validated successfully", "Approved successfully"), (validated.Message, rejected.Message));
             var request = await In<ApplicationDbContext, TempSplitReceipt>(db => db.TempSplitReceipt.SingleAsync(t => t.Id == id));
-            Assert.Equal((false, 5, 2), (request.IsApproved, request.StatusId, request.CountOfAuthorized));
-            Assert.Equal(2, await In<ApplicationDbContext, int>(db => db.SplitPaymentApprovalDetail.CountAsync(d => d.TempSplitReceiptId == id)));
-            Assert.Equal("successful", await Confirm("SP-R1"));
+            Assert.Equal(("Validated successfully", 1, 0), (validated.Message, request.CountOfChecked, request.CountOfAuthorized));
+            Assert.Equal("The approval was successful", (await Authorize(id, "split-authorizer@example.org", "Authorizer")).Message);
+
+            var rejected = await Authorize(rejectedId, "split-authorizer@example.org", "Authorizer", approve: false);
+            request = await In<ApplicationDbContext, TempSplitReceipt>(db => db.TempSplitReceipt.SingleAsync(t => t.Id == rejectedId));
+            Assert.Equal(("Approved successfully", false, 5, 1), (rejected.Message, request.IsApproved, request.StatusId, request.CountOfAuthorized));
+            Assert.Equal("successful", await Confirm("SP-R2"));
         }
 
         [Fact]

@@ -161,7 +161,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         }
 
         /// <summary>
-        /// Calls an outside service with the given method and reads its reply as
+        /// Sends a GET to an outside service, whatever verb is passed, and reads its reply as
         /// ExternalApiResponse.
         /// </summary>
         private async Task<ExternalApiResponse> ExternalApiCallAsync(string url, HttpVerbEnum verb)

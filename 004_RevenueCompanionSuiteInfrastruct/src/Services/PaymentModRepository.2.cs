@@ -197,15 +197,15 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     };
                     await _context.PaymentApprovalDetail.AddAsync(paymentApprovalDetail2);
                     await _context.SaveChangesAsync();
-                    // For an approval that is not final, the counter and status stay as they are.
-                    // Only the approval detail row is added and the payment is saved as it is.
+                    // Every authorizer action on this path is counted, so a later approval can
+                    // reach the required number. The status stays as it is unless this rejects.
                     int rejApprovedCounter = payment.CountOfAuthorized + 1;
+                    payment.CountOfAuthorized = rejApprovedCounter;
                     if (!model.IsApproved)
                     {
                         // A rejection still counts as an authorizer action. StatusId 5 marks the
                         // request as rejected, and the rejecting user is stored.
                         payment.IsApproved = false;
-                        payment.CountOfAuthorized = rejApprovedCounter;
                         payment.StatusId = 5;
                         payment.RejectedCounter = payment.RejectedCounter + 1;
                         payment.RejectedBy = _authenticatedUserService.UserId;

@@ -209,8 +209,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         await _context.SplitPaymentApprovalDetail.AddAsync(approvalProcess);
                         await _context.SaveChangesAsync();
 
-                        var counter = request.CountOfAuthorized + 1;
-                        request.CountOfAuthorized = counter;
+                        var counter = request.CountOfChecked + 1;
+                        request.CountOfChecked = counter;
                         _context.TempSplitReceipt.Update(request);
                         await _context.SaveChangesAsync();
                         await transaction.CommitAsync();

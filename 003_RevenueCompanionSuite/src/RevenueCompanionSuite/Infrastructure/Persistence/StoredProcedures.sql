@@ -2,7 +2,7 @@
 -- functions returning the rows the code reads, the stored procedures the program calls.
 -- It runs at start, after each context's tables are created.
 
--- Credit notes (issue 4): Sp_Dashboard and Sp_CreditNote, which CreditNoteRepository calls.
+-- Credit notes: Sp_Dashboard and Sp_CreditNote, which CreditNoteRepository calls.
 -- The names of the users are in the Identity database, which these functions cannot reach, so
 -- they give user ids. Parameters are named with the function's name, as columns share them.
 
@@ -86,7 +86,7 @@ language sql as $$
     where d."CreditNoteId" = sp_creditnote."CreditNoteRequestId"
 $$;
 
--- TCC modification (issue 7): Sp_TCCModification, which TCCModRepository calls.
+-- TCC modification: Sp_TCCModification, which TCCModRepository calls.
 
 -- ActionType 1: the certificate changes still in their approval that the role acts on (a
 -- validator those waiting for their checkers, an authorizer those waiting for their authorizers,
@@ -145,7 +145,7 @@ language sql as $$
     where Sp_PayerModification."ActionType" = 3 and d."PayerId" = Sp_PayerModification."PayerId"
 $$;
 
--- Payment modification (issue 6): Sp_PaymentModification, which PaymentModRepository calls.
+-- Payment modification: Sp_PaymentModification, which PaymentModRepository calls.
 
 -- ActionType 1: the payment changes still in their approval that the role acts on (a validator
 -- those waiting for their checkers, an authorizer those waiting for their authorizers, any other
@@ -178,7 +178,7 @@ language sql as $$
     where d."PaymentId" = sp_paymentmodification."PaymentId"
 $$;
 
--- Payment normalisation (issue 5): Sp_Normalization, which NormalizationRepository's request list
+-- Payment normalisation: Sp_Normalization, which NormalizationRepository's request list
 -- calls, and Sp_AutoReconcileNormalizedPayment, which it runs on the payment normalisation
 -- database (ModuleCode:PaymentNormalisationsConnection) before listing the agent payers' requests;
 -- the part between the two lines naming that database runs there too.
@@ -220,7 +220,7 @@ end
 $$;
 -- On the payment normalisation database:
 
--- Payment splitting (issue 12): Sp_PaymentSplitting, which PaymentSplittingRepository calls.
+-- Payment splitting: Sp_PaymentSplitting, which PaymentSplittingRepository calls.
 -- ActionType 1 (and 4): the merchant's splits awaiting approval, parents only (a rejected one,
 -- IsApproved false, is left out; an approved one has left the table). ActionType 2: the same for
 -- the one split "Id". Role, user, rank and module come with each call and do not narrow the list;

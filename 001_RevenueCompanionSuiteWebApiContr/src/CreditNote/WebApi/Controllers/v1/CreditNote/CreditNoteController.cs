@@ -124,7 +124,7 @@ public class CreditNoteController : ControllerBase
     {
 
         var response = await _repo.GetList(IsDeletedFilter);
-        var data = response?.Data;
+        var data = response.Data;
 
         Response<List<CreditNoteResponseDTO>> rs = new Response<List<CreditNoteResponseDTO>>();
         List<CreditNoteResponseDTO> res = new List<CreditNoteResponseDTO>();
