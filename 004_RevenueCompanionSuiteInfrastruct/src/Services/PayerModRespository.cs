@@ -152,7 +152,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         {
 
             int moduleId = GetModuleId();
-            var data = _context.Payer.Where(p => p.StatusId == (int)StatusCode.Approved && (p.NoOfCheckersRequired <
+            var data = _context.Payer.Where(p => p.StatusId == (int)StatusCode.Approved && (p.NoOfCheckersRequired <=
              p.CountOfChecked) && p.AssignedTo.Equals(_authenticatedUserService.UserId)).Select(p => new PayerDTO
              {
                  PayerId = p.PayerId,

@@ -121,7 +121,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     return ApplicationConstants.FailureMessage<string>(402, "PayerId required");
                 }
 
-                var data = await _context.Payer.Where(x => x.ExternalPayerId == payer.PayerId).OrderByDescending(x => x.ExternalPayerId).FirstOrDefaultAsync();
+                var data = await _context.Payer.Where(x => x.ExternalPayerId == payer.PayerId && x.StatusId != 4 && x.StatusId != 5).OrderByDescending(x => x.ExternalPayerId).FirstOrDefaultAsync();
 
                 if (payer.ExistingData.BankBranchId == 0)
                 {
