@@ -201,18 +201,20 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 create.ModifiedField = string.Join("+", editedDetails.ToArray());
                 create.ModifiedDetails = JsonSerializer.Serialize(editProps);
               
+                using var transaction = _context.Database.BeginTransaction();
                 await _context.Payer.AddAsync(create);
                 var cnt = await _context.SaveChangesAsync();
                 // A zero save count returns a default response without a message.
                 if (cnt > 0){
 
-                    if (payer.Document.DocumentFile != null){
+                    if (payer.Document?.DocumentFile != null){
                        
 
                         var doc = new PayerDocument();
                         // PayerId is only filled in by the first SaveChangesAsync, so the document
                         // has to be added after the payer row is saved. If the document save
-                        // fails, the payer row stays saved and the catch reports an error.
+                        // fails, the transaction is not committed, so the payer row is not kept
+                        // and the catch reports an error.
                         doc.PayerId = create.PayerId;
                         doc.DocumentFile = payer.Document.DocumentFile;
                         doc.DocumentName = payer.Document.DocumentName;
@@ -222,13 +224,14 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         await _context.SaveChangesAsync();
                     } 
                     
+                    await transaction.CommitAsync();
                     return new Response<string>{ Succeeded = true,  Message = "Record save successfully" };
                 }
                 return new Response<string>();
             } catch (Exception e) {
                 // Any failure, including a database error, is returned to the caller as a failed
                 // response carrying the exception message.
-                Log.Error(e.Message, "An error has occurred on CreatePayerModifyRecord");
+                Log.Error(e, "An error has occurred on CreatePayerModifyRecord");
                 return new Response<string>{ Succeeded = false,  Message = $"{e.Message}" };
             }
         }      

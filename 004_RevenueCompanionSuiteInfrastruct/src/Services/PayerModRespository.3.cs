@@ -37,7 +37,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var user = _authenticatedUserService.UserId;
                 var findUser = _indentitycontext.Users.FirstOrDefault(i => user == i.Id);
                 // If no identity user matches the id, findUser is null and this throws; the catch
-                // below then returns null instead of a response wrapper.
+                // below then returns a failed response.
                 var fullName = findUser.FirstName + " " + findUser.LastName;
                 var role = _authenticatedUserService.RoleName;
 
@@ -105,10 +105,10 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             }
             catch (Exception ex)
             {
-                // Callers receive null on any failure, so they must check for it rather than
-                // expect an empty wrapper.
+                // Any failure is returned to the caller as a failed response carrying the
+                // exception message.
                 Log.Error(ex, "Error occurred while performing operation");
-                return null;
+                return ApplicationConstants.FailureMessage<object>(500, ex.Message);
             }
         }
 
@@ -133,7 +133,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             catch (Exception ex)
             {
                 Log.Error(ex, "Error occurred while performing operation");
-                return null;
+                throw;
             }
         }
 

@@ -30,7 +30,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             {
                 var user = _authenticatedUserService.UserId;
                 // FirstOrDefault yields null when no user row matches the id, and the next line
-                // then throws; the catch turns that into a null result.
+                // then throws; the catch turns that into a failed response.
                 var userd = _indentitycontext.Users.Where(i=>user == i.Id).FirstOrDefault();
                 string teamMember = userd.FirstName + " " + userd.LastName; 
                 var roleName = _authenticatedUserService.RoleName;
@@ -67,7 +67,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             catch (Exception ex)
             {
                 Serilog.Log.Error(ex, $"Error occurred while performing operation");
-                return null;
+                return FailureMessage<object>(500, ex.Message);
             }
             
         }
@@ -112,7 +112,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             catch (Exception ex)
             {
                 Serilog.Log.Error(ex, $"Error occurred while performing operation");
-                return null;
+                return FailureMessage<object>(500, ex.Message);
             }
             
         }

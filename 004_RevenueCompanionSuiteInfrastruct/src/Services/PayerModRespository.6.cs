@@ -29,7 +29,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 string user = _authenticatedUserService.UserId;
                 var admin = _indentitycontext.Users.FirstOrDefault(i => user == i.Id);
                 // If no identity user matches the id, admin is null and this throws; the catch
-                // then logs it and null is returned.
+                // then logs it and returns a failed response.
                 string currentUserFullName = admin.FirstName + " " + admin.LastName;
                 string currentUserRoleName = _authenticatedUserService.RoleName;
                 var resultValue = new List<object>();
@@ -90,8 +90,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             catch (Exception ex)
             {
                 Log.Error(ex, $"Error occurred while performing operation");
-                // Callers get null on any failure, not an empty success message.
-                return null;
+                // Callers get a failed response on any failure, not an empty success message.
+                return ApplicationConstants.FailureMessage<object>(500, ex.Message);
             }
         }
 

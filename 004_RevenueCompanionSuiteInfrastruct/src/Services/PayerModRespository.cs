@@ -84,7 +84,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             catch (Exception ex)
             {
                 Serilog.Log.Error(ex, $"Error occurred while performing operation: ValidatePayer Endpoint");
-                return null;
+                return ApplicationConstants.FailureMessage<string>(500, ex.Message);
             }
 
         }

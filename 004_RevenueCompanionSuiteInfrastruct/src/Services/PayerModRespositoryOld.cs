@@ -286,7 +286,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             catch (Exception errors)
             {
                 Log.Error(errors, "Error occurred while performing operation");
-                return null;
+                return ApplicationConstants.FailureMessage<List<PayerListDTO>>(500, errors.Message);
             }
 
         }
