@@ -309,9 +309,9 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     {
                         return ApplicationConstants.AlreadyExistMessage("You can't authorize this request, it has to be validated first!");
                     }
-                    if (payer.IsApproved.Equals(true))
+                    if (payer.IsApproved.Equals(true) || payer.StatusId.Equals(5))
                     {
-                        if (payer.StatusId.Equals(4))
+                        if (payer.StatusId.Equals(4) || payer.StatusId.Equals(5))
                         {
                             return ApplicationConstants.AlreadyExistMessage("Approval can't be processed, The Payer authorization request has completed its approval life cycle");
                         }
