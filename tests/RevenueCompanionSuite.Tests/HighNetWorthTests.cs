@@ -101,11 +101,13 @@ namespace RevenueCompanionSuite.Tests
 
             var (status, reply) = await Reply(await client.PostAsJsonAsync(Api + "create-highNetWorth-Individuals", new[]
             {
+                // PostgreSQL refuses the NUL in this first name, and that item alone is not saved.
+                new { TaxPayerReferenceNumber = "CR-0", MinimumIncome = 5000000m, TaxPayerUtin = "U-CR-0", TaxPayerName = "Nul\0led" },
                 new { TaxPayerReferenceNumber = "CR-1", MinimumIncome = 6000000m, TaxPayerUtin = "U-CR-1", TaxPayerName = "Chidi" },
                 new { TaxPayerReferenceNumber = "CR-2", MinimumIncome = 8000000m, TaxPayerUtin = "U-CR-2", TaxPayerName = "Bisi" }
             }));
             Assert.Equal(HttpStatusCode.OK, status);
-            Assert.Equal("2 records processed successfully out of 2 records sent", (string)reply["message"]);
+            Assert.Equal("2 records processed successfully out of 3 records sent", (string)reply["message"]);
             var rows = await InDb(db => db.HighNetworthRequest.Where(r => r.TaxPayerReferenceNumber.StartsWith("CR-")).OrderBy(r => r.TaxPayerReferenceNumber).ToListAsync());
             Assert.Equal(new[] { 6000000m, 8000000m }, rows.Select(r => r.MinimumIncome));
             Assert.All(rows, r => Assert.Equal((makerId, "M001", 2, 1, (bool?)null, true), (r.CreatedBy, r.MerchantCode, r.NoOfCheckersRequired, r.NoOfAuthorizersRequired, r.IsApproved, r.IsValid)));
@@ -203,6 +205,8 @@ namespace RevenueCompanionSuite.Tests
             var (status, reply) = await Act(first, id, false);
             Assert.Equal((HttpStatusCode.OK, "Successfully disapproved"), (status, (string)reply["data"]));
             Assert.Empty(await References(second, "GetAllHighNetWorthIndividualForApproval?" + Only("taxPayerReferenceNumber", "DS-")));
+            (status, _) = await Act(second, id, true);
+            Assert.Equal((HttpStatusCode.Conflict, 0), (status, (await InDb(db => db.HighNetworthRequest.AsNoTracking().SingleAsync(r => r.HighNetWorthId == id))).CountOfChecked));
         }
 
         [Fact]

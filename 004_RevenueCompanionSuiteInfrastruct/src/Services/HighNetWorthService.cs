@@ -108,6 +108,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     }
                     catch(Exception ex)
                     {
+                        // The failed item is let go, so the next item's save does not retry it.
+                        _context.Entry(subRequest).State = EntityState.Detached;
                         Log.Error(ex, $"Error occured while creating HNI request for {JsonConvert.SerializeObject(item)}");
                     }                   
                 }
@@ -288,9 +290,13 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 try
                 {
                     var hni = await _context.HighNetworthRequest.FirstOrDefaultAsync(x => x.HighNetWorthId == request.HightNetworthId);
-                    // Only a completed approval (true) blocks further action. Both null (pending)
-                    // and false fall through to the role branches.
-                    if (hni.IsApproved.GetValueOrDefault())
+                    if (hni == null)
+                    {
+                        return ApplicationConstants.NotFoundMessage("This record was not found in our system");
+                    }
+                    // A completed approval (true) or a disapproval (false) blocks further action;
+                    // only a pending request (null) falls through to the role branches.
+                    if (hni.IsApproved.HasValue)
                     {
                         return ApplicationConstants.AlreadyExistMessage("Disapproval cannot be processed, This High NetWorth request has completed its approval life cycle");
                     }
