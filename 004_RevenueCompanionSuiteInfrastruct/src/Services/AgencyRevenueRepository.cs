@@ -207,7 +207,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     }
                     else
                     {
-                        return ApplicationConstants.SuccessMessage("Agency was deletion was unsuccessful");
+                        return ApplicationConstants.FailureMessage("Agency was deletion was unsuccessful");
                     }
                 }
                 else
@@ -251,7 +251,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     }
                     else
                     {
-                        return ApplicationConstants.SuccessMessage("Agency was deletion was unsuccessful");
+                        return ApplicationConstants.FailureMessage("Agency restore was unsuccessful");
                     }
                 }
                 else
@@ -629,7 +629,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     }
                     else
                     {
-                        return ApplicationConstants.SuccessMessage("Revenue was deletion was unsuccessful");
+                        return ApplicationConstants.FailureMessage("Revenue was deletion was unsuccessful");
                     }
                 }
                 else
@@ -668,7 +668,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     }
                     else
                     {
-                        return ApplicationConstants.SuccessMessage("Revenue was restore was unsuccessful");
+                        return ApplicationConstants.FailureMessage("Revenue was restore was unsuccessful");
                     }
                 }
                 else
