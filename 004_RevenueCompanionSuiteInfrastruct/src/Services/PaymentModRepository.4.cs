@@ -22,8 +22,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
     {
         /// <summary>
         /// Stages a change to a central bank account record (bank, account name or number) instead
-        /// of editing it in place; only fields that differ from the submitted values are kept in
-        /// the staged row.
+        /// of editing it in place; only fields that differ from the submitted existing record are
+        /// kept in the staged row.
         /// </summary>
         public async Task<Response<string>> CreateCentralBankModifyRecord(ModifyStagingRecordDTO paymentModify) {
             Response<string> res = new Response<string>();
@@ -37,16 +37,16 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                                   select new { m.Code, m.ModuleId, c.ModuleApprovalId, c.NoOfAuthorizersRequired, c.NoOfCheckersRequired, c.IsApprovalSequence }).FirstOrDefaultAsync();
                 if (ModuleSetingApproval == null)
                     return ApplicationConstants.FailureMessage("Approval Setting not configured for this app module");
-                // The existing values are read back from the same ModifyRecord that supplies the
-                // new values, so each comparison below is made against itself.
+                // The existing values are read from the submitted ExistingRecord, and each
+                // ModifyRecord value below is compared against them.
                 dynamic existing = new ExpandoObject();
                 dynamic modified = new ExpandoObject();
                 CentralBankModifierStaging newRecord = new CentralBankModifierStaging();
-                existing.RevenueName = paymentModify.ModifyRecord.RevenueName;
-                existing.BankCode = paymentModify.ModifyRecord.BankCode;
-                existing.BankName = paymentModify.ModifyRecord.BankName;
-                existing.AccountName = paymentModify.ModifyRecord.AccountName;
-                existing.AccountNumber = paymentModify.ModifyRecord.AccountNumber;
+                existing.RevenueName = paymentModify.ExistingRecord.RevenueName;
+                existing.BankCode = paymentModify.ExistingRecord.BankCode;
+                existing.BankName = paymentModify.ExistingRecord.BankName;
+                existing.AccountName = paymentModify.ExistingRecord.AccountName;
+                existing.AccountNumber = paymentModify.ExistingRecord.AccountNumber;
                 // Existing values are serialized before any comparison so the staged row always
                 // carries the pre-change snapshot as JSON.
                 newRecord.ExistingDetails = JsonSerializer.Serialize(existing);

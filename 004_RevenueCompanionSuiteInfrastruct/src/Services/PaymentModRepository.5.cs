@@ -51,9 +51,9 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 }
 
                 // A local row blocks modification unless its status is Authorized or
-                // WaitingAuthorization; any other status, including pending ones, counts as a
+                // Rejected; any other status, including pending ones, counts as a
                 // request still in process. This runs synchronously with Any rather than AnyAsync.
-                var paymentcheck = _context.Payment.Any(x => x.PaymentRefNo == paymentRefNo && (x.StatusId != (int)ApprovalStatus.Authorized && x.StatusId != (int)ApprovalStatus.WaitingAuthorization));
+                var paymentcheck = _context.Payment.Any(x => x.PaymentRefNo == paymentRefNo && (x.StatusId != (int)ApprovalStatus.Authorized && x.StatusId != (int)ApprovalStatus.Rejected));
                 if (paymentcheck)
                 {
                     response.StatusId = (int)StatusCodes.SYSTEM_ERROR;
@@ -127,7 +127,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 // Same in-process rule as SearchPayment, but this method never checks the module
                 // approval setup first, so a CSV import can proceed without an approval
                 // configuration.
-                var paymentcheck = _context.Payment.Any(x => x.PaymentRefNo == paymentId && (x.StatusId != (int)ApprovalStatus.Authorized && x.StatusId != (int)ApprovalStatus.WaitingAuthorization));
+                var paymentcheck = _context.Payment.Any(x => x.PaymentRefNo == paymentId && (x.StatusId != (int)ApprovalStatus.Authorized && x.StatusId != (int)ApprovalStatus.Rejected));
                 if (paymentcheck)
                 {
                     return new Response<object>()

@@ -1,10 +1,11 @@
 namespace RevenueCompanionSuite.Application.DTOs.Modification
 {
     /// <summary>
-    /// A change to a central bank account record.
+    /// A change to a central bank account record: the record as it stands and as changed.
     /// </summary>
     public class ModifyStagingRecordDTO
     {
+        public CentralBankRecord ExistingRecord { get; set; }
         public CentralBankRecord ModifyRecord { get; set; }
     }
 
