@@ -214,7 +214,7 @@ namespace RevenueCompanionSuite.Tests
         public async Task PaymentApproval_rejects_only_with_a_remark_and_names_an_unknown_change()
         {
             await Seed("PM-R1");
-            var paymentId = await AddChange("PM-R1", statusId: 2);
+            var paymentId = await AddChange("PM-R1", statusId: 2, p => p.NoOfAuthorizersRequired = 2);
             var authorizer = await _program.SignedInClient("pm-authorizer3@example.org", "Authorizer");
 
             Assert.Equal("Comment must be provided to complete this action",
@@ -223,6 +223,9 @@ namespace RevenueCompanionSuite.Tests
             var payment = await Change(paymentId);
             Assert.Equal((5, false, 1, "Not the payer"), (payment.StatusId, payment.IsApproved, payment.RejectedCounter,
                 (await InDb(db => db.PaymentApprovalDetail.SingleAsync(d => d.PaymentId == paymentId))).Comment));
+            Assert.Contains(paymentId, (await Get(authorizer, "GetRejectedPaymentRequest"))["data"].Select(p => (string)p["paymentId"]));
+            var (refused, _) = await Post(authorizer, "PaymentApproval", new { PaymentId = paymentId, IsApproved = true });
+            Assert.Equal((HttpStatusCode.Conflict, 5, "ADA OBI"), (refused, (await Change(paymentId)).StatusId, (string)(await HeldPayment("PM-R1"))["payerName"]));
             var (status, unknown) = await Post(authorizer, "PaymentApproval", new { PaymentId = "no-such-change", IsApproved = true });
             Assert.Equal((HttpStatusCode.BadRequest, "Invalid payment id no-such-change provided"), (status, (string)unknown["message"]));
         }

@@ -45,8 +45,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     if (payment is null)
                         return ApplicationConstants.FailureMessage($"Invalid payment id {model.PaymentId} provided");
                     // StatusId 4 with IsApproved set is the completed state written by the final
-                    // approval below.
-                    if (payment.IsApproved == true && payment.StatusId == 4)
+                    // approval below, and StatusId 5 the rejected state written by a rejection.
+                    if ((payment.IsApproved == true && payment.StatusId == 4) || payment.StatusId == 5)
                     {
                         return ApplicationConstants.AlreadyExistMessage("Approval can't be processed, The payment authorization request has completed its approval life cycle");
                     }
@@ -131,7 +131,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
                         // The payment service has already applied the modification at this point.
                         // A later rollback undoes only the local rows.
-                        if (apiResponse.Succeeded)
+                        if (apiResponse is not null && apiResponse.Succeeded)
                         {
                             //Create log ====
                             var paymentApprovalDetail = new PaymentApprovalDetail
@@ -203,10 +203,12 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     payment.CountOfAuthorized = rejApprovedCounter;
                     if (!model.IsApproved)
                     {
-                        // A rejection still counts as an authorizer action. StatusId 5 marks the
-                        // request as rejected, and the rejecting user is stored.
+                        // A rejection still counts as an authorizer action. StatusId 5 and the
+                        // Rejected approval state mark the request as rejected, and the rejecting
+                        // user is stored.
                         payment.IsApproved = false;
                         payment.StatusId = 5;
+                        payment.PaymentApprovalState = PaymentApprovalState.Rejected;
                         payment.RejectedCounter = payment.RejectedCounter + 1;
                         payment.RejectedBy = _authenticatedUserService.UserId;
                     }
@@ -279,8 +281,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             catch (Exception ex)
             {
                 Log.Error(ex, $"Error occured while performing operation: ValidatePayment Endpoint");
-                // On any exception callers receive null, not a failure response.
-                return null;
+                // On any exception callers receive a failure response.
+                return ApplicationConstants.FailureMessage<string>(500, "An error occured while processing your request, please try again.");
             }
         }
 
@@ -370,7 +372,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         public async Task<object> GetRejectedPaymentRequest()
         {
             // The list is selected by approval state only. Rejections in the approval method set
-            // StatusId 5, not this state.
+            // this state along with StatusId 5.
             var result = await _context.Payment.Where(x => x.PaymentApprovalState == PaymentApprovalState.Rejected).ToListAsync();
             return ApplicationConstants.SuccessMessage($"{result.Count} pending payment rejected record(s) pulled successfully", result);
         }
