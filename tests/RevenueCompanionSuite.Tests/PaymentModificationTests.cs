@@ -180,6 +180,7 @@ namespace RevenueCompanionSuite.Tests
         [Fact]
         public async Task With_two_authorizers_required_the_second_approval_completes_the_change()
         {
+            await ModificationModule();
             await Seed("PM-A3");
             var paymentId = await AddChange("PM-A3", statusId: 2, p => (p.NoOfAuthorizersRequired, p.CountOfChecked) = (2, 1));
             var first = await _program.SignedInClient("pm-first-authorizer@example.org", "Authorizer");
@@ -188,6 +189,8 @@ namespace RevenueCompanionSuite.Tests
             await Post(first, "PaymentApproval", new { PaymentId = paymentId, IsApproved = true, Remark = "Right payer" });
             var payment = await Change(paymentId);
             Assert.Equal((2, 1, "ADA OBI"), (payment.StatusId, payment.CountOfAuthorized, (string)(await HeldPayment("PM-A3"))["payerName"]));
+            Assert.DoesNotContain(paymentId, (await Get(first, "GetPaymentList"))["data"].Select(p => (string)p["paymentId"]));
+            Assert.Contains(paymentId, (await Get(second, "GetPaymentList"))["data"].Select(p => (string)p["paymentId"]));
             var (_, approved) = await Post(second, "PaymentApproval", new { PaymentId = paymentId, IsApproved = true });
             Assert.Equal("Approval was successfully performed", (string)approved["message"]);
             payment = await Change(paymentId);
@@ -233,13 +236,17 @@ namespace RevenueCompanionSuite.Tests
         [Fact]
         public async Task Payment_list_approval_details_and_modified_record_show_a_change()
         {
-            await ModificationModule();
+            var config = await ModificationModule();
             var paymentId = await AddChange("PM-L1", statusId: 1);
             var authorizedId = await AddChange("PM-L2", statusId: 4);
             await InDb(db => Task.FromResult(db.PaymentDocument.Add(new PaymentDocument { PaymentId = paymentId, DocumentName = "deed.pdf" })));
             var validator = await _program.SignedInClient("pm-lister@example.org", "Validator");
 
+            // Listed while the modification module has no approval setting.
+            Task<int> MoveConfig(int moduleId) => InDb(db => db.ModuleApprovalConfig.Where(c => c.ModuleApprovalId == config.ModuleApprovalId).ExecuteUpdateAsync(c => c.SetProperty(x => x.ModuleId, moduleId)));
+            await MoveConfig(0);
             var list = (await Get(validator, "GetPaymentList"))["data"].Select(p => (string)p["paymentId"]).ToList();
+            await MoveConfig(config.ModuleId);
             Assert.Contains(paymentId, list);
             Assert.DoesNotContain(authorizedId, list);
             await Post(validator, "ValidatePayment", new { PaymentId = paymentId, Comment = "Looks right" });

@@ -23,12 +23,12 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         {
             var moduleCode = _modulecode.Modification;
             // Inner join keeps only approval settings whose ModuleId exists in Module, and the
-            // first match by Code wins if several share it. FirstOrDefault yields null when
-            // nothing matches, so reading ModuleId then throws NullReferenceException. Only
-            // ModuleId is read from the projected fields.
+            // first match by Code wins if several share it. A module with no approval setting
+            // gives no joined row, so its id is then read from Module itself. Only ModuleId is
+            // read from the projected fields.
             return _context.ModuleApprovalConfig.Join(_context.Module,c=>c.ModuleId,m=>m.ModuleId,
                 (c,m)=>new{m.Code,m.ModuleId,c.ModuleApprovalId,c.NoOfAuthorizersRequired,c.NoOfCheckersRequired,c.IsApprovalSequence})
-                .FirstOrDefault(c=>c.Code==moduleCode).ModuleId;
+                .FirstOrDefault(c=>c.Code==moduleCode)?.ModuleId ?? _context.Module.First(m=>m.Code==moduleCode).ModuleId;
         }
     }
 }

@@ -316,7 +316,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 parameters.Add("@UserId", _authenticatedUserService.UserId);
 
                 // RankId must parse as an int. Otherwise the FormatException is caught below and
-                // null is returned.
+                // a failure response is returned.
                 parameters.Add("@UserRankId", int.Parse(_authenticatedUserService.RankId));
 
                 parameters.Add("@ModuleId", moduleId);
@@ -362,15 +362,14 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     }
                 }
 
-                // The response holds the full ActionType 1 list.
-                return ApplicationConstants.SuccessMessage(response, "List retrieved");
+                // The response holds the payments the current user has not already acted on.
+                return ApplicationConstants.SuccessMessage(result, "List retrieved");
             }
             catch (Exception e)
             {
                 Log.Error(e, "Error occured while performing operation");
-                // Errors here are logged and null is returned, not rethrown, so callers must
-                // handle a null response.
-                return null;
+                // Errors here are logged and returned as a failure response, not rethrown.
+                return ApplicationConstants.FailureMessage<List<PaymentListDTO>>(500, "An error occured while processing your request, please try again.");
             }
         }
 
