@@ -180,6 +180,7 @@ namespace RevenueCompanionSuite.Tests
         [Fact]
         public async Task With_two_authorizers_required_the_second_approval_completes_the_change()
         {
+            await ModificationModule();
             await Seed("PM-A3");
             var paymentId = await AddChange("PM-A3", statusId: 2, p => (p.NoOfAuthorizersRequired, p.CountOfChecked) = (2, 1));
             var first = await _program.SignedInClient("pm-first-authorizer@example.org", "Authorizer");
@@ -188,6 +189,8 @@ namespace RevenueCompanionSuite.Tests
             await Post(first, "PaymentApproval", new { PaymentId = paymentId, IsApproved = true, Remark = "Right payer" });
             var payment = await Change(paymentId);
             Assert.Equal((2, 1, "ADA OBI"), (payment.StatusId, payment.CountOfAuthorized, (string)(await HeldPayment("PM-A3"))["payerName"]));
+            Assert.DoesNotContain(paymentId, (await Get(first, "GetPaymentList"))["data"].Select(p => (string)p["paymentId"]));
+            Assert.Contains(paymentId, (await Get(second, "GetPaymentList"))["data"].Select(p => (string)p["paymentId"]));
             var (_, approved) = await Post(second, "PaymentApproval", new { PaymentId = paymentId, IsApproved = true });
             Assert.Equal("Approval was successfully performed", (string)approved["message"]);
             payment = await Change(paymentId);
@@ -214,7 +217,7 @@ namespace RevenueCompanionSuite.Tests
         public async Task PaymentApproval_rejects_only_with_a_remark_and_names_an_unknown_change()
         {
             await Seed("PM-R1");
-            var paymentId = await AddChange("PM-R1", statusId: 2);
+            var paymentId = await AddChange("PM-R1", statusId: 2, p => p.NoOfAuthorizersRequired = 2);
             var authorizer = await _program.SignedInClient("pm-authorizer3@example.org", "Authorizer");
 
             Assert.Equal("Comment must be provided to complete this action",
@@ -223,6 +226,9 @@ namespace RevenueCompanionSuite.Tests
             var payment = await Change(paymentId);
             Assert.Equal((5, false, 1, "Not the payer"), (payment.StatusId, payment.IsApproved, payment.RejectedCounter,
                 (await InDb(db => db.PaymentApprovalDetail.SingleAsync(d => d.PaymentId == paymentId))).Comment));
+            Assert.Contains(paymentId, (await Get(authorizer, "GetRejectedPaymentRequest"))["data"].Select(p => (string)p["paymentId"]));
+            var (refused, _) = await Post(authorizer, "PaymentApproval", new { PaymentId = paymentId, IsApproved = true });
+            Assert.Equal((HttpStatusCode.Conflict, 5, "ADA OBI"), (refused, (await Change(paymentId)).StatusId, (string)(await HeldPayment("PM-R1"))["payerName"]));
             var (status, unknown) = await Post(authorizer, "PaymentApproval", new { PaymentId = "no-such-change", IsApproved = true });
             Assert.Equal((HttpStatusCode.BadRequest, "Invalid payment id no-such-change provided"), (status, (string)unknown["message"]));
         }
@@ -230,13 +236,17 @@ namespace RevenueCompanionSuite.Tests
         [Fact]
         public async Task Payment_list_approval_details_and_modified_record_show_a_change()
         {
-            await ModificationModule();
+            var config = await ModificationModule();
             var paymentId = await AddChange("PM-L1", statusId: 1);
             var authorizedId = await AddChange("PM-L2", statusId: 4);
             await InDb(db => Task.FromResult(db.PaymentDocument.Add(new PaymentDocument { PaymentId = paymentId, DocumentName = "deed.pdf" })));
             var validator = await _program.SignedInClient("pm-lister@example.org", "Validator");
 
+            // Listed while the modification module has no approval setting.
+            Task<int> MoveConfig(int moduleId) => InDb(db => db.ModuleApprovalConfig.Where(c => c.ModuleApprovalId == config.ModuleApprovalId).ExecuteUpdateAsync(c => c.SetProperty(x => x.ModuleId, moduleId)));
+            await MoveConfig(0);
             var list = (await Get(validator, "GetPaymentList"))["data"].Select(p => (string)p["paymentId"]).ToList();
+            await MoveConfig(config.ModuleId);
             Assert.Contains(paymentId, list);
             Assert.DoesNotContain(authorizedId, list);
             await Post(validator, "ValidatePayment", new { PaymentId = paymentId, Comment = "Looks right" });
