@@ -155,6 +155,7 @@ namespace RevenueCompanionSuite.Tests
             await PutPayment("SP-R1");
             await PutPayment("SP-R2");
             var (_, id) = await Split("SP-R1");
+            await Configure(authorizers: 2);
             var (_, rejectedId) = await Split("SP-R2");
 
             var validated = await Authorize(id, "split-checker@example.org", "Checker");
@@ -165,6 +166,7 @@ namespace RevenueCompanionSuite.Tests
             var rejected = await Authorize(rejectedId, "split-authorizer@example.org", "Authorizer", approve: false);
             request = await In<ApplicationDbContext, TempSplitReceipt>(db => db.TempSplitReceipt.SingleAsync(t => t.Id == rejectedId));
             Assert.Equal(("Approved successfully", false, 5, 1), (rejected.Message, request.IsApproved, request.StatusId, request.CountOfAuthorized));
+            Assert.Equal("The approval cannot be processed, The request has been rejected.", (await Authorize(rejectedId, "split-authorizer-2@example.org", "Authorizer")).Message);
             Assert.Equal("successful", await Confirm("SP-R2"));
         }
 
@@ -181,6 +183,7 @@ namespace RevenueCompanionSuite.Tests
             var waiting = await _program.Send(new GetChildSplitQueryQuery { ParentId = id, filter = SplitPaymentTable.TempSplitPayment }, authorizer, "Authorizer");
             Assert.Equal(("SP-Q1", "400 600"), (waiting.Data.Parent.PaymentRefNo, string.Join(" ", waiting.Data.Children.Select(c => c.AmountPaid).Order())));
             await Authorize(id, authorizer, "Authorizer");
+            Assert.Equal("The approval cannot be processed, You have already acted on this request.", (await Authorize(id, authorizer, "Authorizer")).Message);
             pending = await _program.Send(new GetSplitPaymentPendingApprovalQuery(), authorizer, "Authorizer");
             Assert.DoesNotContain(pending.Data, p => p.Id == id);
 

@@ -191,6 +191,10 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         if (request.StatusId == 4)
                             return ApplicationConstants.AlreadyExistMessage<string>(string.Empty, "The approval cannot be processed, The request has completed its approval life cycle.");
                     }
+                    if (request.IsApproved == false)
+                        return ApplicationConstants.AlreadyExistMessage<string>(string.Empty, "The approval cannot be processed, The request has been rejected.");
+                    if (await _context.SplitPaymentApprovalDetail.AnyAsync(x => x.TempSplitReceiptId == requestId && x.UserId == _authenticatedUser.UserId))
+                        return ApplicationConstants.AlreadyExistMessage<string>(string.Empty, "The approval cannot be processed, You have already acted on this request.");
                     if (_authenticatedUser.RoleName == Enum.GetName(typeof(Roles), Roles.Checker))
                     {
                         var  approvalProcess = new SplitPaymentApprovalDetail()
