@@ -128,6 +128,7 @@ namespace RevenueCompanionSuite.Tests
             var (message, id) = await Split("SP-A2", second: 300);
 
             Assert.Equal(("The splitted Amount is not equal to total paid amount", null), (message, id));
+            Assert.Equal(message, (await Split("SP-A2", second: 399.6m)).Message);
         }
 
         [Fact]

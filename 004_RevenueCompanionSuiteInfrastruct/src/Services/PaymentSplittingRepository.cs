@@ -109,8 +109,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     totalCostArr.Add(Math.Round(x.AmountPaid, 2));
                 });
 
-                if (Math.Round(totalCostArr.Sum()) !=
-                    Math.Round(request.AmountPaid))
+                if (Math.Round(totalCostArr.Sum(), 2) !=
+                    Math.Round(request.AmountPaid, 2))
                     return ApplicationConstants.FailureMessage<bool>(false, "The splitted Amount is not equal to total paid amount");
 
                 var parentRequest = _mapper.Map<TempSplitReceipt>(request);
