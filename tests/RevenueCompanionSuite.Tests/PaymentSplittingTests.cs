@@ -169,6 +169,8 @@ namespace RevenueCompanionSuite.Tests
             Assert.Equal(("Approved successfully", false, 5, 1), (rejected.Message, request.IsApproved, request.StatusId, request.CountOfAuthorized));
             Assert.Equal("The approval cannot be processed, The request has been rejected.", (await Authorize(rejectedId, "split-authorizer-2@example.org", "Authorizer")).Message);
             Assert.Equal("successful", await Confirm("SP-R2"));
+            await Split("SP-R2");
+            Assert.Equal("This payment SP-R2 is pending authorization", await Confirm("SP-R2"));
         }
 
         [Fact]

@@ -339,7 +339,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var isSplitted = await _icmaCollectionContext.CollectionReports.Where(x=>x.IsSplitted == true && x.PaymentRefNumber == paymentRefNo).FirstOrDefaultAsync();
                 if (isSplitted != null)
                     return ApplicationConstants.AlreadyExistMessage<SearchFromReconciliationDTO>(null, $"This payment {paymentRefNo} is already split");
-                var pendingCheckRecord = await _context.TempSplitReceipt.FirstOrDefaultAsync(x => x.PaymentRefNo == paymentRefNo && x.ParentID == null);
+                var pendingCheckRecord = await _context.TempSplitReceipt.OrderByDescending(x => x.CreatedOn).FirstOrDefaultAsync(x => x.PaymentRefNo == paymentRefNo && x.ParentID == null);
                 if (pendingCheckRecord != null)
                 {
                     if (pendingCheckRecord.IsApproved != false)
