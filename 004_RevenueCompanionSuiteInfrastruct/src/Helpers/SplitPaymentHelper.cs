@@ -41,8 +41,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Helpers
                     await _context.SplitReceipt.AddAsync(parentSplitReceipt);
 
                     // The parent is saved on its own first, and children are only copied if that
-                    // save wrote at least one row; a failure after this point leaves the parent
-                    // approved with no children.
+                    // save wrote at least one row; a failure after this point returns false, and
+                    // the caller's transaction (ApprovePayment) then rolls the parent back.
                     if (await _context.SaveChangesAsync() > 0)
                     {
                        var children= await _context.TempSplitReceipt.Where(x => x.ParentID == parentId).ToListAsync();

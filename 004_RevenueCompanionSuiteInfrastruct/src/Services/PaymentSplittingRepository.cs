@@ -649,6 +649,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     splitPayment = await _context.SplitReceipt.Where(x => (x.IsCollectionNotified == false || x.IsCollectionNotified == null) && x.ParentID == null && x.ReceiptNo == receiptNo).OrderByDescending(x => x.CreatedOn).ToListAsync();
                 }
                 var response = new ExternalApiResponse();
+                var notified = false;
                 if (splitPayment.Count > 0)
                 {
                     var toProcess = JsonConvert.SerializeObject(splitPayment);
@@ -709,7 +710,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                     }
                                     _context.SplitReceipt.Update(item);
                                     await _context.SaveChangesAsync();
-                                    return true;
+                                    notified = true;
+                                    continue;
                                 }
                             }
                             if (response != null && !response.Succeeded) {
@@ -718,7 +720,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         }
                     }
                 }
-                return false;
+                return notified;
             }
             catch (Exception ex)
             {
@@ -757,7 +759,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             try
             {
                 var payment = await _context.SplitReceipt.FirstOrDefaultAsync(x => x.PaymentRefNo == paymentRefNo);
-                if (payment != null || !IsSplittedReceipt.GetValueOrDefault())
+                if (payment != null || (!IsSplittedReceipt.GetValueOrDefault() && printType == PrintType.Local))
                 {
                     if (printType == PrintType.Online)
                     {
