@@ -109,8 +109,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     totalCostArr.Add(Math.Round(x.AmountPaid, 2));
                 });
 
-                if (Math.Round(totalCostArr.Sum()) !=
-                    Math.Round(request.AmountPaid))
+                if (Math.Round(totalCostArr.Sum(), 2) !=
+                    Math.Round(request.AmountPaid, 2))
                     return ApplicationConstants.FailureMessage<bool>(false, "The splitted Amount is not equal to total paid amount");
 
                 var parentRequest = _mapper.Map<TempSplitReceipt>(request);
@@ -191,6 +191,10 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         if (request.StatusId == 4)
                             return ApplicationConstants.AlreadyExistMessage<string>(string.Empty, "The approval cannot be processed, The request has completed its approval life cycle.");
                     }
+                    if (request.IsApproved == false)
+                        return ApplicationConstants.AlreadyExistMessage<string>(string.Empty, "The approval cannot be processed, The request has been rejected.");
+                    if (await _context.SplitPaymentApprovalDetail.AnyAsync(x => x.TempSplitReceiptId == requestId && x.UserId == _authenticatedUser.UserId))
+                        return ApplicationConstants.AlreadyExistMessage<string>(string.Empty, "The approval cannot be processed, You have already acted on this request.");
                     if (_authenticatedUser.RoleName == Enum.GetName(typeof(Roles), Roles.Checker))
                     {
                         var  approvalProcess = new SplitPaymentApprovalDetail()
@@ -335,7 +339,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var isSplitted = await _icmaCollectionContext.CollectionReports.Where(x=>x.IsSplitted == true && x.PaymentRefNumber == paymentRefNo).FirstOrDefaultAsync();
                 if (isSplitted != null)
                     return ApplicationConstants.AlreadyExistMessage<SearchFromReconciliationDTO>(null, $"This payment {paymentRefNo} is already split");
-                var pendingCheckRecord = await _context.TempSplitReceipt.FirstOrDefaultAsync(x => x.PaymentRefNo == paymentRefNo && x.ParentID == null);
+                var pendingCheckRecord = await _context.TempSplitReceipt.OrderByDescending(x => x.CreatedOn).FirstOrDefaultAsync(x => x.PaymentRefNo == paymentRefNo && x.ParentID == null);
                 if (pendingCheckRecord != null)
                 {
                     if (pendingCheckRecord.IsApproved != false)
@@ -645,6 +649,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     splitPayment = await _context.SplitReceipt.Where(x => (x.IsCollectionNotified == false || x.IsCollectionNotified == null) && x.ParentID == null && x.ReceiptNo == receiptNo).OrderByDescending(x => x.CreatedOn).ToListAsync();
                 }
                 var response = new ExternalApiResponse();
+                var notified = false;
                 if (splitPayment.Count > 0)
                 {
                     var toProcess = JsonConvert.SerializeObject(splitPayment);
@@ -705,7 +710,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                     }
                                     _context.SplitReceipt.Update(item);
                                     await _context.SaveChangesAsync();
-                                    return true;
+                                    notified = true;
+                                    continue;
                                 }
                             }
                             if (response != null && !response.Succeeded) {
@@ -714,7 +720,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         }
                     }
                 }
-                return false;
+                return notified;
             }
             catch (Exception ex)
             {
@@ -753,7 +759,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             try
             {
                 var payment = await _context.SplitReceipt.FirstOrDefaultAsync(x => x.PaymentRefNo == paymentRefNo);
-                if (payment != null || !IsSplittedReceipt.GetValueOrDefault())
+                if (payment != null || (!IsSplittedReceipt.GetValueOrDefault() && printType == PrintType.Local))
                 {
                     if (printType == PrintType.Online)
                     {
