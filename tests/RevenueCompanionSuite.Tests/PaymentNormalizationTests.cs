@@ -283,12 +283,19 @@ namespace RevenueCompanionSuite.Tests
         [Fact]
         public async Task Disapprove_rejects_the_request_through_the_mediator()
         {
-            var id = await AddRequest("PN-R1", "AS-R1", "pn-reject-init@example.org", r => r.StatusId = 2);
+            await PutPaymentAndAssessment("PN-R1", "AS-R1");
+            var id = await AddRequest("PN-R1", "AS-R1", "pn-reject-init@example.org", r => { r.StatusId = 2; r.NoOfAuthorizersRequired = 2; });
 
             var reply = await _program.Send(new DisapproveNormalizationRequestCommand { CreditRequestId = id, Comment = "Wrong assessment" }, "pn-reject@example.org", "Authorizer");
             Assert.Equal("Disapproved successfully", reply.Message);
             var request = await Request(id);
             Assert.Equal((5, false, "Wrong assessment"), (request.StatusId, request.IsApproved, request.ApprovalDetail.Single().Comment));
+
+            // Another authorizer cannot approve the rejected request afterwards.
+            reply = await _program.Send(new ApproveNormalizationRequestCommand { creditRequestId = id, IsApproved = true, Comment = "Fine" }, "pn-approver@example.org", "Authorizer");
+            Assert.Equal("The approval cannot be processed, The credit note request has completed its approval life cycle.", reply.Message);
+            request = await Request(id);
+            Assert.Equal((5, false, 1), (request.StatusId, request.IsApproved, request.CountOfAuthorized));
         }
 
         [Fact]

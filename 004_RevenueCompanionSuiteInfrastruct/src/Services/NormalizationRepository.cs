@@ -187,7 +187,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var getRequest = await GetCreditNoteRequestById(NormalizationRequestId);
                 var request = getRequest;
 
-                if (request.IsApproved == true && request.StatusId == (int)CreditNoteStatusConstant.Approved)
+                if ((request.IsApproved == true && request.StatusId == (int)CreditNoteStatusConstant.Approved) || request.IsApproved == false)
                 {
                     return GetApprovalResponse((int)HttpStatusCode.BadRequest, "The approval cannot be processed, The credit note request has completed its approval life cycle.", false);
                 }
