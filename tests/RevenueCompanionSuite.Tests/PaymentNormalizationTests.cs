@@ -197,6 +197,9 @@ namespace RevenueCompanionSuite.Tests
 
             Assert.Equal("The approval cannot be processed, The credit note request has completed its approval life cycle.",
                 await Post(client, "approve", new { creditRequestId = id, IsApproved = true, Comment = "Again" }));
+            // An amount under one is posted as it is.
+            id = await AddRequest("PN-P1", "AS-P1", "pn-approve-init@example.org", r => { r.StatusId = 2; r.AmountUsed = 0.4; });
+            Assert.Equal("Approved successfully", await Post(client, "approve", new { creditRequestId = id, IsApproved = true, Comment = "Small" }));
         }
 
         [Fact]

@@ -954,7 +954,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     platFormName = assessment.Platformcode,
                     appId = 2,
                     assessmentNo = assessment.AssessmentRefNo,
-                    proposedAmount = (decimal?)Convert.ToInt32(requestObject.AmountUsed),
+                    proposedAmount = (decimal?)requestObject.AmountUsed,
                     year = assessment.TaxYear,
                     sourceId = (int)AppId.NormalizeCredit,
                     requestedBy = $"{requester.FirstName} {requester.LastName}",
