@@ -126,6 +126,8 @@ namespace RevenueCompanionSuite.Tests
             Assert.Equal((HttpStatusCode.BadRequest, "This payment belong to a payer other than the owner of assessment."), (status, (string)reply["message"]));
             (_, reply) = await Get(client, "get-assessment?assessmentRef=AS-L3&PaymentRefNo=PN-L3");
             Assert.Equal("The Revenue of Payment cannot be different from Revenue of Assessment.", (string)reply["message"]);
+            (_, reply) = await Get(client, "get-assessment?assessmentRef=AS-L2&PaymentRefNo=PN-NONE");
+            Assert.Equal("No record found for payment ref number specified", (string)reply["message"]);
         }
 
         [Fact]

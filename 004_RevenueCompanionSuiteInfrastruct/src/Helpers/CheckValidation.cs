@@ -66,8 +66,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Helpers
                .FirstOrDefaultAsync(c => (c.PaymentRefNumber.ToLower() == paymentRef.ToLower().Trim()));
 
 
-                // Only unreversed records count here, so a reversed record leaves this null and
-                // the date fallback below has nothing to read.
+                // Only unreversed records count here, so a reversed record leaves this null.
                 var PaymentDetailIcma = _icmaCollectionContext.CollectionReports
                   .Select(x => new
                   {
@@ -106,6 +105,16 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Helpers
 
                 if (PaymentDetail.IsCompletedSuccessfully && PaymentDetailIcma.IsCompletedSuccessfully && AssessmentRef.IsCompletedSuccessfully)
                 {
+                    if (PaymentDetail.Result is null && PaymentDetailIcma.Result is null)
+                    {
+                        return ApplicationConstants.FailureMessage("No record found for payment ref number specified");
+                    }
+
+                    if (AssessmentRef.Result is null)
+                    {
+                        return ApplicationConstants.FailureMessage("No Assessment Reference Number found");
+                    }
+
                     // The reconcile record wins when both exist; the other source is used only
                     // when the first is missing.
                     var PaymentDate = (PaymentDetail.Result != null) ? PaymentDetail.Result.PaymentDate
