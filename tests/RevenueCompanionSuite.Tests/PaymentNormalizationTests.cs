@@ -136,6 +136,7 @@ namespace RevenueCompanionSuite.Tests
             await PutPaymentAndAssessment("PN-U1", "AS-U1");
             await Put<IReconcileContext>(db => db.Collection.Single(c => c.PaymentRefNumber == "PN-U1").UsedByPlatform = "Yes");
             var id = await AddRequest("PN-U1", "AS-U1", "pn-used@example.org");
+            await AddRequest("PN-U1", "AS-U1", "pn-used@example.org", r => { r.IsApproved = false; r.StatusId = 5; });
             var client = await _program.SignedInClient("pn-used@example.org");
 
             var (status, reply) = await Get(client, "search-by-paymentref?PaymentRef=PN-U1");

@@ -546,7 +546,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
                 if (reconciliationInfo.UsedByPlatform != null)
                 {
-                    var getnormalization = await _context.NormalizationRequest.Where(c => c.PaymentReferenceNumber == paymentRef).ToListAsync();
+                    var getnormalization = await _context.NormalizationRequest.Where(c => c.PaymentReferenceNumber == paymentRef && c.IsApproved != false).ToListAsync();
                     if (getnormalization.Any(c => c.IsApproved == null))
                     {
                         return GetResponse((int)HttpStatusCode.BadRequest, "One or more occurence of the payment ref no is awaiting approval, please contact the approving officer", false);
