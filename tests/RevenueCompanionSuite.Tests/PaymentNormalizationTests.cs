@@ -239,6 +239,8 @@ namespace RevenueCompanionSuite.Tests
         public async Task A_request_is_shown_with_its_steps_and_details()
         {
             var approver = await _program.AddUser("pn-detail-approver@example.org", "Validator");
+            await PutPaymentAndAssessment("PN-D1", "AS-D1");
+            await Put<IReconcileContext>(db => db.Collection.Single(c => c.PaymentRefNumber == "PN-D1").UsedByPlatform = "Yes");
             var id = await AddRequest("PN-D1", "AS-D1", "pn-detail-init@example.org");
             await Put<ApplicationDbContext>(db => db.ApprovalDetail.Add(new ApprovalDetail { NormalizationRequestId = id, UserId = approver, RoleName = "Validator", Comment = "Matches", CreatedOn = DateTime.Now }));
             var client = await _program.SignedInClient("pn-detail@example.org", "Authorizer");
@@ -248,6 +250,8 @@ namespace RevenueCompanionSuite.Tests
             var (_, details) = await Get(client, $"get-approval-details/{id}");
             Assert.Equal(("PN-D1", "Matches", approver), ((string)details["data"]["normalizationRequest"]["paymentReferenceNumber"],
                 (string)details["data"]["approvalDetails"][0]["comment"], (string)details["data"]["approvalDetails"][0]["approverUserId"]));
+            // The request itself awaiting approval does not hide its assessment and payment.
+            Assert.Equal(("UT-1", 600d), ((string)details["data"]["searchFromAssessmentDTO"]["agentUtin"], (double)details["data"]["searchFromReconciliationDTO"]["balance"]));
         }
 
         [Fact]

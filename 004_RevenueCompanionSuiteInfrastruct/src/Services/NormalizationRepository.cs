@@ -318,7 +318,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             return ApproveNormalizationRequest(NormalizationRequestId, false, comment, null);
         }
 
-        public async Task<Response<SearchFromAssessmentDTO>> GetAssessmentInfoByAssessmentRef(string assessmentRef, string paymentRefNo)
+        public async Task<Response<SearchFromAssessmentDTO>> GetAssessmentInfoByAssessmentRef(string assessmentRef, string paymentRefNo, int excludedRequestId = 0)
         {
             try
             {
@@ -365,7 +365,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     }
 
                     var getNormalizations = await _context.NormalizationRequest.Where(c => c.AssessmentReferenceNumber == assessmentRef).ToListAsync();
-                    if (getNormalizations.Any(c => c.IsApproved == null))
+                    if (getNormalizations.Any(c => c.IsApproved == null && c.NormalizationRequestId != excludedRequestId))
                     {
                         return ApplicationConstants.FailureMessage<SearchFromAssessmentDTO>(null, "One or more occurence of the Assessment no is awaiting approval, please contact the approving officer");
                     }
@@ -433,9 +433,9 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
                 var getNormalizationRequest = await GetCreditNoteRequestById(creditRequestId);
 
-                var SearchFromAssessmentList = await GetAssessmentInfoByAssessmentRef(getNormalizationRequest.AssessmentReferenceNumber, getNormalizationRequest.PaymentReferenceNumber);
+                var SearchFromAssessmentList = await GetAssessmentInfoByAssessmentRef(getNormalizationRequest.AssessmentReferenceNumber, getNormalizationRequest.PaymentReferenceNumber, creditRequestId);
 
-                var SearchFromReconciliationList = await SearchByPaymentRef(getNormalizationRequest.PaymentReferenceNumber);
+                var SearchFromReconciliationList = await SearchByPaymentRef(getNormalizationRequest.PaymentReferenceNumber, creditRequestId);
 
                 var result = new NormalizationDetail()
                 {
@@ -485,7 +485,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         }
 
 
-        public async Task<RepositoryResponseDTO<SearchFromReconciliationDTO>> SearchByPaymentRef(string paymentRef)
+        public async Task<RepositoryResponseDTO<SearchFromReconciliationDTO>> SearchByPaymentRef(string paymentRef, int excludedRequestId = 0)
         {
             try
             {
@@ -510,7 +510,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     }
 
                     var getNormalization = await _context.NormalizationRequest.Where(c => c.PaymentReferenceNumber == paymentRef).ToListAsync();
-                    if (getNormalization.Any(c => c.IsApproved == null))
+                    if (getNormalization.Any(c => c.IsApproved == null && c.NormalizationRequestId != excludedRequestId))
                     {
                         return GetResponse((int)HttpStatusCode.BadRequest, "One or more occurence of the payment ref no is awaiting approval in Assessment Normalization, please contact the approving officer", false);
                     }
@@ -547,7 +547,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 if (reconciliationInfo.UsedByPlatform != null)
                 {
                     var getnormalization = await _context.NormalizationRequest.Where(c => c.PaymentReferenceNumber == paymentRef && c.IsApproved != false).ToListAsync();
-                    if (getnormalization.Any(c => c.IsApproved == null))
+                    if (getnormalization.Any(c => c.IsApproved == null && c.NormalizationRequestId != excludedRequestId))
                     {
                         return GetResponse((int)HttpStatusCode.BadRequest, "One or more occurence of the payment ref no is awaiting approval, please contact the approving officer", false);
                     }

@@ -17,9 +17,9 @@ namespace RevenueCompanionSuite.Application.Interfaces.Repositories
         Task<RepositoryResponseDTO<bool>> ApproveNormalizationRequest(int NormalizationRequestId, bool isApproved, string comment, string paymentperiod);
         Task<RepositoryResponseDTO<bool>> DisApproveNormalizationRequest(int NormalizationRequestId, string comment);
         Task<Response<string>> ValidateNormalizationRequest(string Comment, int NormalisationRequestId);
-        Task<Response<SearchFromAssessmentDTO>> GetAssessmentInfoByAssessmentRef(string assessmentRef, string paymentRefNo);
+        Task<Response<SearchFromAssessmentDTO>> GetAssessmentInfoByAssessmentRef(string assessmentRef, string paymentRefNo, int excludedRequestId = 0);
         Task<Response<AssessmentCollectionDTO>> GetAssessmentAndCollection(string PaymentRefNo, string AssessmentRefNo);
-        Task<RepositoryResponseDTO<SearchFromReconciliationDTO>> SearchByPaymentRef(string paymentRef);
+        Task<RepositoryResponseDTO<SearchFromReconciliationDTO>> SearchByPaymentRef(string paymentRef, int excludedRequestId = 0);
         Task<RepositoryResponseDTO<SearchFromReconciliationDTO>> SearchPaymentRecordByPaymentRef(string paymentRef);
         Task<List<NormalizationDTO>> GetNormalizationRequestList(int? statusId);
         Task<SingleNormalizationResponseDTO> GetNormalizationRequestById(int id);
