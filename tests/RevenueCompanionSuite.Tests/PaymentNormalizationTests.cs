@@ -126,6 +126,8 @@ namespace RevenueCompanionSuite.Tests
             Assert.Equal((HttpStatusCode.BadRequest, "This payment belong to a payer other than the owner of assessment."), (status, (string)reply["message"]));
             (_, reply) = await Get(client, "get-assessment?assessmentRef=AS-L3&PaymentRefNo=PN-L3");
             Assert.Equal("The Revenue of Payment cannot be different from Revenue of Assessment.", (string)reply["message"]);
+            (_, reply) = await Get(client, "get-assessment?assessmentRef=AS-L2&PaymentRefNo=PN-NONE");
+            Assert.Equal("No record found for payment ref number specified", (string)reply["message"]);
         }
 
         [Fact]
@@ -134,6 +136,7 @@ namespace RevenueCompanionSuite.Tests
             await PutPaymentAndAssessment("PN-U1", "AS-U1");
             await Put<IReconcileContext>(db => db.Collection.Single(c => c.PaymentRefNumber == "PN-U1").UsedByPlatform = "Yes");
             var id = await AddRequest("PN-U1", "AS-U1", "pn-used@example.org");
+            await AddRequest("PN-U1", "AS-U1", "pn-used@example.org", r => { r.IsApproved = false; r.StatusId = 5; });
             var client = await _program.SignedInClient("pn-used@example.org");
 
             var (status, reply) = await Get(client, "search-by-paymentref?PaymentRef=PN-U1");
@@ -197,6 +200,9 @@ namespace RevenueCompanionSuite.Tests
 
             Assert.Equal("The approval cannot be processed, The credit note request has completed its approval life cycle.",
                 await Post(client, "approve", new { creditRequestId = id, IsApproved = true, Comment = "Again" }));
+            // An amount under one is posted as it is.
+            id = await AddRequest("PN-P1", "AS-P1", "pn-approve-init@example.org", r => { r.StatusId = 2; r.AmountUsed = 0.4; });
+            Assert.Equal("Approved successfully", await Post(client, "approve", new { creditRequestId = id, IsApproved = true, Comment = "Small" }));
         }
 
         [Fact]
@@ -233,6 +239,8 @@ namespace RevenueCompanionSuite.Tests
         public async Task A_request_is_shown_with_its_steps_and_details()
         {
             var approver = await _program.AddUser("pn-detail-approver@example.org", "Validator");
+            await PutPaymentAndAssessment("PN-D1", "AS-D1");
+            await Put<IReconcileContext>(db => db.Collection.Single(c => c.PaymentRefNumber == "PN-D1").UsedByPlatform = "Yes");
             var id = await AddRequest("PN-D1", "AS-D1", "pn-detail-init@example.org");
             await Put<ApplicationDbContext>(db => db.ApprovalDetail.Add(new ApprovalDetail { NormalizationRequestId = id, UserId = approver, RoleName = "Validator", Comment = "Matches", CreatedOn = DateTime.Now }));
             var client = await _program.SignedInClient("pn-detail@example.org", "Authorizer");
@@ -242,6 +250,8 @@ namespace RevenueCompanionSuite.Tests
             var (_, details) = await Get(client, $"get-approval-details/{id}");
             Assert.Equal(("PN-D1", "Matches", approver), ((string)details["data"]["normalizationRequest"]["paymentReferenceNumber"],
                 (string)details["data"]["approvalDetails"][0]["comment"], (string)details["data"]["approvalDetails"][0]["approverUserId"]));
+            // The request itself awaiting approval does not hide its assessment and payment.
+            Assert.Equal(("UT-1", 600d), ((string)details["data"]["searchFromAssessmentDTO"]["agentUtin"], (double)details["data"]["searchFromReconciliationDTO"]["balance"]));
         }
 
         [Fact]
@@ -283,12 +293,19 @@ namespace RevenueCompanionSuite.Tests
         [Fact]
         public async Task Disapprove_rejects_the_request_through_the_mediator()
         {
-            var id = await AddRequest("PN-R1", "AS-R1", "pn-reject-init@example.org", r => r.StatusId = 2);
+            await PutPaymentAndAssessment("PN-R1", "AS-R1");
+            var id = await AddRequest("PN-R1", "AS-R1", "pn-reject-init@example.org", r => { r.StatusId = 2; r.NoOfAuthorizersRequired = 2; });
 
             var reply = await _program.Send(new DisapproveNormalizationRequestCommand { CreditRequestId = id, Comment = "Wrong assessment" }, "pn-reject@example.org", "Authorizer");
             Assert.Equal("Disapproved successfully", reply.Message);
             var request = await Request(id);
             Assert.Equal((5, false, "Wrong assessment"), (request.StatusId, request.IsApproved, request.ApprovalDetail.Single().Comment));
+
+            // Another authorizer cannot approve the rejected request afterwards.
+            reply = await _program.Send(new ApproveNormalizationRequestCommand { creditRequestId = id, IsApproved = true, Comment = "Fine" }, "pn-approver@example.org", "Authorizer");
+            Assert.Equal("The approval cannot be processed, The credit note request has completed its approval life cycle.", reply.Message);
+            request = await Request(id);
+            Assert.Equal((5, false, 1), (request.StatusId, request.IsApproved, request.CountOfAuthorized));
         }
 
         [Fact]
