@@ -118,6 +118,7 @@ namespace RevenueCompanionSuite.Tests
             Assert.Equal((1, 2), (row.CountOfChecked, row.StatusId));
             var check = await InDb(db => db.CreditNoteApprovalDetail.SingleAsync(d => d.CreditNoteId == note.CreditNoteId));
             Assert.Equal(("Validator", "Looks right"), (check.RoleName, check.Comment));
+            Assert.DoesNotContain(note.CreditNoteId, (await Data(client, "GetList/false")).Select(n => (string)n["creditNoteId"]));
         }
 
         [Fact]
@@ -160,6 +161,11 @@ namespace RevenueCompanionSuite.Tests
             Assert.Equal(HttpStatusCode.OK, status);
             var row = await Note(note.CreditNoteId);
             Assert.Equal((1, 5, (bool?)false), (row.CountOfAuthorized, row.StatusId, row.IsApproved));
+
+            (status, _) = await Post(await _program.SignedInClient("cn-decline-late@example.org", "Authorizer"), "Approval", new { CreditNoteId = note.CreditNoteId, IsApproved = true, Remark = "Fine" });
+            Assert.Equal(HttpStatusCode.Conflict, status);
+            row = await Note(note.CreditNoteId);
+            Assert.Equal((1, 5), (row.CountOfAuthorized, row.StatusId));
         }
 
         [Fact]

@@ -74,9 +74,9 @@ namespace CreditNote.Infrastructure.Persistence.Repositories
                 {
                     CreditNoteRequest creditnote = await _context.CreditNote.Where(x => x.CreditNoteId == requestPayload.CreditNoteId).FirstOrDefaultAsync();
 
-                    if (creditnote.IsApproved == true)
+                    if (creditnote.IsApproved != null)
                     {
-                        if (creditnote.StatusId == (int)Status.Completed)
+                        if (creditnote.StatusId == (int)Status.Completed || creditnote.StatusId == (int)Status.Rejected)
                         {
                             return ApplicationConstants.AlreadyExistMessage("Disapproval cannot be processed, The credit note request has completed its approval life cycle");
                         }
@@ -430,7 +430,7 @@ namespace CreditNote.Infrastructure.Persistence.Repositories
                     return ApplicationConstants.SuccessMessage(query,"List retrieved");
 
 
-                return ApplicationConstants.SuccessMessage(query, "List retrieved");
+                return ApplicationConstants.SuccessMessage(Final, "List retrieved");
 
             }
             catch (Exception ex)

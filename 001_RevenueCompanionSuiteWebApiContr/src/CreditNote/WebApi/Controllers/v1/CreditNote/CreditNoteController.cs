@@ -128,8 +128,8 @@ public class CreditNoteController : ControllerBase
 
         Response<List<CreditNoteResponseDTO>> rs = new Response<List<CreditNoteResponseDTO>>();
         List<CreditNoteResponseDTO> res = new List<CreditNoteResponseDTO>();
-        // When the repository gives no data, this block is skipped and the failure path below
-        // still answers with an empty load result.
+        // When the repository gives no data, or loading it throws, the failure path below answers
+        // with the failure wrapper.
         if (data != null)
         {
             try
@@ -154,15 +154,14 @@ public class CreditNoteController : ControllerBase
             }
         }
 
-        // Falling back to an empty list means Load never gets null, so a missing result still
-        // yields an empty grid with HTTP 200.
+        // A missing result comes back as an empty list in the failure wrapper, with HTTP 400.
         rs.Data = data ?? res;
         rs.Message = "Failed to retrive List";
         rs.ResponseCode = ApplicationConstants.FailureResponse;
         rs.StatusCode = ApplicationConstants.BadRequestStatusCode;
         rs.Succeeded = false;
 
-        return Ok(DevExtreme.AspNet.Data.DataSourceLoader.Load(rs.Data.OrderByDescending(x => x.CreatedOn), loadOptions));
+        return BadRequest(rs);
     }
     [HttpGet("GetApprovalDetailList/{CreditNoteId}")]
     public async Task<IActionResult> GetApprovalDetailList(DataSourceLoadOptions loadOptions, [FromRoute] string CreditNoteId)
@@ -194,13 +193,13 @@ public class CreditNoteController : ControllerBase
             }
         }
 
-        // As in GetList, a null history becomes an empty list so the loader always has a sequence.
+        // As in GetList, a null history becomes an empty list in the failure wrapper.
         rs.Data = data ?? res;
         rs.Message = "Failed to retrive List";
         rs.ResponseCode = ApplicationConstants.FailureResponse;
         rs.StatusCode = ApplicationConstants.BadRequestStatusCode;
         rs.Succeeded = false;
 
-        return Ok(DevExtreme.AspNet.Data.DataSourceLoader.Load(rs.Data.OrderByDescending(x => x.CreatedOn), loadOptions));
+        return BadRequest(rs);
     }
 }
