@@ -159,6 +159,8 @@ namespace RevenueCompanionSuite.Tests
             var validator = await _program.SignedInClient("tcc-checker@example.org", "Validator");
             var authorizer = await _program.SignedInClient("tcc-authorizer@example.org", "Authorizer");
 
+            var (early, _) = await Post(authorizer, "TCCApproval", new { TCCId = tccId, IsApproved = true });
+            Assert.Equal((HttpStatusCode.BadRequest, "Ada Stores"), (early, await BusinessName("TCC-A1")));
             Assert.Equal("Success", (string)(await Post(validator, "ValidateTCC", new { TCCId = tccId, Comment = "Checked" })).Body["data"]);
             var (status, approved) = await Post(authorizer, "TCCApproval", new { TCCId = tccId, IsApproved = true });
             Assert.Equal((HttpStatusCode.OK, "Approval was successfully performed"), (status, (string)approved["message"]));
@@ -171,11 +173,13 @@ namespace RevenueCompanionSuite.Tests
         [Fact]
         public async Task ValidateTCC_moves_a_change_on_only_at_its_last_checker()
         {
+            await ModificationModule();
             var tccId = await AddChange("TCC-V2", statusId: 1, checkers: 2);
             var validator = await _program.SignedInClient("tcc-checker2@example.org", "Validator");
 
             await Post(validator, "ValidateTCC", new { TCCId = tccId, Comment = "One" });
             Assert.Equal((1, 1), await State(tccId, t => (t.StatusId, t.CountOfChecked)));
+            Assert.DoesNotContain(tccId, (await Get(validator, "GetTCCList"))["data"].Select(t => (string)t["tccId"]));
             await Post(validator, "ValidateTCC", new { TCCId = tccId, Comment = "Two" });
             var (_, done) = await Post(validator, "ValidateTCC", new { TCCId = tccId, Comment = "Three" });
             Assert.Equal("Number of required checker has been completed", (string)done["data"]);
@@ -211,7 +215,8 @@ namespace RevenueCompanionSuite.Tests
         [Fact]
         public async Task TCCApproval_rejects_with_a_comment_and_refuses_a_completed_change()
         {
-            var tccId = await AddChange("TCC-R1", statusId: 2);
+            await Seed("TCC-R1", "Kept Ltd");
+            var tccId = await AddChange("TCC-R1", statusId: 2, authorizers: 2);
             var done = await AddChange("TCC-R2", statusId: 4, isApproved: true);
             var authorizer = await _program.SignedInClient("tcc-authorizer4@example.org", "Authorizer");
 
@@ -220,6 +225,8 @@ namespace RevenueCompanionSuite.Tests
             var (status, reply) = await Post(authorizer, "TCCApproval", new { TCCId = done, IsApproved = true });
             Assert.Equal(HttpStatusCode.Conflict, status);
             Assert.StartsWith("Approval can't be processed", (string)reply["message"]);
+            (status, _) = await Post(await _program.SignedInClient("tcc-authorizer5@example.org", "Authorizer"), "TCCApproval", new { TCCId = tccId, IsApproved = true });
+            Assert.Equal((HttpStatusCode.Conflict, 5, "Kept Ltd"), (status, await State(tccId, t => t.StatusId), await BusinessName("TCC-R1")));
         }
 
         [Fact]
@@ -245,8 +252,10 @@ namespace RevenueCompanionSuite.Tests
         public async Task Pending_approved_and_rejected_requests_are_listed_by_status()
         {
             var pending = await AddChange("TCC-Q1", statusId: 1);
-            var approved = await AddChange("TCC-Q2", statusId: 4, isApproved: true, actedBy: "Ann Authorizer");
-            var rejected = await AddChange("TCC-Q3", statusId: 5, actedBy: "Rex Authorizer");
+            var approved = await AddChange("TCC-Q2", statusId: 4, isApproved: true, actedBy: "Cid Checker");
+            var rejected = await AddChange("TCC-Q3", statusId: 5, actedBy: "Cid Checker");
+            await InDb(db => Task.FromResult(db.TCCApprovalDetail.Add(new TCCApprovalDetail { TCCId = approved, CreatedBy = "Ann Authorizer", ActedUponOn = DateTime.Now.AddMinutes(1) })));
+            await InDb(db => Task.FromResult(db.TCCApprovalDetail.Add(new TCCApprovalDetail { TCCId = rejected, CreatedBy = "Rex Authorizer", ActedUponOn = DateTime.Now.AddMinutes(1) })));
             var client = await _program.SignedInClient("tcc-viewer@example.org", "Authorizer");
 
             Assert.Contains(pending, (await Get(client, "GetPendingTCCRequest"))["data"].Select(t => (string)t["tccId"]));

@@ -259,7 +259,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 }
                 else
                 {
-                    more.Add("TCC", TCC);
+                    more.Add("tcc", TCC);
                     more.Add("approvalDetails", approvalDetails);
                     more.Add("document", "");
                 }
@@ -314,7 +314,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     }
                 }
                 var isAdmin = _authenticatedUserService.RoleName == Enum.GetName(typeof(Roles), Roles.Admin);
-                var response = ApplicationConstants.SuccessMessage(result, "List retrieved");
+                var response = ApplicationConstants.SuccessMessage(isAdmin ? result : filteredResult, "List retrieved");
 
                 return response;
             }
@@ -340,12 +340,16 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 }
                 else
                 {
-                    if (TCC.IsApproved.Equals(true))
+                    if (TCC.IsApproved.Equals(true) || TCC.StatusId.Equals(5))
                     {
-                        if (TCC.StatusId.Equals(4))
+                        if (TCC.StatusId.Equals(4) || TCC.StatusId.Equals(5))
                         {
                             return ApplicationConstants.AlreadyExistMessage("Approval can't be processed, The TCC authorization request has completed its approval life cycle");
                         }
+                    }
+                    if (TCC.StatusId.Equals(1))
+                    {
+                        return ApplicationConstants.FailureMessage("Approval can't be processed, The TCC modification request is still awaiting its checkers");
                     }
 
                     var logUserId = _authenticatedUserService.UserId;
@@ -592,7 +596,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                     approvedBy = d.CreatedBy
                                 };
                 var resultData = await queryData.ToListAsync();
-                var finalResult = resultData.GroupBy(x => x.TCCId).Select(y => y.First()).Distinct().ToList();
+                var finalResult = resultData.GroupBy(x => x.TCCId).Select(y => y.OrderByDescending(d => d.approvedOn).First()).Distinct().ToList();
                 var response = ApplicationConstants.SuccessMessage<object>(finalResult, finalResult.Count() > 0 ? "List retrieved" : "No record found");
 
                 return response;
@@ -640,7 +644,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                     disapprovedBy = d.CreatedBy
                                 };
                 var resultData = await queryData.ToListAsync();
-                var finalResult = resultData.GroupBy(x => x.TCCId).Select(y => y.First()).Distinct().ToList();
+                var finalResult = resultData.GroupBy(x => x.TCCId).Select(y => y.OrderByDescending(d => d.disapprovedOn).First()).Distinct().ToList();
                 var response = ApplicationConstants.SuccessMessage<object>(finalResult, finalResult.Count() > 0 ? "List retrieved" : "No record found");
 
                 return response;
