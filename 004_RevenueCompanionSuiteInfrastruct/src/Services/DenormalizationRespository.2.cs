@@ -22,9 +22,9 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
     {
         /// <summary>
         /// Records one authorizer's approval or rejection of a denormalization request. Once the
-        /// approvals reach NoOfAuthorizersRequired, the request is closed as Approved and the
-        /// reversal runs. Every outcome, including a failure, comes back as a response object and
-        /// is never thrown.
+        /// approvals reach NoOfAuthorizersRequired, the reversal runs and, when it succeeds, the
+        /// request is closed as Approved. Every outcome, including a failure, comes back as a
+        /// response object and is never thrown.
         /// </summary>
         public async Task<dynamic> ApproveDenormalization(DenormalizationApprovalDTO model)
         {
@@ -79,7 +79,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         Comment = model.Remark == null ? "Approve" : model.Remark,
                         RoleName = _authenticatedUserService.RoleName,
                         DenormalizationId = model.DenormalizationId,
-                        ApprovalRankingId = int.Parse(_authenticatedUserService.RankId),
+                        ApprovalRankingId = Convert.ToInt32(_authenticatedUserService.RankId),
                         CreatedOn = DateTime.Now,
                         ActedUponOn = DateTime.Now,
                         CreatedBy = createdBy.FirstName + " " + createdBy.LastName,
@@ -100,21 +100,26 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                             payment.StatusId = (int)Enums.ApprovalStatus.Approved;
                             payment.DateApproved = DateTime.Now;
                             payment.IsApproved = model.IsApproved;
-                            // The request is marked Approved before the reversal runs, and the
-                            // next save keeps that status even when the reversal does not succeed.
+                            // The request is marked Approved before the reversal runs, and is
+                            // saved so only when the reversal succeeds.
                             _context.DenormalizationRequests.Update(payment);
 
                             // Perform the actual denormalization
                             var res = await DenormalizationAsync(payment.PaymentRefNumber);
-                            // Make a record denormalization
-                            await _context.SaveChangesAsync();
                             if (res.Succeeded)
                             {
+                                // Make a record denormalization
+                                await _context.SaveChangesAsync();
                                 return ApplicationConstants.SuccessMessage("Denormalization Approval has been done and denormalization successfully");
                             }
+                            // A failed reversal leaves the request open and withdraws this
+                            // approval, so the approval and its reversal can be tried again.
+                            _context.Entry(payment).State = EntityState.Unchanged;
+                            _context.DenormalizationApprovalDetails.Remove(denormalizationApprovalDetail);
+                            await _context.SaveChangesAsync();
+                            return ApplicationConstants.FailureMessage(res.Message);
                         }
-                        // Reached when the reversal does not succeed; the request stays Approved
-                        // and the caller gets the plain approval success message.
+                        // Reached only if the count check above does not hold.
                         await _context.SaveChangesAsync();
                     }
                     return ApplicationConstants.SuccessMessage("Approval was successfully performed");
@@ -130,7 +135,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     Comment = model.Remark,
                     RoleName = _authenticatedUserService.RoleName,
                     DenormalizationId = model.DenormalizationId,
-                    ApprovalRankingId = int.Parse(_authenticatedUserService.RankId),
+                    ApprovalRankingId = Convert.ToInt32(_authenticatedUserService.RankId),
                     CreatedOn = DateTime.Now,
                     ActedUponOn = DateTime.Now,
                     CreatedBy = createdBy.FirstName + " " + createdBy.LastName,

@@ -99,9 +99,10 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
                 var approvalDetail = new List<DenormalizationApprovalDetail>();
                 // The requester's own action is recorded as the first approval step, with their
-                // reason as its comment and the request's opening status. int.Parse throws when
-                // RankId is not numeric, and that surfaces as the generic failure response.
-                var detail = new DenormalizationApprovalDetail { CreatedOn = DateTime.Now, ApprovalRankingId = int.Parse(_authenticatedUserService.RankId), Comment = checkMappedRequest.ReasonForDenormilisation, DenormalizationId = checkMappedRequest.DenormalizationRequestId, UserId = _authenticatedUserService.UserId, CreatedBy = $"{userDetails.FirstName} {userDetails.LastName}", RoleName = _authenticatedUserService.RoleName, ActedUponOn = DateTime.Now, Status = checkMappedRequest.StatusId };
+                // reason as its comment and the request's opening status. A user without a RankId
+                // gets 0; a RankId that is not numeric throws, and that surfaces as the generic
+                // failure response.
+                var detail = new DenormalizationApprovalDetail { CreatedOn = DateTime.Now, ApprovalRankingId = Convert.ToInt32(_authenticatedUserService.RankId), Comment = checkMappedRequest.ReasonForDenormilisation, DenormalizationId = checkMappedRequest.DenormalizationRequestId, UserId = _authenticatedUserService.UserId, CreatedBy = $"{userDetails.FirstName} {userDetails.LastName}", RoleName = _authenticatedUserService.RoleName, ActedUponOn = DateTime.Now, Status = checkMappedRequest.StatusId };
                 approvalDetail.Add(detail);
                 checkMappedRequest.DenormalizationApprovalDetail = approvalDetail;
 

@@ -176,7 +176,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         }
 
         /// <summary>
-        /// Lists undeleted collection reports as payment summaries whether or not a payer is set;
+        /// Lists undeleted collection reports whose payer has been cleared, as payment summaries;
         /// an empty result is returned as a failure.
         /// </summary>
         public async Task<Response<List<ApprovedDenormalizationDto>>> GetAllDenormalizedPaymentAsync()
@@ -185,7 +185,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             {
                 var result = await _dratetraCollectionContext
                     .CollectionReports
-                    .Where(x => !x.IsDeleted)
+                    .Where(x => !x.IsDeleted && x.PayerId == null)
                     .AsNoTracking()
                     .Select(x => new ApprovedDenormalizationDto
                     {

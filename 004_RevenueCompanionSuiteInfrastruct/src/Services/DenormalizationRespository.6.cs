@@ -22,15 +22,15 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
     public partial class DenormalizationRespository : IDenormalizationRespository
     {
         /// <summary>
-        /// The DenormalizationId argument is not used in the filter, so this returns every approved
-        /// request. When none match, the result is an empty list, not null.
+        /// Returns the approved request whose DenormalizationRequestId is DenormalizationId. When
+        /// none match, the result is an empty list, not null.
         /// </summary>
         public async Task<Response<List<ApprovedDenormalizationDto>>> GetApprovedDenormalizationRequest(string DenormalizationId)
         {
             try
             {
                 var denormalizationRequest = await _context.DenormalizationRequests
-                    .Where(s => s.StatusId == (int)ApprovalStatusEnum.Approved)
+                    .Where(s => s.DenormalizationRequestId == DenormalizationId && s.StatusId == (int)ApprovalStatusEnum.Approved)
                     .Select(s => new ApprovedDenormalizationDto
                     {
                         DenormalizationRequestId = s.DenormalizationRequestId,
@@ -48,7 +48,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                             FullName = t.CreatedBy,
                             Status = ((ApprovalStatusEnum)t.Status).ToString(),
                             CreatedDate = t.CreatedOn
-                        }).ToList().OrderBy(x => x.CreatedDate).ToList()
+                        }).OrderBy(x => x.CreatedDate).ToList()
                     }
                     ).ToListAsync();
                 return ApplicationConstants.SuccessMessage(denormalizationRequest, "List retrieved");

@@ -59,7 +59,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                       {
                                           Comment = t.Comment,
                                           RoleName = t.RoleName,
-                                          FullName = createdBy.LastName + " " + createdBy.FirstName,
+                                          FullName = t.CreatedBy,
                                           Status = ((ApprovalStatusEnum)t.Status).ToString(),
                                           CreatedDate = t.CreatedOn
                                       }).OrderBy(x => x.CreatedDate).ToList()
@@ -372,7 +372,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                             resList.AddRange(PaymentLogData);
                             if (Data.Count > 0)
                             {
-                                responseDto.Data.AddRange(resList);
+                                responseDto.Data.AddRange(PaymentLogData);
                             }
                         }
 

@@ -150,8 +150,9 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 }).FirstOrDefaultAsync();
 
             // The fallback projections fill fields their source lacks with string.Empty, 0 or
-            // null, so the DTO shape stays the same whatever the source.
-            result ??= _payValueContext.Receipts.Where(c => c.PaymentReference == paymentRef)
+            // null, so the DTO shape stays the same whatever the source. The receipts are read
+            // first, so the ICMA taxpayer lookups below run as queries of their own context.
+            result ??= _payValueContext.Receipts.Where(c => c.PaymentReference == paymentRef).ToList()
                 .Select(a => new SearchPaymentResponseDto
                 {
                     PaymentReference = a.PaymentReference,
@@ -517,7 +518,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     ApplicationUserName = name,
                     CreatedOn = DateTimeOffset.Now,
                     EntityObject = JsonSerializer.Serialize(audit),
-                    RankId = int.Parse(_authenticatedUserService.RankId),
+                    RankId = ranking,
                     RoleName = _authenticatedUserService.RoleName,
                     SourceModuleCode = _modulecode.Module,
                     Status = StatusEnum.InProgress.ToString()
@@ -577,10 +578,9 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
                 if (role.ToLower() == "validator")
                 {
-                    // Any() is false for a request that has no approval details yet, so validators
-                    // only see pending requests that some other user has already signed.
+                    // Validators see the pending requests they have not signed yet.
                     List<DenormalizationRequest> validatorView = await _context.DenormalizationRequests
-                           .Where(r => (r.StatusId == (int)StatusEnum.Pending && r.DenormalizationApprovalDetail.Any(d => d.UserId != applicationUser.Id)))
+                           .Where(r => (r.StatusId == (int)StatusEnum.Pending && !r.DenormalizationApprovalDetail.Any(d => d.UserId == applicationUser.Id)))
                            .Include(r => r.DenormalizationApprovalDetail).ToListAsync();
                     return ApplicationConstants.SuccessMessage<object>(validatorView, validatorView.Count() > 0 ? "List retrieved" : "No record found");
                 }
@@ -687,7 +687,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             }
 
             List<DenormalizationApprovalDetail> revenueAccountantValidation = await _context.DenormalizationApprovalDetails
-                .Where(x => x.DenormalizationId == pendingDenormalization.Id.ToString() && x.RankingId == 3)
+                .Where(x => x.DenormalizationId == pendingDenormalization.DenormalizationRequestId && x.ApprovalRankingId == 3)
                 .ToListAsync();
 
             var audit = await _context.DenormalizationAuditViews.FirstOrDefaultAsync(c => c.PaymentReference == pendingDenormalization.PaymentReference);
@@ -700,18 +700,18 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 string payvalueDb = GetDatabaseName("ICMAReports");
                 // ExecuteSqlRawAsync runs at once against the database, not as part of the
                 // SaveChangesAsync further down.
-                string sql = $"UPDATE [{payvalueDb}].[Collections].[DenormalizationAudits] SET IsExported = 1, SALAPSForStamping = 1";
+                string sql = $"UPDATE [{payvalueDb}].[Collections].[DenormalizationAudits] SET IsExported = 1, SALAPSForStamping = 1 WHERE PaymentReference = {{0}}";
 
-                // Execute bulk update
-                await _context.Database.ExecuteSqlRawAsync(sql);
+                // Execute the update for this request's payment reference
+                await _context.Database.ExecuteSqlRawAsync(sql, pendingDenormalization.PaymentReference);
             }
             else if (pendingDenormalization.ModeOfRequest ==  ModeOfRequest.Bank)
             {
 
                 string payvalueDb = GetDatabaseName("ECZPayValueConnection");
-                string sql = $"UPDATE [{payvalueDb}].[Collections].[DenormalizationAudits] SET IsExported = 1, SALAPSForStamping = 1";
-                // Execute bulk update
-                await _context.Database.ExecuteSqlRawAsync(sql);
+                string sql = $"UPDATE [{payvalueDb}].[Collections].[DenormalizationAudits] SET IsExported = 1, SALAPSForStamping = 1 WHERE PaymentReference = {{0}}";
+                // Execute the update for this request's payment reference
+                await _context.Database.ExecuteSqlRawAsync(sql, pendingDenormalization.PaymentReference);
             }
 
             // Marking the request captured is what moves the next call on to a different request.
@@ -731,7 +731,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 ApplicationUserName = name,
                 CreatedOn = DateTimeOffset.Now,
                 EntityObject = JsonSerializer.Serialize(audit),
-                RankId = int.Parse(_authenticatedUserService.RankId),
+                RankId = Convert.ToInt32(_authenticatedUserService.RankId),
                 RoleName = _authenticatedUserService.RoleName,
                 SourceModuleCode = _modulecode.Module,
                 Status = StatusEnum.InProgress.ToString()
@@ -781,13 +781,13 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
             var result = await _context.SaveChangesAsync();
 
-            if (result > 0)
+            if (finalResponse.Count > 0)
             {
                 return ApplicationConstants.SuccessMessage(finalResponse,"Denormalization has been successfully collected by ICMA Auditor.");
             }
             else
             {
-                return ApplicationConstants.SuccessMessage<List<ApprovedDenormalizationDto>>(null ,"Failed To Update Record");
+                return ApplicationConstants.SuccessMessage<List<ApprovedDenormalizationDto>>(null ,"No record found");
             }
         }
 
@@ -824,7 +824,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 DenormalizationApprovalDetail m = new()
                 {
                     CreatedOn = DateTime.Now,
-                    ApprovalRankingId = int.Parse(_authenticatedUserService.RankId),
+                    ApprovalRankingId = Convert.ToInt32(_authenticatedUserService.RankId),
                     Comment = model.Comment,
                     DenormalizationId = model.DenormalizationId,
                     UserId = _authenticatedUserService.UserId,
