@@ -69,8 +69,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var userDetails = _indentitycontext.Users.FirstOrDefault(x => x.Id == userId);
 
                 // The payment details are copied from the collection report matching the
-                // reference. If no report matches, this yields null and the steps that follow fail
-                // into the catch block.
+                // reference. If no report matches, the request is refused as not found.
                 var denormalizationRequest = await _icmaCollectionContext.CollectionReports.Where(x => x.PaymentRefNumber == requestDto.PaymentRefNumber).Select(x => new DenormalizationRequest { 
                 PaymentRefNumber = x.PaymentRefNumber,
                 RevenueName = x.RevenueName,
@@ -81,6 +80,13 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 NormalisedBy = x.NormalisedBy,
                 NormalisedDate = x.NormalisedDate,
                 }).FirstOrDefaultAsync();
+
+                if (denormalizationRequest == null)
+                {
+                    response.Succeeded = false;
+                    response.Message = $"No collection report found for this payment reference";
+                    return response;
+                }
 
                 var checkMappedRequest = _mapper.Map<DenormalizationRequest>(denormalizationRequest);
 

@@ -202,7 +202,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                             else
                             {
                                 paymentItem.RequestType = RequestTypeEnum.Denormalize;
-                                paymentItem.Status = "Already Denormalized";
+                                paymentItem.Status = "Not Denormalized";
                                 // Only payments without a request get their stored parameters
                                 // examined. Only those payments can add to the pending list or to
                                 // the amount already split.
