@@ -69,8 +69,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var userDetails = _indentitycontext.Users.FirstOrDefault(x => x.Id == userId);
 
                 // The payment details are copied from the collection report matching the
-                // reference. If no report matches, this yields null and the steps that follow fail
-                // into the catch block.
+                // reference. If no report matches, the request is refused as not found.
                 var denormalizationRequest = await _icmaCollectionContext.CollectionReports.Where(x => x.PaymentRefNumber == requestDto.PaymentRefNumber).Select(x => new DenormalizationRequest { 
                 PaymentRefNumber = x.PaymentRefNumber,
                 RevenueName = x.RevenueName,
@@ -81,6 +80,13 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 NormalisedBy = x.NormalisedBy,
                 NormalisedDate = x.NormalisedDate,
                 }).FirstOrDefaultAsync();
+
+                if (denormalizationRequest == null)
+                {
+                    response.Succeeded = false;
+                    response.Message = $"No collection report found for this payment reference";
+                    return response;
+                }
 
                 var checkMappedRequest = _mapper.Map<DenormalizationRequest>(denormalizationRequest);
 
@@ -99,9 +105,10 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
                 var approvalDetail = new List<DenormalizationApprovalDetail>();
                 // The requester's own action is recorded as the first approval step, with their
-                // reason as its comment and the request's opening status. int.Parse throws when
-                // RankId is not numeric, and that surfaces as the generic failure response.
-                var detail = new DenormalizationApprovalDetail { CreatedOn = DateTime.Now, ApprovalRankingId = int.Parse(_authenticatedUserService.RankId), Comment = checkMappedRequest.ReasonForDenormilisation, DenormalizationId = checkMappedRequest.DenormalizationRequestId, UserId = _authenticatedUserService.UserId, CreatedBy = $"{userDetails.FirstName} {userDetails.LastName}", RoleName = _authenticatedUserService.RoleName, ActedUponOn = DateTime.Now, Status = checkMappedRequest.StatusId };
+                // reason as its comment and the request's opening status. A user without a RankId
+                // gets 0; a RankId that is not numeric throws, and that surfaces as the generic
+                // failure response.
+                var detail = new DenormalizationApprovalDetail { CreatedOn = DateTime.Now, ApprovalRankingId = Convert.ToInt32(_authenticatedUserService.RankId), Comment = checkMappedRequest.ReasonForDenormilisation, DenormalizationId = checkMappedRequest.DenormalizationRequestId, UserId = _authenticatedUserService.UserId, CreatedBy = $"{userDetails.FirstName} {userDetails.LastName}", RoleName = _authenticatedUserService.RoleName, ActedUponOn = DateTime.Now, Status = checkMappedRequest.StatusId };
                 approvalDetail.Add(detail);
                 checkMappedRequest.DenormalizationApprovalDetail = approvalDetail;
 

@@ -59,7 +59,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                       {
                                           Comment = t.Comment,
                                           RoleName = t.RoleName,
-                                          FullName = createdBy.LastName + " " + createdBy.FirstName,
+                                          FullName = t.CreatedBy,
                                           Status = ((ApprovalStatusEnum)t.Status).ToString(),
                                           CreatedDate = t.CreatedOn
                                       }).OrderBy(x => x.CreatedDate).ToList()
@@ -202,7 +202,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                             else
                             {
                                 paymentItem.RequestType = RequestTypeEnum.Denormalize;
-                                paymentItem.Status = "Already Denormalized";
+                                paymentItem.Status = "Not Denormalized";
                                 // Only payments without a request get their stored parameters
                                 // examined. Only those payments can add to the pending list or to
                                 // the amount already split.
@@ -372,7 +372,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                             resList.AddRange(PaymentLogData);
                             if (Data.Count > 0)
                             {
-                                responseDto.Data.AddRange(resList);
+                                responseDto.Data.AddRange(PaymentLogData);
                             }
                         }
 
