@@ -36,7 +36,7 @@ namespace RevenueCompanionSuite.WebApi.Controllers
         [ProducesResponseType(typeof(Response<string>), 200)]
         public async Task<IActionResult> GetAllExternalApiList()
         {
-            var result = await _encryptionService.GetInternalApiKeyList();
+            var result = await _encryptionService.GetExternalApiKeyList();
             return Ok(result);
         }
 

@@ -71,10 +71,10 @@ namespace RevenueCompanionSuite.Tests
             var internalKey = await CreateKey(client, "enc-list", "Internal");
             var externalKey = await CreateKey(client, "enc-list", "External");
 
-            foreach (var list in new[] { "GetAllInternalApiList", "GetAllExternalApiList" })
+            foreach (var (list, key) in new[] { ("GetAllInternalApiList", internalKey), ("GetAllExternalApiList", externalKey) })
             {
                 var row = (await Get(client, list))["data"].Single(k => (string)k["externalApiId"] == "enc-list");
-                Assert.Equal(((string)internalKey["publicKey"], "https://enc-list.example.org"), ((string)row["publicKey"], (string)row["baseUrl"]));
+                Assert.Equal(((string)key["publicKey"], "https://enc-list.example.org"), ((string)row["publicKey"], (string)row["baseUrl"]));
                 Assert.Null(row["privateKey"]);
             }
             var byId = await Get(client, "GetApiKeyById?apiKey=enc-list&encryptionKeyType=External");

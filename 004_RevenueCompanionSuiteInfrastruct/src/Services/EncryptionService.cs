@@ -50,6 +50,13 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             return ApplicationConstants.SuccessMessage(_mapper.Map<List<ApiKeyResquestResponse>>(keys), "List retrieved");
         }
 
+        public async Task<Response<List<ApiKeyResquestResponse>>> GetExternalApiKeyList()
+        {
+            var keys = await _context.ApiKey.Where(k => k.EncryptionKeyType == (int)EncryptionKeyType.External)
+                .OrderBy(k => k.ExternalApiId).ThenBy(k => k.CreatedAt).ToListAsync();
+            return ApplicationConstants.SuccessMessage(_mapper.Map<List<ApiKeyResquestResponse>>(keys), "List retrieved");
+        }
+
         public Response<CreateApiKeyResponse> GenerateRsaKeys()
         {
             using var rsa = RSA.Create(2048);

@@ -7,6 +7,7 @@ namespace RevenueCompanionSuite.Application.Interfaces.Services
     public interface IEncryptionService
     {
         Task<Response<List<ApiKeyResquestResponse>>> GetInternalApiKeyList();
+        Task<Response<List<ApiKeyResquestResponse>>> GetExternalApiKeyList();
         Response<CreateApiKeyResponse> GenerateRsaKeys();
         Task<Response<EncryptionKeyExternalResponse>> GetApiKeyById(string apiKey, EncryptionKeyType encryptionKeyType);
         Task<Response<T>> VerifyAndDecrypt<T>(string encryptedData, string signature, string senderKeyVersion, string serviceId);
