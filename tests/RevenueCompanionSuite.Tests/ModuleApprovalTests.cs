@@ -128,6 +128,9 @@ namespace RevenueCompanionSuite.Tests
             Assert.Contains(free, candidates);
             Assert.DoesNotContain(mapped, candidates);
             Assert.DoesNotContain(initiator, candidates);
+            var lone = await _program.AddUser("ma-init-lone@example.org", "Initiator");
+            var loneCandidates = (await Get(client, $"get-userlist-for-map/{lone}"))["data"].Select(u => (string)u["id"]).ToList();
+            Assert.Equal((true, false, false), (loneCandidates.Contains(mapped), loneCandidates.Contains(lone), loneCandidates.Contains(initiator)));
 
             var supervisors = (await Get(client, $"GetUsersMappedToInitiators/{initiator}"))["data"];
             Assert.Equal((mapped, "Authorizer"), ((string)supervisors.Single()["id"], (string)supervisors.Single()["roleName"]));

@@ -72,9 +72,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                         join ur in _identityContext.UserRoles on r.Id equals ur.RoleId
                                         select new { r.Name, ur.UserId })
                                 .FirstOrDefaultAsync(x => x.Name == Enum.GetName(typeof(Roles), Roles.Administrator)); 
-                // The two branches differ. When the initiator already has mappings, users in the
-                // Initiator role are also filtered out. When it has none, every role is returned,
-                // including Initiator.
+                // Both branches leave out users in the Initiator role.
                 if (existingMap.Count > 0)
                 {
                     var query = await (from u in _identityContext.Users
@@ -116,6 +114,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                       ur => ur.Role.RoleId,
                       r => r.Id,
                       (ur, r) => new { ur.User.FirstName, ur.User.LastName, ur.User.Id, RoleName = r.Name })                      
+                      .Where(x => x.RoleName != Roles.Initiator.ToString())
                       .ToListAsync();
                     if (query.Count > 0)
                     {
