@@ -100,7 +100,7 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.ModuleApproval
             result.Succeeded = false;
 
 
-            return Ok(DataSourceLoader.Load(result.Data.OrderByDescending(x => x.ModuleId), loadOptions));
+            return Ok(result);
 
         }
 
@@ -192,7 +192,7 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.ModuleApproval
             result.Succeeded = false;
 
 
-            return Ok(DataSourceLoader.Load(result.Data, loadOptions));
+            return Ok(result);
         }
         [HttpPost("UnmapUser")]
         public async Task<IActionResult> UnmapUser([FromBody] MapUserDTO request)
