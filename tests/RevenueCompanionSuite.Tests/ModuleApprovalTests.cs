@@ -45,9 +45,8 @@ namespace RevenueCompanionSuite.Tests
             var command = new { ModuleId = moduleId, NoOfCheckersRequired = 1, NoOfAuthorizersRequired = 2, ModuleCode = "MA-SETUP", MerchantCode = "M001", IsActive = true, IsApprovalSequence = true };
 
             var created = await Post(client, "UpdateCreateModuleApproval", command);
-            Assert.Equal(moduleId, (int)created["data"]);
             var row = await InDb(db => db.ModuleApprovalConfig.AsNoTracking().SingleAsync(c => c.ModuleId == moduleId));
-            Assert.Equal(("ma-setup@example.org", 2, "M001"), (row.CreatedBy, row.NoOfAuthorizersRequired, row.MerchantCode));
+            Assert.Equal((row.ModuleApprovalId, "ma-setup@example.org", 2, "M001"), ((int)created["data"], row.CreatedBy, row.NoOfAuthorizersRequired, row.MerchantCode));
 
             var updated = await Post(client, "UpdateCreateModuleApproval", command with { NoOfCheckersRequired = 3 });
             Assert.Equal("Update was successful", (string)updated["message"]);

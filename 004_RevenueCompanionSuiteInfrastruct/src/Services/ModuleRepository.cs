@@ -72,13 +72,14 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                         join ur in _identityContext.UserRoles on r.Id equals ur.RoleId
                                         select new { r.Name, ur.UserId })
                                 .FirstOrDefaultAsync(x => x.Name == Enum.GetName(typeof(Roles), Roles.Administrator)); 
+                var superAdminId = superAdmin?.UserId;
                 // Both branches leave out users in the Initiator role.
                 if (existingMap.Count > 0)
                 {
                     var query = await (from u in _identityContext.Users
                                        join r in _identityContext.UserRoles on u.Id equals r.UserId
                                        select new { User = u, Role = r })
-                                       .Where(x => !existingMap.Contains(x.User.Id) && x.User.Id != superAdmin.UserId)
+                                       .Where(x => !existingMap.Contains(x.User.Id) && x.User.Id != superAdminId)
                                        .Join(_identityContext.Roles, 
                                        ur => ur.Role.RoleId, 
                                        r => r.Id, 
@@ -109,7 +110,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     var query = await (from u in _identityContext.Users
                                        join r in _identityContext.UserRoles on u.Id equals r.UserId
                                        select new { User = u, Role = r })
-                      .Where(x => !existingMap.Contains(x.User.Id) && x.User.Id != superAdmin.UserId)
+                      .Where(x => !existingMap.Contains(x.User.Id) && x.User.Id != superAdminId)
                       .Join(_identityContext.Roles,
                       ur => ur.Role.RoleId,
                       r => r.Id,
@@ -196,10 +197,10 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 {
                     var res = new MappedUsersDTO();
                     // This is one round trip per initiator. If the initiator's user row no longer
-                    // exists, qq is null, the next line throws, and the whole call returns null.
+                    // exists, qq is null and the entry keeps only its id and count.
                     var qq = await _identityContext.Users.FirstOrDefaultAsync(x => x.Id == user.Key);
-                    res.FirstName = qq.FirstName;
-                    res.LastName = qq.LastName;
+                    res.FirstName = qq?.FirstName;
+                    res.LastName = qq?.LastName;
                     res.Id = user.Key;
 
                     // Count occurrences of each initiator in the result
@@ -246,14 +247,14 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                       ur.User.Email,
                                   }).FirstOrDefaultAsync(x=>x.Id==user.SupervisorUserId);
 
-                    // If the supervisor's user record is missing, ur is null and this throws. The
-                    // catch below still returns a success wrapper, but with null data.
+                    // If the supervisor's user record is missing, ur is null and the entry keeps
+                    // only its id.
                     var res = new MappedUsersDTO()
                     {
-                        FirstName = ur.FirstName,
-                        LastName = ur.LastName,
+                        FirstName = ur?.FirstName,
+                        LastName = ur?.LastName,
                         Id = user.SupervisorUserId,
-                        RoleName = ur.Name
+                        RoleName = ur?.Name
                     };
                     Response.Add(res);
                 }
@@ -262,7 +263,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             catch (Exception ex)
             {
                 _logger.LogError(ex.Message, "An error has occured on GetUsersMappedToInitiators");
-                return ApplicationConstants.SuccessMessage<List<MappedUsersDTO>>(null, "Successful");
+                return ApplicationConstants.FailureMessage<List<MappedUsersDTO>>(null, "An error occured");
             }
         }
 
@@ -428,10 +429,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     modulesetting.CreatedOn = DateTime.Now;
                     await _context.ModuleApprovalConfig.AddAsync(modulesetting);
                     await _context.SaveChangesAsync();                  
-                    // The insert path returns ModuleId, while the update path returns
-                    // ModuleApprovalId. Callers get a different kind of id depending on which path
-                    // ran.
-                    return ApplicationConstants.SuccessMessage<int>(modulesetting.ModuleId, "Update was successful");
+                    return ApplicationConstants.SuccessMessage<int>(modulesetting.ModuleApprovalId, "Update was successful");
                 }
                 else
                 {
