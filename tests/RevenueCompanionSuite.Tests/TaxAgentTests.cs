@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Http.Json;
+using System.Net.NetworkInformation;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -43,6 +44,13 @@ namespace RevenueCompanionSuite.Tests
             Assert.Equal(new[] { "G1-NEW", "G1-OLD" }, main.Select(a => (string)a["taxAgentTIN"]));
             var branches = await Rows(client, "get-branch-tax-agents?" + Only("TaxAgentTIN", "G1-"));
             Assert.Equal("REF-G1-BR", (string)branches.Single()["taxAgentReferenceNumber"]);
+
+            // Repeated calls reuse the program's connection to the service instead of opening one each.
+            var port = new Uri(_program.Settings["OutsideServices:Url"]).Port;
+            int Open() => IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections().Count(c => c.RemoteEndPoint.Port == port && c.State == TcpState.Established);
+            var before = Open();
+            for (var i = 0; i < 5; i++) await Rows(client, "get-main-tax-agents");
+            Assert.InRange(Open(), 0, before + 1);
         }
 
         [Fact]

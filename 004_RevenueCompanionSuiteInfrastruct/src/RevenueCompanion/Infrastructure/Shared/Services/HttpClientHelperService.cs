@@ -1,3 +1,4 @@
+using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using Newtonsoft.Json;
 using Polly;
@@ -16,8 +17,9 @@ using System.Threading.Tasks;
 namespace RevenueCompanion.Infrastructure.Shared.Services
 {
     /// <summary>
-    /// Each call builds a new HttpClient and handler through CreateHttpClient, so headers set on
-    /// DefaultRequestHeaders in one call never carry over into another.
+    /// Each call builds a new HttpClient through CreateHttpClient, so headers set on
+    /// DefaultRequestHeaders in one call never carry over into another; all of them share one
+    /// handler, whose pooled connections are reused.
     /// </summary>
     public class HttpClientHelperService : IHttpClientHelperService
     {
@@ -86,7 +88,7 @@ namespace RevenueCompanion.Infrastructure.Shared.Services
         }
         /// <summary>
         /// The request body and the reply share type T. A non-success status or any exception
-        /// returns default(T), and no error details are kept.
+        /// returns default(T); an exception is logged.
         /// </summary>
         public async Task<T> PostAsync<T>(string uri, T data, string authToken = "")
         {
@@ -117,8 +119,9 @@ namespace RevenueCompanion.Infrastructure.Shared.Services
                 }
                 return default;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _logger.LogError(ex, "Post to {Uri} failed", uri);
                 return default;
             }
         }
@@ -194,7 +197,7 @@ namespace RevenueCompanion.Infrastructure.Shared.Services
 
         /// <summary>
         /// Same status and retry rules as PostAsync&lt;T&gt;: a non-success status or an exception
-        /// returns default(T).
+        /// returns default(T); an exception is logged.
         /// </summary>
         public async Task<T> PutAsync<T>(string uri, T data, string authToken = "")
         {
@@ -219,8 +222,9 @@ namespace RevenueCompanion.Infrastructure.Shared.Services
                 }
                 return default;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _logger.LogError(ex, "Put to {Uri} failed", uri);
                 return default;
             }
         }
@@ -270,14 +274,15 @@ namespace RevenueCompanion.Infrastructure.Shared.Services
             await httpClient.DeleteAsync(uri);
         }
 
+        private static readonly SocketsHttpHandler httpClientHandler = new SocketsHttpHandler { UseCookies = false, PooledConnectionLifetime = TimeSpan.FromMinutes(2) };
+
         /// <summary>
         /// An empty or null authToken adds no Authorization header, and an empty or null param adds
         /// no browserUrl header. Every client accepts application/json.
         /// </summary>
         private HttpClient CreateHttpClient(string authToken = "", string param = "")
         {
-            HttpClientHandler httpClientHandler = new HttpClientHandler();
-            HttpClient client = new HttpClient(httpClientHandler);
+            HttpClient client = new HttpClient(httpClientHandler, disposeHandler: false);
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             if (!string.IsNullOrEmpty(authToken))
             {
@@ -303,10 +308,12 @@ namespace RevenueCompanion.Infrastructure.Shared.Services
         }
 
         private readonly ExternalLinks _externalLinks;
+        private readonly ILogger<HttpClientHelperService> _logger;
 
-        public HttpClientHelperService(IOptions<ExternalLinks> externalLinks)
+        public HttpClientHelperService(IOptions<ExternalLinks> externalLinks, ILogger<HttpClientHelperService> logger)
         {
             _externalLinks = externalLinks.Value;
+            _logger = logger;
         }
 
         /// <summary>
