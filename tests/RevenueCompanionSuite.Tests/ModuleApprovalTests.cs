@@ -45,9 +45,8 @@ namespace RevenueCompanionSuite.Tests
             var command = new { ModuleId = moduleId, NoOfCheckersRequired = 1, NoOfAuthorizersRequired = 2, ModuleCode = "MA-SETUP", MerchantCode = "M001", IsActive = true, IsApprovalSequence = true };
 
             var created = await Post(client, "UpdateCreateModuleApproval", command);
-            Assert.Equal(moduleId, (int)created["data"]);
             var row = await InDb(db => db.ModuleApprovalConfig.AsNoTracking().SingleAsync(c => c.ModuleId == moduleId));
-            Assert.Equal(("ma-setup@example.org", 2, "M001"), (row.CreatedBy, row.NoOfAuthorizersRequired, row.MerchantCode));
+            Assert.Equal((row.ModuleApprovalId, "ma-setup@example.org", 2, "M001"), ((int)created["data"], row.CreatedBy, row.NoOfAuthorizersRequired, row.MerchantCode));
 
             var updated = await Post(client, "UpdateCreateModuleApproval", command with { NoOfCheckersRequired = 3 });
             Assert.Equal("Update was successful", (string)updated["message"]);
@@ -128,6 +127,9 @@ namespace RevenueCompanionSuite.Tests
             Assert.Contains(free, candidates);
             Assert.DoesNotContain(mapped, candidates);
             Assert.DoesNotContain(initiator, candidates);
+            var lone = await _program.AddUser("ma-init-lone@example.org", "Initiator");
+            var loneCandidates = (await Get(client, $"get-userlist-for-map/{lone}"))["data"].Select(u => (string)u["id"]).ToList();
+            Assert.Equal((true, false, false), (loneCandidates.Contains(mapped), loneCandidates.Contains(lone), loneCandidates.Contains(initiator)));
 
             var supervisors = (await Get(client, $"GetUsersMappedToInitiators/{initiator}"))["data"];
             Assert.Equal((mapped, "Authorizer"), ((string)supervisors.Single()["id"], (string)supervisors.Single()["roleName"]));
