@@ -43,16 +43,13 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 .OrderByDescending(k => k.CreatedAt);
         }
 
-        public async Task<Response<List<ApiKeyResquestResponse>>> GetInternalApiKeyList()
-        {
-            var keys = await _context.ApiKey.Where(k => k.EncryptionKeyType == (int)EncryptionKeyType.Internal)
-                .OrderBy(k => k.ExternalApiId).ThenBy(k => k.CreatedAt).ToListAsync();
-            return ApplicationConstants.SuccessMessage(_mapper.Map<List<ApiKeyResquestResponse>>(keys), "List retrieved");
-        }
+        public Task<Response<List<ApiKeyResquestResponse>>> GetInternalApiKeyList() => GetApiKeyList(EncryptionKeyType.Internal);
 
-        public async Task<Response<List<ApiKeyResquestResponse>>> GetExternalApiKeyList()
+        public Task<Response<List<ApiKeyResquestResponse>>> GetExternalApiKeyList() => GetApiKeyList(EncryptionKeyType.External);
+
+        private async Task<Response<List<ApiKeyResquestResponse>>> GetApiKeyList(EncryptionKeyType encryptionKeyType)
         {
-            var keys = await _context.ApiKey.Where(k => k.EncryptionKeyType == (int)EncryptionKeyType.External)
+            var keys = await _context.ApiKey.Where(k => k.EncryptionKeyType == (int)encryptionKeyType)
                 .OrderBy(k => k.ExternalApiId).ThenBy(k => k.CreatedAt).ToListAsync();
             return ApplicationConstants.SuccessMessage(_mapper.Map<List<ApiKeyResquestResponse>>(keys), "List retrieved");
         }
