@@ -589,8 +589,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             catch (Exception ex)
             {
                 Log.Error(ex, "Error occured while performing operation");
+                return ApplicationConstants.FailureMessage<object>(500, ex.Message);
             }
-            return null;
         }
 
         /// <summary>
@@ -614,8 +614,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             catch (Exception ex)
             {
                 Log.Error(ex, "Error occured while performing operation");
+                return ApplicationConstants.FailureMessage<object>(500, ex.Message);
             }
-            return null;
         }
 
         /// <summary>
