@@ -40,10 +40,10 @@ public class CreditNoteController : ControllerBase
         {
             // The repository's StatusCode sets the HTTP result: 200 gives OK, 409 gives Conflict,
             // and any other code gives Bad Request with the same body.
-            if (response.StatusCode == 200)
+            if (response.StatusCode == ApplicationConstants.SuccessStatusCode)
                 return Ok(response);
-            else if (response.StatusCode == 409)
-                return StatusCode(409, response);
+            else if (response.StatusCode == ApplicationConstants.AlreadyExistStatusCode)
+                return StatusCode(ApplicationConstants.AlreadyExistStatusCode, response);
             else
                 return BadRequest(response);
         }
@@ -69,10 +69,10 @@ public class CreditNoteController : ControllerBase
         var response = await _repo.ApproveDisapproveCreditNote(request);
         if (response != null)
         {
-            if (response.StatusCode == 200)
+            if (response.StatusCode == ApplicationConstants.SuccessStatusCode)
                 return Ok(response);
-            else if (response.StatusCode == 409)
-                return StatusCode(409, response);
+            else if (response.StatusCode == ApplicationConstants.AlreadyExistStatusCode)
+                return StatusCode(ApplicationConstants.AlreadyExistStatusCode, response);
             else
                 return BadRequest(response);
         }
@@ -88,10 +88,10 @@ public class CreditNoteController : ControllerBase
         var response = await _repo.GetDashboardStatistics(RoleId);
         if (response != null)
         {
-            if (response.StatusCode == 200)
+            if (response.StatusCode == ApplicationConstants.SuccessStatusCode)
                 return Ok(response);
-            else if (response.StatusCode == 409)
-                return StatusCode(409, response);
+            else if (response.StatusCode == ApplicationConstants.AlreadyExistStatusCode)
+                return StatusCode(ApplicationConstants.AlreadyExistStatusCode, response);
             else
                 return BadRequest(response);
         }
@@ -107,10 +107,10 @@ public class CreditNoteController : ControllerBase
         var response = await _repo.GetDocumentByCreditNoteId(CreditNote);
         if (response != null)
         {
-            if (response.StatusCode == 200)
+            if (response.StatusCode == ApplicationConstants.SuccessStatusCode)
                 return Ok(response);
-            else if (response.StatusCode == 409)
-                return StatusCode(409, response);
+            else if (response.StatusCode == ApplicationConstants.AlreadyExistStatusCode)
+                return StatusCode(ApplicationConstants.AlreadyExistStatusCode, response);
             else
                 return BadRequest(response);
         }

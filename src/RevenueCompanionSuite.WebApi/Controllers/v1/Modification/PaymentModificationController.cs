@@ -70,13 +70,13 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.Modification
             var response = await _receiptModRepository.ApproveDisapprovePayment(request);
             if (response != null)
             {
-                if (response.StatusCode == 200)
+                if (response.StatusCode == ApplicationConstants.SuccessStatusCode)
                 {
                     return Ok(response);
                 }
-                else if (response.StatusCode == 409)
+                else if (response.StatusCode == ApplicationConstants.AlreadyExistStatusCode)
                 {
-                    return StatusCode(409, response); // Special 409 response
+                    return StatusCode(ApplicationConstants.AlreadyExistStatusCode, response); // Special 409 response
                 }
                 return BadRequest(response);
             }

@@ -52,14 +52,14 @@ public class TCCModificationController(ITCCModRepository tccRepository) : Contro
         var response = await _tccRepository.ApproveDisapproveTCC(request);
         if (response != null)
         {
-            if (response.StatusCode == 200)
+            if (response.StatusCode == Application.Constants.ApplicationConstants.SuccessStatusCode)
             {
                 return Ok(response);
             }
 
-            if (response.StatusCode == 409)
+            if (response.StatusCode == Application.Constants.ApplicationConstants.AlreadyExistStatusCode)
             {
-                return StatusCode(409, response);
+                return StatusCode(Application.Constants.ApplicationConstants.AlreadyExistStatusCode, response);
             }
         }
 

@@ -111,13 +111,13 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.ModuleApproval
         {
             var origin = Request.Headers["origin"];
             var check = await _repo.CheckMapStatus(InitiatorUserId);
-            if (check.StatusCode == 200)
+            if (check.StatusCode == ApplicationConstants.SuccessStatusCode)
             {
                 return Ok(check);
             }
-            else if (check.StatusCode == 409)
+            else if (check.StatusCode == ApplicationConstants.AlreadyExistStatusCode)
             {
-                return StatusCode(409, check);
+                return StatusCode(ApplicationConstants.AlreadyExistStatusCode, check);
             }
 
             return BadRequest(check);
@@ -130,13 +130,13 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.ModuleApproval
         {
             var origin = Request.Headers["origin"];
             var check = await _repo.GetAllInitiators();
-            if (check.StatusCode == 200)
+            if (check.StatusCode == ApplicationConstants.SuccessStatusCode)
             {
                 return Ok(check);
             }
-            else if (check.StatusCode == 409)
+            else if (check.StatusCode == ApplicationConstants.AlreadyExistStatusCode)
             {
-                return StatusCode(409, check);
+                return StatusCode(ApplicationConstants.AlreadyExistStatusCode, check);
             }
 
             return BadRequest(check);
@@ -146,13 +146,13 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.ModuleApproval
         public async Task<IActionResult> GetUsersMappedToInitiators([FromRoute] string InitiatorUserId)
         {
             var check = await _repo.GetUsersMappedToInitiators(InitiatorUserId);
-            if (check.StatusCode == 200)
+            if (check.StatusCode == ApplicationConstants.SuccessStatusCode)
             {
                 return Ok(check);
             }
-            else if (check.StatusCode == 409)
+            else if (check.StatusCode == ApplicationConstants.AlreadyExistStatusCode)
             {
-                return StatusCode(409, check);
+                return StatusCode(ApplicationConstants.AlreadyExistStatusCode, check);
             }
 
             return BadRequest(check);
@@ -199,13 +199,13 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.ModuleApproval
         {
             var origin = Request.Headers["origin"];
             var check = await _repo.UnmapUser(request);
-            if (check.StatusCode == 200)
+            if (check.StatusCode == ApplicationConstants.SuccessStatusCode)
             {
                 return Ok(check);
             }
-            else if (check.StatusCode == 409)
+            else if (check.StatusCode == ApplicationConstants.AlreadyExistStatusCode)
             {
-                return StatusCode(409, check);
+                return StatusCode(ApplicationConstants.AlreadyExistStatusCode, check);
             }
 
             return BadRequest(check);
@@ -216,13 +216,13 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.ModuleApproval
         {
             var origin = Request.Headers["origin"];
             var check = await _repo.MapUser(request);
-            if (check.StatusCode == 200)
+            if (check.StatusCode == ApplicationConstants.SuccessStatusCode)
             {
                 return Ok(check);
             }
-            else if (check.StatusCode == 409)
+            else if (check.StatusCode == ApplicationConstants.AlreadyExistStatusCode)
             {
-                return StatusCode(409, check);
+                return StatusCode(ApplicationConstants.AlreadyExistStatusCode, check);
             }
 
             return BadRequest(check);
