@@ -73,7 +73,7 @@ namespace RevenueCompanionSuite.WebApi.Controllers
         public async Task<IActionResult> GetEncryptedUserId([FromQuery] string id, string serviceId)
         {
             var response = await _encryptionService.GetEncryptedUserId(id, serviceId);
-            return StatusCode((int)response.StatusCode, response);
+            return StatusCode(response.StatusCode, response);
         }
 
         [HttpPost]
@@ -82,7 +82,7 @@ namespace RevenueCompanionSuite.WebApi.Controllers
         public async Task<IActionResult> CreateApplicationEncryptionKey([FromBody] EncryptionKeyRequest resquest, [FromQuery] EncryptionKeyType encryptionKeyType)
         {
             var response = await _encryptionService.CreateApplicationEncryptionKey(resquest, encryptionKeyType);
-            return StatusCode((int)response.StatusCode, response);
+            return StatusCode(response.StatusCode, response);
         }
 
         [HttpPost]
@@ -91,7 +91,7 @@ namespace RevenueCompanionSuite.WebApi.Controllers
         public async Task<IActionResult> CompromiseApiKey([FromQuery] string apiKey)
         {
             var response = await _encryptionService.CompromiseApiKey(apiKey);
-            return StatusCode((int)response.StatusCode, response);
+            return StatusCode(response.StatusCode, response);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1
         public async Task<IActionResult> CreateAgency([FromBody] CreateAgencyDto request)
         {
             var response = await _repo.CreateAgency(request);
-            return StatusCode((int)response.StatusCode, response);
+            return StatusCode(response.StatusCode, response);
         }
         
         [HttpPost]
@@ -34,14 +34,14 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1
         public async Task<IActionResult> CreateRevenue([FromBody] CreateRevenueDto request)
         {
             var response = await _repo.CreateRevenue(request);
-            return StatusCode((int)response.StatusCode, response);
+            return StatusCode(response.StatusCode, response);
         }
         [HttpPost]
         [Route("delete-agency")]
         public async Task<IActionResult> DeleteAgency(long agencyId)
         {
             var response = await _repo.DeleteAgency(agencyId);
-            return StatusCode((int)response.StatusCode, response);
+            return StatusCode(response.StatusCode, response);
         }
 
         [HttpPost]
@@ -49,7 +49,7 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1
         public async Task<IActionResult> RestoreAgency(long agencyId)
         {
             var response = await _repo.RestoreAgency(agencyId);
-            return StatusCode((int)response.StatusCode, response);
+            return StatusCode(response.StatusCode, response);
         }
 
         [HttpPost]
@@ -57,14 +57,14 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1
         public async Task<IActionResult> UpdateAgency([FromBody] UpdateAgencyDto request)
         {
             var response = await _repo.UpdateAgency(request);
-            return StatusCode((int)response.StatusCode, response);
+            return StatusCode(response.StatusCode, response);
         }
         [HttpGet]
         [Route("get-agency-by-id")]
         public async Task<IActionResult> GetAgencyById(long agencyId)
         {
             var response = await _repo.GetAgencyById(agencyId);
-            return StatusCode((int)response.StatusCode, response);
+            return StatusCode(response.StatusCode, response);
         }
 
         [HttpGet]
@@ -97,7 +97,7 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1
         public async Task<IActionResult> DeleteRevenue(long id)
         {
             var response = await _repo.DeleteRevenue(id);
-            return StatusCode((int)response.StatusCode, response);
+            return StatusCode(response.StatusCode, response);
         }
 
         [HttpPost]
@@ -105,7 +105,7 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1
         public async Task<IActionResult> RestoreRevenue(long id)
         {
             var response = await _repo.RestoreRevenue(id);
-            return StatusCode((int)response.StatusCode, response);
+            return StatusCode(response.StatusCode, response);
         }
 
         [HttpPost]
@@ -113,14 +113,14 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1
         public async Task<IActionResult> UpdateRevenue([FromBody] UpdateRevenueDto request)
         {
             var response = await _repo.UpdateRevenue(request);
-            return StatusCode((int)response.StatusCode, response);
+            return StatusCode(response.StatusCode, response);
         }
         [HttpGet]
         [Route("get-revenue-by-id")]
         public async Task<IActionResult> GetRevenueById(long id)
         {
             var response = await _repo.GetRevenueById(id);
-            return StatusCode((int)response.StatusCode, response);
+            return StatusCode(response.StatusCode, response);
         }
 
         [HttpGet]
@@ -151,7 +151,7 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1
         public async Task<IActionResult> Approval(ApprovalType approvalType, long id, bool isApproved)
         {
             var response = await _repo.ApproveRevenueAgency(approvalType, id, isApproved);
-            return StatusCode((int)response.StatusCode, response);
+            return StatusCode(response.StatusCode, response);
         }
 
         [HttpPost]
@@ -159,7 +159,7 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1
         public async Task<IActionResult> DeleteDocument(long id)
         {
             var response = await _repo.DeleteAgencyDocument(id);
-            return StatusCode((int)response.StatusCode, response);
+            return StatusCode(response.StatusCode, response);
         }
 
         [HttpPost]
@@ -167,7 +167,7 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1
         public async Task<IActionResult> GetDocumentById(long id)
         {
             var response = await _repo.GetAgencyDocumentById(id);
-            return StatusCode((int)response.StatusCode, response);
+            return StatusCode(response.StatusCode, response);
         }
 
     }
