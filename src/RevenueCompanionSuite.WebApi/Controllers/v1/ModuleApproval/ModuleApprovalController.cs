@@ -109,7 +109,6 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.ModuleApproval
         [HttpGet("get-userlist-for-map/{InitiatorUserId}")]
         public async Task<IActionResult> CheckMapStatus([FromRoute] string InitiatorUserId)
         {
-            var origin = Request.Headers["origin"];
             var check = await _repo.CheckMapStatus(InitiatorUserId);
             if (check.StatusCode == ApplicationConstants.SuccessStatusCode)
             {
@@ -128,7 +127,6 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.ModuleApproval
         [HttpGet("GetAllInitiators")]
         public async Task<IActionResult> GetAllInitiators()
         {
-            var origin = Request.Headers["origin"];
             var check = await _repo.GetAllInitiators();
             if (check.StatusCode == ApplicationConstants.SuccessStatusCode)
             {
@@ -161,7 +159,6 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.ModuleApproval
         [HttpGet("GetAllMappedInitiators")]
         public async Task<IActionResult> GetAllMappedInitiators(DataSourceLoadOptions loadOptions)
         {
-            var origin = Request.Headers["origin"];
             var check = await _repo.GetAllMappedInitiators();
             var result = new Response<List<MappedUsersDTO>>();
             if (check != null)
@@ -197,7 +194,6 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.ModuleApproval
         [HttpPost("UnmapUser")]
         public async Task<IActionResult> UnmapUser([FromBody] MapUserDTO request)
         {
-            var origin = Request.Headers["origin"];
             var check = await _repo.UnmapUser(request);
             if (check.StatusCode == ApplicationConstants.SuccessStatusCode)
             {
@@ -214,7 +210,6 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.ModuleApproval
         [HttpPost("MapUser")]
         public async Task<IActionResult> MapUser([FromBody] MapUserDTO request)
         {
-            var origin = Request.Headers["origin"];
             var check = await _repo.MapUser(request);
             if (check.StatusCode == ApplicationConstants.SuccessStatusCode)
             {
