@@ -30,8 +30,8 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.Shared
         {
             // Returns every ApprovalRank through the generic repository; no filter or ordering is
             // applied here, so any ordering depends on the repository.
-            var x = await _genericrepo.GetAllAsync();
-            var response = ApplicationConstants.SuccessMessage(x, "List retrieved");
+            var approvalRanks = await _genericrepo.GetAllAsync();
+            var response = ApplicationConstants.SuccessMessage(approvalRanks, "List retrieved");
             return Ok(response);
         }
 
@@ -42,8 +42,8 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.Shared
         {
             // Reads every Bank row with no filter or paging, so the response grows with the table;
             // an empty table yields an empty list, still wrapped as a success.
-            var x = await _context.Bank.ToListAsync();
-            var response = ApplicationConstants.SuccessMessage(x, "List retrieved");
+            var banks = await _context.Bank.ToListAsync();
+            var response = ApplicationConstants.SuccessMessage(banks, "List retrieved");
             return Ok(response);
 
         }
