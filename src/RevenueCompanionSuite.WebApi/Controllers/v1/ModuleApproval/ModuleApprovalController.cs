@@ -109,15 +109,14 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.ModuleApproval
         [HttpGet("get-userlist-for-map/{InitiatorUserId}")]
         public async Task<IActionResult> CheckMapStatus([FromRoute] string InitiatorUserId)
         {
-            var origin = Request.Headers["origin"];
             var check = await _repo.CheckMapStatus(InitiatorUserId);
-            if (check.StatusCode == 200)
+            if (check.StatusCode == ApplicationConstants.SuccessStatusCode)
             {
                 return Ok(check);
             }
-            else if (check.StatusCode == 409)
+            else if (check.StatusCode == ApplicationConstants.AlreadyExistStatusCode)
             {
-                return StatusCode(409, check);
+                return StatusCode(ApplicationConstants.AlreadyExistStatusCode, check);
             }
 
             return BadRequest(check);
@@ -128,15 +127,14 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.ModuleApproval
         [HttpGet("GetAllInitiators")]
         public async Task<IActionResult> GetAllInitiators()
         {
-            var origin = Request.Headers["origin"];
             var check = await _repo.GetAllInitiators();
-            if (check.StatusCode == 200)
+            if (check.StatusCode == ApplicationConstants.SuccessStatusCode)
             {
                 return Ok(check);
             }
-            else if (check.StatusCode == 409)
+            else if (check.StatusCode == ApplicationConstants.AlreadyExistStatusCode)
             {
-                return StatusCode(409, check);
+                return StatusCode(ApplicationConstants.AlreadyExistStatusCode, check);
             }
 
             return BadRequest(check);
@@ -146,13 +144,13 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.ModuleApproval
         public async Task<IActionResult> GetUsersMappedToInitiators([FromRoute] string InitiatorUserId)
         {
             var check = await _repo.GetUsersMappedToInitiators(InitiatorUserId);
-            if (check.StatusCode == 200)
+            if (check.StatusCode == ApplicationConstants.SuccessStatusCode)
             {
                 return Ok(check);
             }
-            else if (check.StatusCode == 409)
+            else if (check.StatusCode == ApplicationConstants.AlreadyExistStatusCode)
             {
-                return StatusCode(409, check);
+                return StatusCode(ApplicationConstants.AlreadyExistStatusCode, check);
             }
 
             return BadRequest(check);
@@ -161,7 +159,6 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.ModuleApproval
         [HttpGet("GetAllMappedInitiators")]
         public async Task<IActionResult> GetAllMappedInitiators(DataSourceLoadOptions loadOptions)
         {
-            var origin = Request.Headers["origin"];
             var check = await _repo.GetAllMappedInitiators();
             var result = new Response<List<MappedUsersDTO>>();
             if (check != null)
@@ -197,15 +194,14 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.ModuleApproval
         [HttpPost("UnmapUser")]
         public async Task<IActionResult> UnmapUser([FromBody] MapUserDTO request)
         {
-            var origin = Request.Headers["origin"];
             var check = await _repo.UnmapUser(request);
-            if (check.StatusCode == 200)
+            if (check.StatusCode == ApplicationConstants.SuccessStatusCode)
             {
                 return Ok(check);
             }
-            else if (check.StatusCode == 409)
+            else if (check.StatusCode == ApplicationConstants.AlreadyExistStatusCode)
             {
-                return StatusCode(409, check);
+                return StatusCode(ApplicationConstants.AlreadyExistStatusCode, check);
             }
 
             return BadRequest(check);
@@ -214,15 +210,14 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1.ModuleApproval
         [HttpPost("MapUser")]
         public async Task<IActionResult> MapUser([FromBody] MapUserDTO request)
         {
-            var origin = Request.Headers["origin"];
             var check = await _repo.MapUser(request);
-            if (check.StatusCode == 200)
+            if (check.StatusCode == ApplicationConstants.SuccessStatusCode)
             {
                 return Ok(check);
             }
-            else if (check.StatusCode == 409)
+            else if (check.StatusCode == ApplicationConstants.AlreadyExistStatusCode)
             {
-                return StatusCode(409, check);
+                return StatusCode(ApplicationConstants.AlreadyExistStatusCode, check);
             }
 
             return BadRequest(check);
