@@ -73,10 +73,7 @@ namespace RevenueCompanionSuite.Application.Features.PaymentSplitting.Command
         public async Task<Response<bool>> Handle(AddPaymentSplitCommand request, CancellationToken cancellationToken)
         {
            var model = _mapper.Map<ReceiptSplittedRequestDTO>(request);
-            var response = await _repository.AddSplittedPayment(model);
-      
-
-            return response;
+            return await _repository.AddSplittedPayment(model);
         }
     }
 

@@ -41,8 +41,7 @@ namespace RevenueCompanionSuite.Application.Features.PaymentSplitting.Command
         /// </summary>
         public async Task<Response<string>> Handle(AuthorizePaymentCommand request, CancellationToken cancellationToken)
         {
-            var response = await _repo.ApprovePayment(request.RequestId, request.IsApproved, request.Comment);
-            return response;
+            return await _repo.ApprovePayment(request.RequestId, request.IsApproved, request.Comment);
         }
     }
 

@@ -45,9 +45,7 @@ namespace RevenueCompanionSuite.Application.Features.PaymentSplitting.Queries
         /// </summary>
         public async Task<Response<SearchFromReconciliationDTO>> Handle(ConfirmPaymentReferenceNumberQuery request, CancellationToken cancellationToken)
         {
-            var response = await _repository.ConfirmPaymentRef(request.PaymentRefNo);
-         
-            return response;
+            return await _repository.ConfirmPaymentRef(request.PaymentRefNo);
         }
     }
 }

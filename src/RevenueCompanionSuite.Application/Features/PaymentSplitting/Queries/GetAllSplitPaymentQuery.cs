@@ -46,9 +46,7 @@ namespace RevenueCompanionSuite.Application.Features.PaymentSplitting.Queries
         /// </summary>
         public async Task<Response<List<ReceiptSplittedResponseDTO>>> Handle(GetAllSplitPaymentQuery request, CancellationToken cancellationToken)
         {
-            var response = await _repository.GetAllSplittedPayment();
-         
-            return response;
+            return await _repository.GetAllSplittedPayment();
         }
     }
 }

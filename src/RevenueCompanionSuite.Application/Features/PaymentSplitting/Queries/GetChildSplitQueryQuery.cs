@@ -50,10 +50,7 @@ namespace RevenueCompanionSuite.Application.Features.PaymentSplitting.Queries
         /// </summary>
         public async Task<Response<ParentChildDTO>> Handle(GetChildSplitQueryQuery request, CancellationToken cancellationToken)
         {
-            var response = await _repository.GetChildSplittedPayment(request.ParentId, request.filter);
-
-
-            return response;
+            return await _repository.GetChildSplittedPayment(request.ParentId, request.filter);
         }
     }
 }

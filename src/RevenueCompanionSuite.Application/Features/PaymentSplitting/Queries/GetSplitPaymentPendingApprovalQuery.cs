@@ -46,8 +46,7 @@ namespace RevenueCompanionSuite.Application.Features.PaymentSplitting.Queries
             var response = await _repository.GetSplittedPaymentPendingApproval();
             // Every call reaches SuccessMessage with "successfully retrieved". There is no branch
             // for an empty or null result.
-            var result =  ApplicationConstants.SuccessMessage(response, "successfully retrieved");
-            return result;
+            return ApplicationConstants.SuccessMessage(response, "successfully retrieved");
         }
     }
 }

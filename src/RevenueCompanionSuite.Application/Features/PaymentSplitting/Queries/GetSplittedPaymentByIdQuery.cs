@@ -48,8 +48,7 @@ namespace RevenueCompanionSuite.Application.Features.PaymentSplitting.Queries
         /// </summary>
         public async Task<Response<ReceiptSplittedResponseDTO>> Handle(GetSplittedPaymentByIdQuery request, CancellationToken cancellationToken)
         {
-            var response = await _repository.GetSplittedPaymentById(request.Id, request.filter);
-            return response;
+            return await _repository.GetSplittedPaymentById(request.Id, request.filter);
         }
     }
 }

@@ -49,8 +49,7 @@ namespace RevenueCompanionSuite.Application.Features.PaymentSplitting.Queries
         /// </summary>
         public async Task<Response<ReceiptSplittedResponseDTO>> Handle(GetSplittedPaymentByPaymentRefNoQuery request, CancellationToken cancellationToken)
         {
-            var response = await _repository.GetSplittedPaymentByPaymentRefNo(request.PaymentRefNo, request.filter);
-            return response;
+            return await _repository.GetSplittedPaymentByPaymentRefNo(request.PaymentRefNo, request.filter);
         }
     }
 }
