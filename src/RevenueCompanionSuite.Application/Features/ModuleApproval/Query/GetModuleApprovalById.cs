@@ -35,21 +35,19 @@ namespace RevenueCompanionSuite.Application.Features.ModuleApproval.Query
 	    // Every config row is loaded and scanned in memory.
 	    var data = await _repo.GetAllAsync();
 	    ModuleApprovalDTO vm = new ModuleApprovalDTO();
-	    bool NotFound = false;
-	    foreach (var dt in data)
+	    bool found = false;
+	    foreach (var config in data)
 	    {
 		// Only the first match counts; the loop breaks, so duplicate ModuleId rows after it are
 		// never read.
-		if (dt.ModuleId == request.ModuleId)
+		if (config.ModuleId == request.ModuleId)
 		{
-		    vm = _mapper.Map<ModuleApprovalDTO>(dt);
-		    NotFound = true;
+		    vm = _mapper.Map<ModuleApprovalDTO>(config);
+		    found = true;
 		    break;
 		}
 	    }
-	    // Despite its name, NotFound is true once a match was found, so false here means no row
-	    // matched.
-	    if (NotFound == false)
+	    if (found == false)
 	    {
 		return ApplicationConstants.NullResponse<ModuleApprovalDTO>(null, "Empty Record");
 	    }
