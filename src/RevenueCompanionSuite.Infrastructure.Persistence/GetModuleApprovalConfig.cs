@@ -22,8 +22,7 @@ namespace RevenueCompanionSuite.Infrastructure.Persistence {
             try {
                 // No ordering is applied, so if several rows share a ModuleId, which one is
                 // returned is not defined.
-                var result = await _context.ModuleApprovalConfig.Where(x => x.ModuleId == ModuleId).FirstOrDefaultAsync();
-                return result;
+                return await _context.ModuleApprovalConfig.Where(x => x.ModuleId == ModuleId).FirstOrDefaultAsync();
 
             } catch (Exception) { throw; }
 
