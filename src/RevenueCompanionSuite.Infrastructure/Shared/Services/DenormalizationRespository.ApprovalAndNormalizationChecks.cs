@@ -37,8 +37,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 }
                 // A request that is both flagged approved and in Approved status has finished its
                 // cycle, so no further action is taken on it.
-                var isApproved = payment.IsApproved; if (isApproved.Equals(true)) { 
-                    var statusId = payment.StatusId; if (statusId.Equals((int)Enums.ApprovalStatus.Approved)) { return ApplicationConstants.AlreadyExistMessage("Approval can't be processed, The denormalization authorization request has completed its approval life cycle"); } }
+                if (payment.IsApproved.Equals(true)) { 
+                    if (payment.StatusId.Equals((int)Enums.ApprovalStatus.Approved)) { return ApplicationConstants.AlreadyExistMessage("Approval can't be processed, The denormalization authorization request has completed its approval life cycle"); } }
                 // A single rejection closes the request for good, as the rejection branch below
                 // sets this status.
                 if (payment.StatusId.Equals((int)Enums.ApprovalStatus.Rejected))
@@ -52,9 +52,9 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 // user ends in the catch below.
                 ApplicationUser createdBy = _indentitycontext.Users.FirstOrDefault(i => user == i.Id);
 
-                var _authorizerRole = _authenticatedUserService.RoleName;
+                var authorizerRole = _authenticatedUserService.RoleName;
                 // Only the authorizer role may act, and the comparison ignores case.
-                if (_authorizerRole.ToLower() != "authorizer")
+                if (authorizerRole.ToLower() != "authorizer")
                 {
                     return ApplicationConstants.FailureMessage("You do not have permission to approve denormalization");
                 }
@@ -69,10 +69,10 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 // True only for the approval that brings the count up to NoOfAuthorizersRequired;
                 // e.g. with 3 required and 2 already counted, 2 + 1 == 3 makes this the final
                 // approval.
-                var isPaymentCounter = payment.CountOfAuthorized + 1 == payment.NoOfAuthorizersRequired;
+                var isFinalApproval = payment.CountOfAuthorized + 1 == payment.NoOfAuthorizersRequired;
                 // A final approval needs no remark and defaults the comment to "Approve"; every
                 // other action, approve or reject, falls through and must carry a remark.
-                if (isPaymentCounter && model.IsApproved)
+                if (isFinalApproval && model.IsApproved)
                 {
                     var denormalizationApprovalDetail = new DenormalizationApprovalDetail()
                     {
@@ -92,7 +92,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     if (await _context.SaveChangesAsync() > 0)
                     {
                         var count = payment.CountOfAuthorized + 1;
-                        // This repeats the check that set isPaymentCounter, so it holds whenever
+                        // This repeats the check that set isFinalApproval, so it holds whenever
                         // this branch is reached.
                         if (count == payment.NoOfAuthorizersRequired)// this shows that the approval authorizers has completed denormalization
                         {

@@ -25,7 +25,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         {
             try
             {
-                var denormalizationRequests = await _context.DenormalizationRequests
+                var result = await _context.DenormalizationRequests
               .Where(a => a.RequestedBy == userId && a.StatusId == (int)ApprovalStatusEnum.Approved)
               .Select(a => new ApprovedDenormalizationDto
               {
@@ -48,8 +48,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                           CreatedDate = d.CreatedOn
                       }).ToList()
               }).FirstOrDefaultAsync();
-
-                var result = denormalizationRequests;
 
                 // A missing request is still a success response with null data. Only an exception
                 // produces a failure response.

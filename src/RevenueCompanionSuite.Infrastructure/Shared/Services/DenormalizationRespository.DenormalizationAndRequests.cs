@@ -26,8 +26,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
      /// </summary>
      public async Task<Response<string>> DenormalizationAsync(string paymentRefno)
 {
-    var response = new Response<string>();
-
     // The transaction is opened on the collection context only, so it spans the collection-report
     // and normalisation changes; the request deletion is saved through the other context after the
     // first save, so a failure there still rolls back the collection changes, but a failure in the
@@ -109,8 +107,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         public async Task<Response<Domain.Entities.PaymentDenormalization.DenormalizationRequest>> CreateDenormalizationRequestAsync(
             Domain.Entities.PaymentDenormalization.DenormalizationRequest request)
         {
-            var response = new Application.Wrappers.Response<Domain.Entities.PaymentDenormalization.DenormalizationRequest>();
-
             try
             {
                 // Check if the request already exists
@@ -122,23 +118,20 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 // for the same reference can both pass this check.
                 if (existingRequest != null)
                 {
-                    return(Response<Domain.Entities.PaymentDenormalization.DenormalizationRequest>)
-                        ApplicationConstants.FailureMessage<DenormalizationRequest>(null, "Request already exists");
+                    return ApplicationConstants.FailureMessage<DenormalizationRequest>(null, "Request already exists");
                 }
 
                 // Add and save new request
                 await _context.DenormalizationRequests.AddAsync(request);
                 await _context.SaveChangesAsync();
 
-                return (Response<Domain.Entities.PaymentDenormalization.DenormalizationRequest>)
-                    ApplicationConstants.SuccessMessage(request, "Request Created Successfully");
+                return ApplicationConstants.SuccessMessage(request, "Request Created Successfully");
             }
             catch (Exception ex)
             {
                 Log.Error(ex, "Error occurred while performing operation: Create Denormalization Request");
 
-                return (Response<Domain.Entities.PaymentDenormalization.DenormalizationRequest>)
-                    ApplicationConstants.FailureMessage<DenormalizationRequest>(null, "Unable to create Denormalization Request at this time");
+                return ApplicationConstants.FailureMessage<DenormalizationRequest>(null, "Unable to create Denormalization Request at this time");
             }
         }
 
@@ -148,8 +141,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         /// </summary>
         public async Task<Response<List<Domain.Entities.PaymentDenormalization.DenormalizationRequest>>> GetAllDenormalizationRequestAsync()
         {
-            var response = new Response<List<Domain.Entities.PaymentDenormalization.DenormalizationRequest>>();
-
             try
             {
                 var requests = await _context.DenormalizationRequests
@@ -161,12 +152,10 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 // applies.
                 if (requests == null || requests.Count == 0)
                 {
-                    return (Response<List<Domain.Entities.PaymentDenormalization.DenormalizationRequest>>)
-                        ApplicationConstants.FailureMessage<List<DenormalizationRequest>>(null, "No requests found");
+                    return ApplicationConstants.FailureMessage<List<DenormalizationRequest>>(null, "No requests found");
                 }
 
-                return (Response<List<Domain.Entities.PaymentDenormalization.DenormalizationRequest>>)
-                    ApplicationConstants.SuccessMessage(requests);
+                return ApplicationConstants.SuccessMessage(requests);
             }
             catch (Exception ex)
             {
@@ -202,7 +191,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
                 return result == null || result.Count == 0
                     ? ApplicationConstants.FailureMessage<List<ApprovedDenormalizationDto>>(null, "No Records Found")
-                    : (Response<List<ApprovedDenormalizationDto>>)ApplicationConstants.SuccessMessage(result);
+                    : ApplicationConstants.SuccessMessage(result);
             }
             catch (Exception ex)
             {

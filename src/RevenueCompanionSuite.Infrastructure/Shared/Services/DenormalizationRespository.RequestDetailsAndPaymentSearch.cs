@@ -91,12 +91,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             try
             {
                 var user = await _indentitycontext.Users.FirstOrDefaultAsync(i => i.Id == _authenticatedUserService.UserId);
-                var createdBy = user;
-                string fullname = $"{createdBy.FirstName} {createdBy.LastName}";
+                string fullname = $"{user.FirstName} {user.LastName}";
                 string roleName = _authenticatedUserService.RoleName;
-
-                string modulename = "Virtual TAX";
-
 
                 string moduleId = SubModulesLoad.VirtualTax;
 
@@ -295,15 +291,13 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         responseDto.Total = totalAmount - amount;
 
 
-                        List<SearchPaymentResponseDto> resList = new List<SearchPaymentResponseDto>();
-                        int validDataCount = 0;
                         foreach (var Result in Data)
                         {
                             // This match trims both references, so a reference that differs only
                             // by spaces still counts as denormalized.
-                            var checkF = denormaList.FirstOrDefault(a => a.PaymentRefNumber.Trim() == Result.PaymentReference.Trim());
+                            var matchedRequest = denormaList.FirstOrDefault(a => a.PaymentRefNumber.Trim() == Result.PaymentReference.Trim());
 
-                            if (checkF != null)
+                            if (matchedRequest != null)
                             {
                                 Result.IsDenorma = true;
 
@@ -369,7 +363,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
                             }
 
-                            resList.AddRange(PaymentLogData);
                             if (Data.Count > 0)
                             {
                                 responseDto.Data.AddRange(PaymentLogData);

@@ -33,7 +33,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             {
                // The approval settings for the denormalisation module supply how many checkers and
                // authorisers a request needs, so nothing is created until they exist.
-               var _config = (from c in _context.ModuleApprovalConfig
+               var approvalConfig = (from c in _context.ModuleApprovalConfig
                               join m in _context.Module on c.ModuleId equals m.ModuleId
                               select new
                               {
@@ -45,7 +45,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                   c.IsApprovalSequence,
                               }).FirstOrDefault(c => c.Code.Equals(_modulecode.Denormalization));
 
-                if (_config == null)
+                if (approvalConfig == null)
                 {
 
                     response.Succeeded = false;
@@ -56,7 +56,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 // Any request for the same payment reference whose status is not 4 or 5 counts as
                 // open and blocks a new one, so each payment can have at most one open request at
                 // a time.
-                var checkDuplicateReq = _context.DenormalizationRequests.Any(x => x.PaymentRefNumber.Equals(requestDto.PaymentRefNumber) && x.StatusId != 5 && x.StatusId != 4);
+                var checkDuplicateReq = _context.DenormalizationRequests.Any(x => x.PaymentRefNumber.Equals(requestDto.PaymentRefNumber) && x.StatusId != (int)ApprovalStatus.Rejected && x.StatusId != (int)ApprovalStatus.Approved);
                 if (checkDuplicateReq)
                 {
                     response.Succeeded = false;
@@ -96,11 +96,11 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 // not change it. If the user is not found, this throws and the generic failure is
                 // returned.
                 checkMappedRequest.RequestedBy = $"{userDetails.FirstName} {userDetails.LastName}";
-                checkMappedRequest.NoOfCheckersRequired = _config.NoOfCheckersRequired;
-                checkMappedRequest.NoOfAuthorizersRequired = _config.NoOfAuthorizersRequired;
+                checkMappedRequest.NoOfCheckersRequired = approvalConfig.NoOfCheckersRequired;
+                checkMappedRequest.NoOfAuthorizersRequired = approvalConfig.NoOfAuthorizersRequired;
                 // With no checkers configured the request skips treatment and starts directly in
                 // authorisation.
-                checkMappedRequest.StatusId = _config.NoOfCheckersRequired > 0 ? (int)ApprovalStatus.Treatmentinprogress : (int)ApprovalStatus.Authorisationinprogress;
+                checkMappedRequest.StatusId = approvalConfig.NoOfCheckersRequired > 0 ? (int)ApprovalStatus.Treatmentinprogress : (int)ApprovalStatus.Authorisationinprogress;
                 checkMappedRequest.ReasonForDenormilisation = requestDto.ReasonForDenormilisation;
 
                 var approvalDetail = new List<DenormalizationApprovalDetail>();

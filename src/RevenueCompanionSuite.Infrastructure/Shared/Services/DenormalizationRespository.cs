@@ -85,7 +85,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             // A null, empty or whitespace reference stops the search before any database is
             // touched.
             if (string.IsNullOrWhiteSpace(paymentRef))
-                return ApplicationConstants.FailureMessage<SearchPaymentResponseDto>((SearchPaymentResponseDto)null, "Current payment is not in conformity");
+                return ApplicationConstants.FailureMessage<SearchPaymentResponseDto>(null, "Current payment is not in conformity");
 
             // These are the catalog names from the connection strings. They are spliced into the
             // three-part table names below and checked against the server's database list.
@@ -102,7 +102,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
             // The three flags are also used later to pick which database receives the audit row.
             if (!(matchedPayment || matchedpayLog || matchedPaymentPayvalue))
-                return ApplicationConstants.FailureMessage<SearchPaymentResponseDto>((SearchPaymentResponseDto)null, "No payment reference number found");
+                return ApplicationConstants.FailureMessage<SearchPaymentResponseDto>(null, "No payment reference number found");
 
             // This lists the user databases on the server of the ICMA context, leaving out the
             // four system databases. An insert or validation only goes ahead when its target
@@ -467,16 +467,16 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 // null RoleName throws too. The catch below then turns this into a null return.
                 int paymentRankingId = (int)Enum.Parse(typeof(ApprovalRankingEnum), _authenticatedUserService.RoleName, ignoreCase: true);
                 // The role's enum value is used only when the user has no RankId.
-                int ranking = (int)(_authenticatedUserService.RankId == null ? paymentRankingId : Convert.ToInt32(_authenticatedUserService.RankId));
+                int ranking = _authenticatedUserService.RankId == null ? paymentRankingId : Convert.ToInt32(_authenticatedUserService.RankId);
                 PayValueModeOfRequest PayValueModeOfRequestId;
                 // PaymentType is matched against enum member names with a leading underscore. When
                 // it matches nothing, TryParse leaves the out value at the enum default (0), and
                 // the request is still saved with that value.
-                var payvalue = Enum.TryParse<PayValueModeOfRequest>($"_{requestDto.PaymentType}", true, out PayValueModeOfRequestId);
+                Enum.TryParse<PayValueModeOfRequest>($"_{requestDto.PaymentType}", true, out PayValueModeOfRequestId);
 
 
                 ModeOfRequest ModeOfRequestId;
-                var modeofrequest = Enum.TryParse<ModeOfRequest>($"_{requestDto.PaymentType}", true, out ModeOfRequestId);
+                Enum.TryParse<ModeOfRequest>($"_{requestDto.PaymentType}", true, out ModeOfRequestId);
 
                 // The "N" format gives 32 hex digits with no hyphens. The first 12 are taken and
                 // upper-cased, for example 3f2a9c0b7d1e… becomes 3F2A9C0B7D1E.
@@ -531,7 +531,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
                 return result > 0
                     ? ApplicationConstants.SuccessMessage(denormalizationRequest, "Request submitted successfully")
-                    : ApplicationConstants.FailureMessage<DenormalizationRequest>((DenormalizationRequest)null, "Failed to submit denormalization request.");
+                    : ApplicationConstants.FailureMessage<DenormalizationRequest>(null, "Failed to submit denormalization request.");
             }
             catch (Exception ex)
             {
@@ -552,7 +552,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var applicationUser = _indentitycontext.Users.FirstOrDefault(i => id == i.Id);
                 var name = applicationUser.FirstName + " " + applicationUser.LastName;
                 var role = _authenticatedUserService.RoleName;
-                var finalResponse = new List<object>();
 
                 // Role names are compared case-insensitively through ToLower, so "Initiator" and
                 // "INITIATOR" both match.
@@ -568,7 +567,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 // and all other non-initiator roles get "No record found" without running the main
                 // query.
                 var pendingReport = await _context.DenormalizationRequests
-                       .Where(t => t.StatusId == 1)
+                       .Where(t => t.StatusId == (int)StatusEnum.Pending)
                        .FirstOrDefaultAsync();
 
                 if (pendingReport == null)
@@ -605,11 +604,10 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var applicationUser = _indentitycontext.Users.FirstOrDefault(i => id == i.Id);
                 var name = applicationUser.FirstName + " " + applicationUser.LastName;
                 var role = _authenticatedUserService.RoleName;
-                var finalResponse = new List<object>();
-                List<DenormalizationRequest> add = await _context.DenormalizationRequests
+                List<DenormalizationRequest> requests = await _context.DenormalizationRequests
                        .Where(r => r.StatusId == (int)StatusEnum.Pending || r.StatusId == (int)StatusEnum.Approved).Include(r => r.DenormalizationApprovalDetail.
                        OrderBy(x => x.CreatedOn)).ToListAsync();
-                return ApplicationConstants.SuccessMessage<object>(add, add.Count() > 0 ? "List retrieved" : "No record found");
+                return ApplicationConstants.SuccessMessage<object>(requests, requests.Count() > 0 ? "List retrieved" : "No record found");
             }
             catch (Exception ex)
             {
@@ -683,11 +681,11 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
             if (pendingDenormalization == null)
             {
-                return ApplicationConstants.FailureMessage<ApprovedDenormalizationDto>((ApprovedDenormalizationDto)null, "No pending denormalization exist");
+                return ApplicationConstants.FailureMessage<ApprovedDenormalizationDto>(null, "No pending denormalization exist");
             }
 
             List<DenormalizationApprovalDetail> revenueAccountantValidation = await _context.DenormalizationApprovalDetails
-                .Where(x => x.DenormalizationId == pendingDenormalization.DenormalizationRequestId && x.ApprovalRankingId == 3)
+                .Where(x => x.DenormalizationId == pendingDenormalization.DenormalizationRequestId && x.ApprovalRankingId == (int)ApprovalRankingEnum.RevenueAccountant)
                 .ToListAsync();
 
             var audit = await _context.DenormalizationAuditViews.FirstOrDefaultAsync(c => c.PaymentReference == pendingDenormalization.PaymentReference);
@@ -697,10 +695,10 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             if (pendingDenormalization.ModeOfRequest == ModeOfRequest.MDA)
             {
 
-                string payvalueDb = GetDatabaseName("ICMAReports");
+                string icmaDb = GetDatabaseName("ICMAReports");
                 // ExecuteSqlRawAsync runs at once against the database, not as part of the
                 // SaveChangesAsync further down.
-                string sql = $"UPDATE [{payvalueDb}].[Collections].[DenormalizationAudits] SET IsExported = 1, SALAPSForStamping = 1 WHERE PaymentReference = {{0}}";
+                string sql = $"UPDATE [{icmaDb}].[Collections].[DenormalizationAudits] SET IsExported = 1, SALAPSForStamping = 1 WHERE PaymentReference = {{0}}";
 
                 // Execute the update for this request's payment reference
                 await _context.Database.ExecuteSqlRawAsync(sql, pendingDenormalization.PaymentReference);
@@ -754,7 +752,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             }
             else
             {
-                return ApplicationConstants.SuccessMessage<ApprovedDenormalizationDto>((ApprovedDenormalizationDto)null, "Failed To Update Record");
+                return ApplicationConstants.SuccessMessage<ApprovedDenormalizationDto>(null, "Failed To Update Record");
             }
         }
 
@@ -764,7 +762,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         /// </summary>
         public async Task<Response<List<ApprovedDenormalizationDto>>> GetApprovedDenormalizationReport()
         {
-            var pendingDenormalization = _context.DenormalizationRequests
+            var approvedDenormalizations = _context.DenormalizationRequests
                 .Where(p => p.ApprovalStatus == ApprovalState.Approved)
                             .Select(a => new ApprovedDenormalizationDto
                             {
@@ -772,7 +770,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                 DenormalizationAudit = _context.DenormalizationAuditViews.FirstOrDefault(c => c.PaymentReference == a.PaymentReference),
                             }).ToList();
 
-            var finalResponse = pendingDenormalization
+            var finalResponse = approvedDenormalizations
                 .Select(p => new ApprovedDenormalizationDto
                 {
                     DenormalizationRequest = p.DenormalizationRequest,
@@ -803,12 +801,12 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 DenormalizationRequest? denormalization = await result.FirstOrDefaultAsync();
                 if (denormalization == null)
                 {
-                    return ApplicationConstants.FailureMessage<DenormalizationRequest>((DenormalizationRequest)null, "No request exist with this PaymentId");
+                    return ApplicationConstants.FailureMessage<DenormalizationRequest>(null, "No request exist with this PaymentId");
                 }
                 // Stops further sign-offs once the count exactly equals the required number.
                 if (denormalization.CountOfChecked.Equals(denormalization.NoOfCheckersRequired))
                 {
-                    return ApplicationConstants.SuccessMessage<DenormalizationRequest>((DenormalizationRequest)null, "Number of required checker has been completed");
+                    return ApplicationConstants.SuccessMessage<DenormalizationRequest>(null, "Number of required checker has been completed");
                 }
                 var id = _authenticatedUserService.UserId;
                 var createdBy = _indentitycontext.Users.FirstOrDefault(i => id == i.Id);
@@ -818,10 +816,10 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var validatouser = _context.DenormalizationApprovalDetails.Where(x => x.UserId.Equals(createdBy.Id) && x.DenormalizationId.Equals(model.DenormalizationId));
                  if (await validatouser.FirstOrDefaultAsync() != null)
                 {
-                    return ApplicationConstants.FailureMessage<DenormalizationRequest>((DenormalizationRequest)null, "You submitted your validation, can not validate twice");
+                    return ApplicationConstants.FailureMessage<DenormalizationRequest>(null, "You submitted your validation, can not validate twice");
                 }
 
-                DenormalizationApprovalDetail m = new()
+                DenormalizationApprovalDetail approvalDetail = new()
                 {
                     CreatedOn = DateTime.Now,
                     ApprovalRankingId = Convert.ToInt32(_authenticatedUserService.RankId),
@@ -834,7 +832,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     Status = (int)StatusEnum.Approved
                 };
 
-                await _context.DenormalizationApprovalDetails.AddAsync(m);
+                await _context.DenormalizationApprovalDetails.AddAsync(approvalDetail);
 
                 // The approval detail is saved on its own first. The count and status change are
                 // only written by the second SaveChangesAsync, after this one succeeds.
@@ -865,7 +863,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 }
                 else
                 {
-                    return ApplicationConstants.FailureMessage<DenormalizationRequest>((DenormalizationRequest)null, "An error has occured");
+                    return ApplicationConstants.FailureMessage<DenormalizationRequest>(null, "An error has occured");
                 }
             }
             catch (Exception ex)
