@@ -49,7 +49,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                   // Only payers with StatusId 4 are listed, and the inner join drops any payer
                   // that has no approval-detail row.
                   var actvitylog = await _context.Payer
-                   .Where(t => t.StatusId == 4 && t.CreatedBy == fullName)
+                   .Where(t => t.StatusId == (int)ApprovalStatusEnum.Approved && t.CreatedBy == fullName)
                     .Join(_context.PayerApprovalDetail,
                     t => t.PayerId,
                     d => d.PayerId,
@@ -80,7 +80,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 {
                     // Non-initiator roles get every request with StatusId 4, with no creator
                     // filter.
-                    var actvitylog = await _context.Payer.Where(t => t.StatusId == 4)
+                    var actvitylog = await _context.Payer.Where(t => t.StatusId == (int)ApprovalStatusEnum.Approved)
                    .Join(_context.PayerApprovalDetail,
                     t => t.PayerId,
                     d => d.PayerId,
@@ -127,8 +127,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 parameter.Add("@ActionType", 3);
                 parameter.Add("@PayerId", payerId);
 
-                var paramResponse = _dapper.GetAll<PayerApprovalDetailDTO>(AssignedConstants.Sp_PayerModification, parameter, System.Data.CommandType.StoredProcedure);
-                return paramResponse;
+                return _dapper.GetAll<PayerApprovalDetailDTO>(AssignedConstants.Sp_PayerModification, parameter, System.Data.CommandType.StoredProcedure);
             }
             catch (Exception ex)
             {
@@ -148,8 +147,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             {
                 // The identifier is appended directly to the configured base address, so that
                 // address must end where the identifier belongs.
-                var getResponse = await ExternalApiCallAsync($"{ExternalLink.ValidateIRN}{utin}", HttpVerbEnum.GET);
-                return getResponse;
+                return await ExternalApiCallAsync($"{ExternalLink.ValidateIRN}{utin}", HttpVerbEnum.GET);
             }
             catch (Exception ex)
             {

@@ -21,6 +21,7 @@ using System.Text.Json;
 using RevenueCompanionSuite.Infrastructure.Identity.Services;
 using RevenueCompanionSuite.Infrastructure.Identity.Models;
 using RevenueCompanionSuite.Infrastructure.Identity.Contexts;
+using RevenueCompanionSuite.Application.Enums;
 
 namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 {
@@ -45,7 +46,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                  // A request counts as pending when any row for this UTIN has a StatusId other
                  // than 4 or 5, so a second request is refused until the earlier one reaches one
                  // of those two states.
-                 var exist = _context.Payer.Any(x => payer.PayerUtinNo.Equals(x.PayerUtin) && x.StatusId != 5 && x.StatusId != 4);
+                 var exist = _context.Payer.Any(x => payer.PayerUtinNo.Equals(x.PayerUtin) && x.StatusId != (int)StatusCode.Rejected && x.StatusId != (int)StatusCode.Approved);
                if (exist){
                     return new Response<string>{Succeeded = false,Message = "This request is already under process, kindly wait while the approval and authorization is completed" };
                }
@@ -64,7 +65,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     CreatedBy = $"{caller.FirstName} {caller.LastName}",
                     PayerName = payer.PayerSearchRecord.PayerName,
                     Reason = payer.Reason,
-                    StatusId = mods.NoOfCheckersRequired > 0 ? 1 : 2,
+                    StatusId = mods.NoOfCheckersRequired > 0 ? (int)StatusCode.Pending : (int)StatusCode.Accepted,
                     NoOfAuthorizersRequired = mods.NoOfAuthorizersRequired,
                     NoOfCheckersRequired = mods.NoOfCheckersRequired,
                 };

@@ -31,10 +31,9 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var user = _authenticatedUserService.UserId;
                 // FirstOrDefault yields null when no user row matches the id, and the next line
                 // then throws; the catch turns that into a failed response.
-                var userd = _indentitycontext.Users.Where(i=>user == i.Id).FirstOrDefault();
-                string teamMember = userd.FirstName + " " + userd.LastName; 
+                var currentUser = _indentitycontext.Users.Where(i=>user == i.Id).FirstOrDefault();
+                string teamMember = currentUser.FirstName + " " + currentUser.LastName; 
                 var roleName = _authenticatedUserService.RoleName;
-                List<object> data = new List<object>();
 
                 // The lowercase comparison matches the role name in any letter case; a null
                 // RoleName throws and ends in the catch.
@@ -82,11 +81,10 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             try
             {
                 var user = _authenticatedUserService.UserId;
-                var userd = _indentitycontext.Users.Where(i=>user == i.Id).FirstOrDefault();
-                string teamMember = userd.FirstName + " " + userd.LastName; 
+                var currentUser = _indentitycontext.Users.Where(i=>user == i.Id).FirstOrDefault();
+                string teamMember = currentUser.FirstName + " " + currentUser.LastName; 
 
                 var roleName = _authenticatedUserService.RoleName;
-                List<object> data = new List<object>();
                 if(roleName.ToLower() == "initiator")
                 {
                     var result  =   await _context.Payer

@@ -19,7 +19,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
     public partial class PayerModRespository : IPayerModRespository
     {
         /// <summary>
-        /// Returns pending (StatusId 5) payer changes joined to their approval details; payers with
+        /// Returns rejected (StatusId 5) payer changes joined to their approval details; payers with
         /// no approval detail row are left out by the inner join.
         /// </summary>
         public async Task<object> GetModifiedPayerAprovalList()
@@ -27,20 +27,19 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             try
             {
                 string user = _authenticatedUserService.UserId;
-                var admin = _indentitycontext.Users.FirstOrDefault(i => user == i.Id);
-                // If no identity user matches the id, admin is null and this throws; the catch
+                var currentUser = _indentitycontext.Users.FirstOrDefault(i => user == i.Id);
+                // If no identity user matches the id, currentUser is null and this throws; the catch
                 // then logs it and returns a failed response.
-                string currentUserFullName = admin.FirstName + " " + admin.LastName;
+                string currentUserFullName = currentUser.FirstName + " " + currentUser.LastName;
                 string currentUserRoleName = _authenticatedUserService.RoleName;
-                var resultValue = new List<object>();
                 // The role check ignores case, so "Initiator" and "INITIATOR" both take this
-                // branch; any other role, including an unknown one, sees every pending request.
+                // branch; any other role, including an unknown one, sees every rejected request.
                 if(currentUserRoleName.ToLower()=="initiator")
                 {
                     // Requests are matched to the initiator by full name, not user id, because
                     // CreatedBy holds the "FirstName LastName" string; two users with the same
                     // full name see each other's requests.
-                    var list =await (from t in _context.Payer.Where(t => t.StatusId == 5 && t.CreatedBy == currentUserFullName)
+                    var list =await (from t in _context.Payer.Where(t => t.StatusId == (int)ApprovalStatusEnum.Rejected && t.CreatedBy == currentUserFullName)
                                      join d in _context.PayerApprovalDetail on t.PayerId equals d.PayerId
                                      select new
                                      {
@@ -60,13 +59,13 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     // appears several times; grouping keeps the first row per PayerId, making each
                     // payer appear once. Which detail row is first follows the query's row order,
                     // which has no ordering clause.
-                    var list2 = list.GroupBy(x => x.PayerId).Select(y => y.First()).Distinct().ToList();
-                    return ApplicationConstants.SuccessMessage(list2, list2.Count() > 0 ? "List retrieved" : "No record found");
+                    var distinctList = list.GroupBy(x => x.PayerId).Select(y => y.First()).Distinct().ToList();
+                    return ApplicationConstants.SuccessMessage(distinctList, distinctList.Count() > 0 ? "List retrieved" : "No record found");
                 }
                 else
                 {
                     // Same projection as the initiator branch, without the CreatedBy filter.
-                    var list = await (from t in _context.Payer.Where(t => t.StatusId == 5)
+                    var list = await (from t in _context.Payer.Where(t => t.StatusId == (int)ApprovalStatusEnum.Rejected)
                                       join d in _context.PayerApprovalDetail on t.PayerId equals d.PayerId
                                       select new
                                       {
@@ -82,8 +81,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                           disapprovedOn = d.ActedUponOn,
                                           disapprovedBy = d.CreatedBy
                                       }).AsNoTracking().ToListAsync();
-                    var list2 = list.GroupBy(x => x.PayerId).Select(y => y.First()).Distinct().ToList();
-                    return ApplicationConstants.SuccessMessage(list2, list2.Count() > 0 ? "List retrieved" : "No record found");
+                    var distinctList = list.GroupBy(x => x.PayerId).Select(y => y.First()).Distinct().ToList();
+                    return ApplicationConstants.SuccessMessage(distinctList, distinctList.Count() > 0 ? "List retrieved" : "No record found");
                 }
 
             }

@@ -92,8 +92,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             ExternalApiResponse apiResponse = new ExternalApiResponse();
             try
             {
-                var x = await _httpClientHelperService.GetAsync<SearchPayerDTO, ExternalApiResponse>($"{ExternalLink.PayerServiceUrl}PayerRegistration/fetch-payer-detail?utin={utin}");
-                apiResponse = x;
+                apiResponse = await _httpClientHelperService.GetAsync<SearchPayerDTO, ExternalApiResponse>($"{ExternalLink.PayerServiceUrl}PayerRegistration/fetch-payer-detail?utin={utin}");
             }
             catch (Exception ex)
             {
@@ -121,7 +120,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     return ApplicationConstants.FailureMessage<string>(402, "PayerId required");
                 }
 
-                var data = await _context.Payer.Where(x => x.ExternalPayerId == payer.PayerId && x.StatusId != 4 && x.StatusId != 5).OrderByDescending(x => x.ExternalPayerId).FirstOrDefaultAsync();
+                var data = await _context.Payer.Where(x => x.ExternalPayerId == payer.PayerId && x.StatusId != (int)StatusCode.Approved && x.StatusId != (int)StatusCode.Rejected).OrderByDescending(x => x.ExternalPayerId).FirstOrDefaultAsync();
 
                 if (payer.ExistingData.BankBranchId == 0)
                 {
@@ -131,13 +130,11 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 //validations 
                 if (!payer.ExistingData.RevenueOffice.Equals(payer.ModifiedData.RevenueOffice) && payer.ModifiedData.RevenueOffice != null)
                 {
-                    var RO = ApplicationConstants.FailureMessage<string>(402, "Revenue Office cannot be changed");
-                    return RO;
+                    return ApplicationConstants.FailureMessage<string>(402, "Revenue Office cannot be changed");
                 }
                 if (!payer.ExistingData.JtbTin.Equals(payer.ModifiedData.JtbTin) && payer.ModifiedData.JtbTin != null)
                 {
-                    var JTB = ApplicationConstants.FailureMessage<string>(402, "JTB Tin cannot be changed");
-                    return JTB;
+                    return ApplicationConstants.FailureMessage<string>(402, "JTB Tin cannot be changed");
                 }
 
                 if (data != null)
@@ -150,10 +147,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     payer.ModifiedData.IsParent = "null";
                 }
 
-                var updatedOldPayerJson = payer.ExistingData;
-
-                var updatedModifiedPayerJson = payer.ModifiedData;
-
                 var payerRecord = new Payer
                 {
                     PayerType = payer.PayerType,
@@ -162,8 +155,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     IsApproved = payer.IsApproved,
                     NoOfCheckersRequired = payer.NoOfCheckersRequired,
                     NoOfAuthorizersRequired = payer.NoOfAuthorizersRequired,
-                    ModifiedDetails = updatedModifiedPayerJson.ToString(),
-                    ExistingDetails = updatedOldPayerJson.ToString(),
+                    ModifiedDetails = payer.ModifiedData.ToString(),
+                    ExistingDetails = payer.ExistingData.ToString(),
                     ActionType = payer.ActionType,
                     ExternalPayerId = payer.PayerId
                 };
@@ -210,9 +203,9 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             var response = new Response<object>();
             try
             {
-                var x = _context.Payer.Where(x => x.PayerId == payerId).FirstOrDefault();
+                var payer = _context.Payer.Where(x => x.PayerId == payerId).FirstOrDefault();
                 response.Succeeded = true;
-                response.Data = x;
+                response.Data = payer;
             }
             catch (Exception e)
             {
@@ -244,16 +237,16 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var result = new List<PayerListDTO>();
                 foreach (var item in response)
                 {
-                    var payer = await _context.PayerApprovalDetail
+                    var approvalDetails = await _context.PayerApprovalDetail
                    .Where(x => x.PayerId.Equals(item.PayerId))
                    .ToListAsync();
 
                     var hasAuthorized = false;
-                    if (payer != null)
+                    if (approvalDetails != null)
                     {
-                        foreach (var x in payer)
+                        foreach (var detail in approvalDetails)
                         {
-                            if (x.UserId == _authenticatedUserService.UserId)
+                            if (detail.UserId == _authenticatedUserService.UserId)
                             {
                                 hasAuthorized = true;
                             }
@@ -309,9 +302,9 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     {
                         return ApplicationConstants.AlreadyExistMessage("You can't authorize this request, it has to be validated first!");
                     }
-                    if (payer.IsApproved.Equals(true) || payer.StatusId.Equals(5))
+                    if (payer.IsApproved.Equals(true) || payer.StatusId.Equals((int)StatusCode.Rejected))
                     {
-                        if (payer.StatusId.Equals(4) || payer.StatusId.Equals(5))
+                        if (payer.StatusId.Equals((int)StatusCode.Approved) || payer.StatusId.Equals((int)StatusCode.Rejected))
                         {
                             return ApplicationConstants.AlreadyExistMessage("Approval can't be processed, The Payer authorization request has completed its approval life cycle");
                         }
@@ -396,7 +389,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                 if (count == payer.NoOfAuthorizersRequired)
                                 {
                                     payer.CountOfAuthorized = count;
-                                    payer.StatusId = 4;
+                                    payer.StatusId = (int)StatusCode.Approved;
                                     payer.DateApproved = DateTime.Now;
                                     payer.IsApproved = model.IsApproved;
 
@@ -419,7 +412,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         else
                         {
                             await transaction.RollbackAsync();
-                            return ApplicationConstants.FailureMessage<int>(400, apiResponse.Message);
+                            return ApplicationConstants.FailureMessage<int>(ApplicationConstants.BadRequestStatusCode, apiResponse.Message);
                         }
                     }
                     else
@@ -449,7 +442,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         if (!model.IsApproved)
                         {
                             payer.IsApproved = false;
-                            payer.StatusId = 5;
+                            payer.StatusId = (int)StatusCode.Rejected;
                         }
 
                         _context.Payer.Update(payer);

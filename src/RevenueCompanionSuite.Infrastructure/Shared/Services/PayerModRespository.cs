@@ -33,7 +33,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 string userId = _authenticatedUserService.UserId;
                 var user = _indentitycontext.Users.FirstOrDefault(i => userId == i.Id);
 
-                PayerApprovalDetail model1 = new()
+                PayerApprovalDetail approvalDetail = new()
                 {
 
                     CreatedOn = DateTime.Now,
@@ -48,7 +48,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 };
 
 
-                await _context.PayerApprovalDetail.AddAsync(model1);
+                await _context.PayerApprovalDetail.AddAsync(approvalDetail);
 
                 if (await _context.SaveChangesAsync() > 0)
                 {
@@ -57,7 +57,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     if (newCount.Equals(Payer.NoOfCheckersRequired))
                     {
                         Payer.CountOfChecked = newCount;
-                        Payer.StatusId = 2;
+                        Payer.StatusId = (int)StatusCode.Accepted;
                         _context.Payer.Update(Payer);
                     }
                     else
@@ -94,9 +94,9 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         {
 
 
-            var Payer = await _context.PayerApprovalDetail.Where(x => x.PayerId.Equals(payerId)).ToListAsync();
+            var approvalDetails = await _context.PayerApprovalDetail.Where(x => x.PayerId.Equals(payerId)).ToListAsync();
 
-            return Payer.Select(x => new PayerApprovalDetailDTO()
+            return approvalDetails.Select(x => new PayerApprovalDetailDTO()
             {
                 RoleName = x.RoleName,
                 UserId = x.UserId,
@@ -143,8 +143,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
             var result = ApplicationConstants.SuccessMessage(totalCount: totalCount, transcount: totalCount, data: data);
 
-            var resultes = (result, (object)null);
-            return resultes;
+            return (result, (object)null);
 
         }
 
@@ -177,8 +176,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
           
 
-            var resultes = (result, (object)null);
-            return resultes;
+            return (result, (object)null);
 
         }
 
@@ -218,8 +216,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
                
 
-                var resultes = (result, (object)null);
-                return resultes;
+                return (result, (object)null);
             }
             else
             {
@@ -250,8 +247,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
              
 
-                var resultes = (result, (object)null);
-                return resultes;
+                return (result, (object)null);
             }
 
 
