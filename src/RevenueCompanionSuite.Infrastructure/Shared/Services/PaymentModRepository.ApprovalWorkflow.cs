@@ -24,6 +24,7 @@ using System.Security.Cryptography;
 using System.Text.Json;
 using System.Threading.Tasks;
 using static Microsoft.EntityFrameworkCore.DbLoggerCategory;
+using RevenueCompanionSuite.Application.Enums;
 
 namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 {
@@ -46,7 +47,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         return ApplicationConstants.FailureMessage($"Invalid payment id {model.PaymentId} provided");
                     // StatusId 4 with IsApproved set is the completed state written by the final
                     // approval below, and StatusId 5 the rejected state written by a rejection.
-                    if ((payment.IsApproved == true && payment.StatusId == 4) || payment.StatusId == 5)
+                    if ((payment.IsApproved == true && payment.StatusId == (int)ApprovalStatus.Approved) || payment.StatusId == (int)ApprovalStatus.Rejected)
                     {
                         return ApplicationConstants.AlreadyExistMessage("Approval can't be processed, The payment authorization request has completed its approval life cycle");
                     }
@@ -123,8 +124,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                             Amount = existingPayment.Amount
                         };
 
-                        var response = JsonSerializer.Serialize(integratePaymentModification);
-
                         var apiResponse = await _httpClientHelperService.PostAsync<ModifiedPaymentDTO, ExternalApiResponse>(
                             ExternalLink.PaymentServiceUrl + "PaymentCollections/modify-payment-details", 
                             integratePaymentModification,null,null, null, null);
@@ -157,7 +156,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                     payment.CountOfAuthorized = approvedCounter;
                                     // This sets the completed status that is checked at the top of
                                     // the method, which blocks any further approvals.
-                                    payment.StatusId = 4;
+                                    payment.StatusId = (int)ApprovalStatus.Approved;
                                     payment.DateApproved = DateTime.Now;
                                     payment.IsApproved = model.IsApproved;
                                     _context.Payment.Update(payment);
@@ -176,7 +175,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         // generic text.
                         var resultMessage = apiResponse is not null && !string.IsNullOrEmpty(apiResponse.Message) ? apiResponse.Message : "bad request";
                         await transaction.RollbackAsync();
-                        return ApplicationConstants.FailureMessage<int>(400, resultMessage);
+                        return ApplicationConstants.FailureMessage<int>(ApplicationConstants.BadRequestStatusCode, resultMessage);
                     }
 
                     #region Rejection
@@ -207,7 +206,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         // Rejected approval state mark the request as rejected, and the rejecting
                         // user is stored.
                         payment.IsApproved = false;
-                        payment.StatusId = 5;
+                        payment.StatusId = (int)ApprovalStatus.Rejected;
                         payment.PaymentApprovalState = PaymentApprovalState.Rejected;
                         payment.RejectedCounter = payment.RejectedCounter + 1;
                         payment.RejectedBy = _authenticatedUserService.UserId;
@@ -265,7 +264,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     if (checkedCounter.Equals(payment.NoOfCheckersRequired))
                     {
                         payment.CountOfChecked = checkedCounter;
-                        payment.StatusId = 2;
+                        payment.StatusId = (int)ApprovalStatus.Checked;
                         _context.Payment.Update(payment);
                     }
                     else if (payment.CountOfChecked < payment.NoOfCheckersRequired)
@@ -351,7 +350,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     {
                         // SuperAdmin sees every payment with StatusId 1, whatever its counters or
                         // approval state.
-                        var result = await _context.Payment.Where(x => x.StatusId == 1).ToListAsync();
+                        var result = await _context.Payment.Where(x => x.StatusId == (int)ApprovalStatus.Pending).ToListAsync();
                         return ApplicationConstants.SuccessMessage($"{result.Count} pending payment(s) record(s) pulled successfully", result);
                     }
             }
@@ -365,7 +364,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 // && binds tighter than ||. Every StatusId 4 payment is therefore returned
                 // whatever its approval state, along with payments that have one authorization and
                 // are in the Verified state.
-                var result = await _context.Payment.Where(x => x.CountOfAuthorized.Equals(1) && x.PaymentApprovalState.Equals(PaymentApprovalState.Verified) || x.StatusId == 4).ToListAsync();
+                var result = await _context.Payment.Where(x => x.CountOfAuthorized.Equals(1) && x.PaymentApprovalState.Equals(PaymentApprovalState.Verified) || x.StatusId == (int)ApprovalStatus.Approved).ToListAsync();
                 return ApplicationConstants.SuccessMessage($"{result.Count} pending payment(s) record(s) pulled successfully", result);
         }
 

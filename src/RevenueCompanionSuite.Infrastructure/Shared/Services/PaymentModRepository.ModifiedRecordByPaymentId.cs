@@ -19,7 +19,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             var response = new Response<object>();
             try
             {
-                var paymentList = new List<object>();
                 Dictionary<string, object> KeyValuePairs = new Dictionary<string, object>();
                 var payment = await _context.Payment.AsQueryable().Where(x => x.PaymentId.Equals(paymentId)).ToListAsync();
                 // Approvals are projected to an anonymous shape that exposes CreatedBy under the

@@ -26,9 +26,9 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             object entityList;
             try
             {
-                var validuser = _authenticatedUserService.UserId;
+                var userId = _authenticatedUserService.UserId;
                 // If no user matches the id, the next line throws and the catch returns null.
-                ApplicationUser user = _indentitycontext.Users.FirstOrDefault(i => validuser == i.Id);
+                ApplicationUser user = _indentitycontext.Users.FirstOrDefault(i => userId == i.Id);
                 // Requests are matched to the initiator by display name, so CreatedBy must hold
                 // exactly "FirstName LastName" with a single space; two users sharing a name would
                 // see each other's requests.
@@ -36,13 +36,13 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
                 var rolename = _authenticatedUserService.RoleName;
                 // The role comparison ignores case; any role other than initiator sees every
-                // pending request.
+                // rejected request.
                 if (rolename.ToLower() == "initiator")
                 {
                     // The inner join drops payments that have no approval detail row, so those
                     // never appear in either branch.
                     var paymentQuery = _context.Payment
-                                            .Where(t => t.StatusId == 5 && t.CreatedBy == fullName)
+                                            .Where(t => t.StatusId == (int)ApprovalStatusEnum.Rejected && t.CreatedBy == fullName)
                                             .Join(
                                                 _context.PaymentApprovalDetail,
                                                 t => t.PaymentId,
@@ -73,7 +73,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 else
                 {
                     var paymentQuery = await _context.Payment
-                                            .Where(t => t.StatusId == 5)
+                                            .Where(t => t.StatusId == (int)ApprovalStatusEnum.Rejected)
                                             .Join(
                                                 _context.PaymentApprovalDetail,
                                                 t => t.PaymentId,

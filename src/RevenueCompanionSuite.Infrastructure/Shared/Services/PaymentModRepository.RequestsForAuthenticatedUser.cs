@@ -35,9 +35,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 // Built as "FirstName LastName" to compare against CreatedBy, so a request is only
                 // matched when CreatedBy holds exactly this text, e.g. "Ada Obi"; a name change
                 // after submission hides that user's submitted requests.
-                string authenticatedName = "" + authUser.FirstName + " " + authUser.LastName + "";
+                string authenticatedName = authUser.FirstName + " " + authUser.LastName;
                 string requestedByRole = _authenticatedUserService.RoleName;
-                var requestedByRoles = new List<dynamic> { };
 
                 // The comparison ignores case, so "Initiator" and "INITIATOR" both take this
                 // branch; a null RoleName throws here.

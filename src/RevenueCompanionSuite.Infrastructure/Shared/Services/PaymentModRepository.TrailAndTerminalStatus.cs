@@ -30,20 +30,20 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             try
             {
                 var user = _authenticatedUserService.UserId;
-                var what = _indentitycontext.Users.FirstOrDefault(i => user == i.Id);
+                var currentUser = _indentitycontext.Users.FirstOrDefault(i => user == i.Id);
 
                 // Initiators are matched on the display name stored in CreatedBy, not on the user
                 // id. For example, FirstName "Ada" and LastName "Obi" give "Ada Obi", which must
                 // equal CreatedBy exactly.
-                var fullName = what.FirstName + " " + what.LastName;
+                var fullName = currentUser.FirstName + " " + currentUser.LastName;
                 var roleName = _authenticatedUserService.RoleName;
 
 
                 // The role comparison ignores case. Every role other than initiator falls through
-                // to the view of all pending requests.
+                // to the view of all approved requests.
                 if (roleName.ToLower() == "initiator")
                 {
-                    var payment = _context.Payment.Where(t => t.StatusId == 4 && t.CreatedBy == fullName);
+                    var payment = _context.Payment.Where(t => t.StatusId == (int)ApprovalStatusEnum.Approved && t.CreatedBy == fullName);
 
                     // The inner join drops payments that have no approval detail rows. It returns
                     // one row per detail row, and Distinct only removes rows that are identical in
@@ -66,16 +66,14 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     // approvedBy values come from whichever detail row comes first, because the
                     // query sets no ordering. The message checks the count before grouping, but an
                     // empty list stays empty after grouping, so the message still matches.
-                    var rs = ApplicationConstants.SuccessMessage<object>(approvals.GroupBy(x => x.PaymentId)
+                    return ApplicationConstants.SuccessMessage<object>(approvals.GroupBy(x => x.PaymentId)
                     .Select(y => y.First())
                      .Distinct().ToList(), approvals.Count > 0 ? "List retrieved" : "No record found");
-
-                    return rs;
 
                 }
 
                 // Only payments with StatusId 4 are listed, with no filter on the requester.
-                var paymentAdmin = _context.Payment.Where(t => t.StatusId == 4);
+                var paymentAdmin = _context.Payment.Where(t => t.StatusId == (int)ApprovalStatusEnum.Approved);
 
 
                 var adminApprovals = await paymentAdmin.Join(_context.PaymentApprovalDetail, t => t.PaymentId, d => d.PaymentId, (t, d) => new
@@ -96,8 +94,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 // initiator branch.
                 var result = adminApprovals.GroupBy(x => x.PaymentId).Select(y => y.First()).Distinct().ToList();
 
-                var rsAdmin = ApplicationConstants.SuccessMessage<object>(result, result.Count > 0 ? "List retrieved" : "No record found");
-                return rsAdmin;
+                return ApplicationConstants.SuccessMessage<object>(result, result.Count > 0 ? "List retrieved" : "No record found");
 
             }
             catch (Exception ex)
@@ -114,15 +111,13 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         {
             try
             {
-                var rs = new DynamicParameters();
+                var parameters = new DynamicParameters();
 
                 // The procedure behaves differently depending on ActionType, so this value decides
                 // which result set comes back.
-                rs.Add("@ActionType", 3);
-                rs.Add("@PaymentId", paymentId);
-                var finalresult = _dapper.GetAll<PaymentApprovalDetailDTO>(AssignedConstants.Sp_PaymentModification, rs, commandType: System.Data.CommandType.StoredProcedure);
-
-                return finalresult;
+                parameters.Add("@ActionType", 3);
+                parameters.Add("@PaymentId", paymentId);
+                return _dapper.GetAll<PaymentApprovalDetailDTO>(AssignedConstants.Sp_PaymentModification, parameters, commandType: System.Data.CommandType.StoredProcedure);
             }
             catch (Exception ex)
             {

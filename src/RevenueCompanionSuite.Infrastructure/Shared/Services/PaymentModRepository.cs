@@ -137,7 +137,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         {
             try
             {
-                var response = new List<ModificationTypeDTO>();
                 // Returns all modification types. An empty table gives an empty list with a
                 // success response.
                 var mst = await _context.ModificationType.ToArrayAsync();
@@ -155,7 +154,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         {
             try
             {
-                var response = new List<ModificationRequestTypeDTO>();
                 // TypeCode must match exactly. A null typeCode throws inside the predicate and is
                 // logged and rethrown.
                 var mst = await _context.ModificationRequestType.Where(x => typeCode.Equals(x.TypeCode)).ToArrayAsync();
@@ -328,11 +326,11 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 {
                     // One approval query per listed payment. This check runs once for every row in
                     // the list.
-                    var approver = await _context.PaymentApprovalDetail
+                    var approvalDetails = await _context.PaymentApprovalDetail
                         .Where(x => x.PaymentId == item.PaymentId)
                         .ToListAsync();
                     var processExist = false;
-                    foreach (var val in approver)
+                    foreach (var val in approvalDetails)
                     {
                         if (val.UserId == _authenticatedUserService.UserId)
                         {
@@ -357,8 +355,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
                         parameters.Add("@ModuleId", moduleId);
 
-                        var TM2D = _dapper.Get<PaymentListDTO>(AssignedConstants.Sp_PaymentModification, parameters, commandType: CommandType.StoredProcedure);
-                        result.Add(TM2D);
+                        var paymentRecord = _dapper.Get<PaymentListDTO>(AssignedConstants.Sp_PaymentModification, parameters, commandType: CommandType.StoredProcedure);
+                        result.Add(paymentRecord);
                     }
                 }
 
