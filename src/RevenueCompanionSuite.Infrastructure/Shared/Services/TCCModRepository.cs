@@ -93,7 +93,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     response.Message = "Approval Setting not configured for this app module";
                     return response;
                 }
-                var exist = _context.TCC.Any(x => x.TCCNo == TCCNo && x.StatusId != 5 && x.StatusId != 4);
+                var exist = _context.TCC.Any(x => x.TCCNo == TCCNo && x.StatusId != (int)ApprovalStatusEnum.Rejected && x.StatusId != (int)ApprovalStatusEnum.Approved);
                 if (exist)
                 {
                     response.StatusId = 99;
@@ -142,7 +142,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     return ApplicationConstants.FailureMessage("Approval Setting not configured for this app module");
                 }
 
-                var exist = _context.TCC.Any(x => x.TCCNo == Tcc.TCCNo && x.StatusId != 5 && x.StatusId != 4);
+                var exist = _context.TCC.Any(x => x.TCCNo == Tcc.TCCNo && x.StatusId != (int)ApprovalStatusEnum.Rejected && x.StatusId != (int)ApprovalStatusEnum.Approved);
                 if (exist)
                 {
                     response.Succeeded = false;
@@ -158,7 +158,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 tcc.Reason = Tcc.Reason;
                 tcc.PayerName = Tcc.TCCSearchRecord.PayerName;
                 tcc.CreatedBy = $"{person.FirstName} {person.LastName}";
-                tcc.StatusId = (moduleInfo.NoOfCheckersRequired > 0) ? 1 : 2;
+                tcc.StatusId = (moduleInfo.NoOfCheckersRequired > 0) ? (int)ApprovalStatusEnum.Pending : (int)ApprovalStatusEnum.Submitted;
                 tcc.NoOfAuthorizersRequired = moduleInfo.NoOfAuthorizersRequired;
                 tcc.NoOfCheckersRequired = moduleInfo.NoOfCheckersRequired;
                 var listUpdatedField = new List<string>();
@@ -340,14 +340,14 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 }
                 else
                 {
-                    if (TCC.IsApproved.Equals(true) || TCC.StatusId.Equals(5))
+                    if (TCC.IsApproved.Equals(true) || TCC.StatusId.Equals((int)ApprovalStatusEnum.Rejected))
                     {
-                        if (TCC.StatusId.Equals(4) || TCC.StatusId.Equals(5))
+                        if (TCC.StatusId.Equals((int)ApprovalStatusEnum.Approved) || TCC.StatusId.Equals((int)ApprovalStatusEnum.Rejected))
                         {
                             return ApplicationConstants.AlreadyExistMessage("Approval can't be processed, The TCC authorization request has completed its approval life cycle");
                         }
                     }
-                    if (TCC.StatusId.Equals(1))
+                    if (TCC.StatusId.Equals((int)ApprovalStatusEnum.Pending))
                     {
                         return ApplicationConstants.FailureMessage("Approval can't be processed, The TCC modification request is still awaiting its checkers");
                     }
@@ -381,7 +381,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                 if (counter == TCC.NoOfAuthorizersRequired)
                                 {
                                     TCC.CountOfAuthorized = counter;
-                                    TCC.StatusId = 4;
+                                    TCC.StatusId = (int)ApprovalStatusEnum.Approved;
                                     TCC.DateApproved = DateTime.Now;
                                     TCC.IsApproved = model.IsApproved;
                                     _context.TCC.Update(TCC);
@@ -428,7 +428,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         if (!model.IsApproved)
                         {
                             TCC.IsApproved = false;
-                            TCC.StatusId = 5;
+                            TCC.StatusId = (int)ApprovalStatusEnum.Rejected;
                         }
                         _context.TCC.Update(TCC);
                         await _context.SaveChangesAsync();
@@ -482,7 +482,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     if (counter.Equals(payer.NoOfCheckersRequired))
                     {
                         payer.CountOfChecked = counter;
-                        payer.StatusId = 2;
+                        payer.StatusId = (int)ApprovalStatusEnum.Submitted;
                         _context.TCC.Update(payer);
                     }
                     else if (payer.CountOfChecked < payer.NoOfCheckersRequired)
@@ -531,11 +531,11 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 IQueryable<Domain.Entities.Modification.TCC> filter;
                 if (role.ToLower() == "initiator")
                 {
-                    filter = _context.TCC.Where(t => t.StatusId == 1 || (t.StatusId == 2 && t.CreatedBy == fullName));
+                    filter = _context.TCC.Where(t => t.StatusId == (int)ApprovalStatusEnum.Pending || (t.StatusId == (int)ApprovalStatusEnum.Submitted && t.CreatedBy == fullName));
                 }
                 else
                 {
-                    filter = _context.TCC.Where(t => t.StatusId == 1 || (t.StatusId == 2));
+                    filter = _context.TCC.Where(t => t.StatusId == (int)ApprovalStatusEnum.Pending || (t.StatusId == (int)ApprovalStatusEnum.Submitted));
                 }
                 
                 var result = await filter.Select(t => new
@@ -573,11 +573,11 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 IQueryable<Domain.Entities.Modification.TCC> filter;
                 if (role.ToLower() == "initiator")
                 {
-                    filter = _context.TCC.Where(t => t.StatusId == 4 && t.CreatedBy == fullName);
+                    filter = _context.TCC.Where(t => t.StatusId == (int)ApprovalStatusEnum.Approved && t.CreatedBy == fullName);
                 }
                 else
                 {
-                    filter = _context.TCC.Where(t => t.StatusId == 4);
+                    filter = _context.TCC.Where(t => t.StatusId == (int)ApprovalStatusEnum.Approved);
                 }
                 
                 var queryData = from t in filter
@@ -620,11 +620,11 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 IQueryable<Domain.Entities.Modification.TCC> filter;
                 if (role.ToLower() == "initiator")
                 {
-                    filter = _context.TCC.Where(t => t.StatusId == 5 && t.CreatedBy == fullName);
+                    filter = _context.TCC.Where(t => t.StatusId == (int)ApprovalStatusEnum.Rejected && t.CreatedBy == fullName);
                 }
                 else
                 {
-                    filter = _context.TCC.Where(t => t.StatusId == 5);
+                    filter = _context.TCC.Where(t => t.StatusId == (int)ApprovalStatusEnum.Rejected);
                 }
                 
                 var queryData = from t in filter
