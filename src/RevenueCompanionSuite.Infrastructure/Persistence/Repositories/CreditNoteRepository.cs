@@ -128,7 +128,7 @@ namespace CreditNote.Infrastructure.Persistence.Repositories
                         }
                         
                         await transaction.RollbackAsync();
-                        return ApplicationConstants.FailureMessage<int>(400, apiResult.Message);
+                        return ApplicationConstants.FailureMessage<int>(ApplicationConstants.BadRequestStatusCode, apiResult.Message);
                     }
 
                     CreditNoteApprovalDetail create = new()

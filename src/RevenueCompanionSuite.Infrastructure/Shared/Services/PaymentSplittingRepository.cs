@@ -327,7 +327,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var paymentRefSearch = await _normalizationRepository.SearchPaymentRecordByPaymentRef(paymentRefNo);
                 if (paymentRefSearch == null)
                     return ApplicationConstants.NotFoundMessage<SearchFromReconciliationDTO>(null, $"No record found");
-                if (paymentRefSearch.ResponseCode != 200)
+                if (paymentRefSearch.ResponseCode != ApplicationConstants.SuccessStatusCode)
                     return ApplicationConstants.FailureMessage<SearchFromReconciliationDTO>(null, paymentRefSearch.Message);
                 if (string.IsNullOrEmpty(paymentRefSearch.Data.IcmaReceipt))
                     return ApplicationConstants.FailureMessage<SearchFromReconciliationDTO>(null, $"The ICMA Receipt is null for this payment reference number {paymentRefNo}");

@@ -400,7 +400,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         else
                         {
                             await transaction.RollbackAsync();
-                            return ApplicationConstants.FailureMessage<int>(400, "bad request");
+                            return ApplicationConstants.FailureMessage<int>(ApplicationConstants.BadRequestStatusCode, "bad request");
                         }
 
                     }
