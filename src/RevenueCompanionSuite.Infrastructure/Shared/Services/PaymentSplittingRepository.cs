@@ -188,7 +188,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     var receiptNo = request.ReceiptNo;
                     if (request.IsApproved == true)
                     {
-                        if (request.StatusId == 4)
+                        if (request.StatusId == (int)PaymentProcessingStatus.Approved)
                             return ApplicationConstants.AlreadyExistMessage<string>(string.Empty, "The approval cannot be processed, The request has completed its approval life cycle.");
                     }
                     if (request.IsApproved == false)
@@ -288,7 +288,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         if (!isApproved)
                         {
                             request.IsApproved = false;
-                            request.StatusId = 5;
+                            request.StatusId = (int)ApprovalStatusEnum.Rejected;
                         }
                         _context.TempSplitReceipt.Update(request);
                         await _context.SaveChangesAsync();
@@ -743,7 +743,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         public async Task<Response<List<ReceiptSplittedResponseDTO>>> GetDissapprovedSplittedPayment() {
             try
             {
-                var response = await _context.TempSplitReceipt.Where(x => x.IsApproved == false || x.StatusId == 5).ToListAsync();
+                var response = await _context.TempSplitReceipt.Where(x => x.IsApproved == false || x.StatusId == (int)ApprovalStatusEnum.Rejected).ToListAsync();
                 return ApplicationConstants.SuccessMessage<List<ReceiptSplittedResponseDTO>>(_mapper.Map<List<ReceiptSplittedResponseDTO>>(response), "Successfully retrieved list");
             }
             catch (Exception ex)
