@@ -139,7 +139,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         RequestedByName = _authenticatedUser.Name,
                         AssessmentReferenceNumber = request.AssessmentReferenceNumber,
                         CreditNoteRequestTypeId = 1,
-                        StatusId = 1,
+                        StatusId = (int)CreditNoteStatusConstant.PendingValidation,
                         IsApprovalSequence = getConfig.IsApprovalSequence,
                         PaymentPeriod = request.PaymentPeriod
                     };
@@ -718,7 +718,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 param.Add("@MerchantCode", _authenticatedUser.MerchantCode);
                 param.Add("@RoleName", _authenticatedUser.RoleName.ToLower());
                 param.Add("@UserId", _authenticatedUser.UserId);
-                param.Add("@StatusId", (statusId_sp == 5) ? null : statusId_sp);
+                param.Add("@StatusId", (statusId_sp == (int)CreditNoteStatusConstant.Rejected) ? null : statusId_sp);
                 param.Add("@UserRankId", (Int32.Parse(_authenticatedUser.RankId)));
 
                 var response = _dapper.GetAll<NormalizationDTO>(AssignedConstants.Sp_Normalization, param, commandType: CommandType.StoredProcedure);
