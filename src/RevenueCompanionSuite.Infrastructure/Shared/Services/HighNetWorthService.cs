@@ -507,7 +507,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         ByWho = existingRequest.FirstName + " " + existingRequest.LastName,
                         MinimumIncome = request.MinimumIncome,
                         TaxPayerReferenceNumber = request.TaxPayerReferenceNumber,
-                        RequestType = 1
+                        RequestType = (int)HNIRequestType.New
                     });
                 }
                 else
@@ -517,7 +517,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         ByWho = existingRequest.FirstName + " " + existingRequest.LastName,
                         ProposedMinimumIncome = request.ProposedMinimumIncome,
                         TaxPayerReferenceNumber = request.TaxPayerReferenceNumber,
-                        RequestType = 2
+                        RequestType = (int)HNIRequestType.Edit
                     });
                 }
                 var merchant = _config.GetSection("AppSettings")["MerchantCode"];
