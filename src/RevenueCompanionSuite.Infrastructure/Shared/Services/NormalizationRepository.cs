@@ -952,7 +952,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var request = new ExternalPostRequestDTO
                 {
                     platFormName = assessment.Platformcode,
-                    appId = 2,
+                    appId = (int)AppId.NormalizeCredit,
                     assessmentNo = assessment.AssessmentRefNo,
                     proposedAmount = (decimal?)requestObject.AmountUsed,
                     year = assessment.TaxYear,

@@ -547,7 +547,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var response = new ExternalApiResponse();
 
                 var request = new ExternalPostRequestDTO();
-                request.appId = 1;
+                request.appId = (int)AppId.MOP;
                 request.sourceId = 4;
                 request.requestedBy = requester.FirstName + " " + requester.LastName;
                 request.approvedBy = approvedByName.FirstName + " " + approvedByName.LastName;
