@@ -24,6 +24,7 @@ using RevenueCompanionSuite.Application.Enums;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
 using RevenueCompanionSuite.Application.Wrappers;
+using RevenueCompanionSuite.Domain.Constants;
 using RevenueCompanionSuite.Domain.Entities;
 using RevenueCompanionSuite.Domain.Entities.Assessment;
 using RevenueCompanionSuite.Domain.Entities.PaymentNormalisation;
@@ -713,7 +714,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 }
 
                 DynamicParameters param = new DynamicParameters();
-                param.Add("@ActionType", 1);
+                param.Add("@ActionType", (int)StoreProcedureAction.GET);
                 param.Add("@ModuleId", _modulecode.NormalizationModuleId);
                 param.Add("@MerchantCode", _authenticatedUser.MerchantCode);
                 param.Add("@RoleName", _authenticatedUser.RoleName.ToLower());
@@ -753,7 +754,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     {
                         param = new DynamicParameters();
 
-                        param.Add("@ActionType", 2);
+                        param.Add("@ActionType", (int)StoreProcedureAction.ACTIONED_GET);
                         param.Add("@ModuleId", _modulecode.NormalizationModuleId);
                         param.Add("@MerchantCode", _authenticatedUser.MerchantCode);
                         param.Add("@RoleName", _authenticatedUser.RoleName.ToLower());

@@ -23,6 +23,7 @@ using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
 using RevenueCompanionSuite.Application.Wrappers;
 using RevenueCompanionSuite.Domain.Common;
+using RevenueCompanionSuite.Domain.Constants;
 using RevenueCompanionSuite.Domain.Entities.PaymentSplitting;
 using RevenueCompanionSuite.Domain.ExternalEntities;
 using RevenueCompanionSuite.Domain.Settings;
@@ -405,7 +406,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             try
             {
                 DynamicParameters param = new DynamicParameters();
-                param.Add("@ActionType", 1);
+                param.Add("@ActionType", (int)StoreProcedureAction.GET);
                 param.Add("@ModuleId", moduleApproval.ModuleId);
                 param.Add("@MerchantCode", _authenticatedUser.MerchantCode);
                 param.Add("@RoleName", _authenticatedUser.RoleName.ToLower());
@@ -438,7 +439,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     }
                     if (!hasActed)
                     {
-                        param.Add("@ActionType", 2);
+                        param.Add("@ActionType", (int)StoreProcedureAction.ACTIONED_GET);
                         param.Add("@ModuleId", moduleApproval.ModuleId);
                         param.Add("@MerchantCode", _authenticatedUser.MerchantCode);
                         param.Add("@RoleName", _authenticatedUser.RoleName.ToLower());

@@ -25,6 +25,7 @@ using Microsoft.Extensions.Options;
 using RevenueCompanionSuite.Application.DapperServices;
 using Microsoft.Extensions.Logging;
 using RevenueCompanionSuite.Domain.Settings;
+using RevenueCompanionSuite.Domain.Constants;
 
 namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 {
@@ -283,7 +284,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
                 int moduleId = GetModuleId();
                 var parameters = new DynamicParameters();
-                parameters.Add("@ActionType", 1);
+                parameters.Add("@ActionType", (int)StoreProcedureAction.GET);
                 parameters.Add("@RoleName", _authenticatedUserService.RoleName.ToLower());
                 parameters.Add("@UserId", _authenticatedUserService.UserId);
                 parameters.Add("@UserRankId", int.Parse(_authenticatedUserService.RankId));
@@ -303,7 +304,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     }
                     if (!HasApprovedBefore)
                     {
-                        parameters.Add("@ActionType", 2);
+                        parameters.Add("@ActionType", (int)StoreProcedureAction.ACTIONED_GET);
                         parameters.Add("@RoleName", _authenticatedUserService.RoleName.ToLower());
                         parameters.Add("@UserId", _authenticatedUserService.UserId);
                         parameters.Add("@TCCId", item.TCCId);
@@ -507,7 +508,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             try
             {
                 var parameters = new DynamicParameters();
-                parameters.Add("@ActionType", 3);
+                parameters.Add("@ActionType", (int)StoreProcedureAction.GET_HISTORY);
                 parameters.Add("@TCCId", tccId);
                 var result = _dapper.GetAll<TCCApprovalDetailDTO>($"{AssignedConstants.Sp_TCCModification}", parameters, commandType: System.Data.CommandType.StoredProcedure);
                 return result;
