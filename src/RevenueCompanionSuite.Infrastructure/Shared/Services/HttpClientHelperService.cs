@@ -51,8 +51,7 @@ namespace RevenueCompanion.Infrastructure.Shared.Services
                 if (httpResponseMessage.IsSuccessStatusCode)
                 {
                     result = await httpResponseMessage.Content.ReadAsStringAsync().ConfigureAwait(continueOnCapturedContext: false);
-                    T data2 = JsonConvert.DeserializeObject<T>(result);
-                    return data2;
+                    return JsonConvert.DeserializeObject<T>(result);
                 }
 
                 // These four statuses are read as JSON of type T, so callers get the server's
@@ -60,8 +59,7 @@ namespace RevenueCompanion.Infrastructure.Shared.Services
                 if (httpResponseMessage.StatusCode == HttpStatusCode.Forbidden || httpResponseMessage.StatusCode == HttpStatusCode.Unauthorized || httpResponseMessage.StatusCode == HttpStatusCode.NotFound || httpResponseMessage.StatusCode == HttpStatusCode.BadRequest)
                 {
                     result = await httpResponseMessage.Content.ReadAsStringAsync().ConfigureAwait(continueOnCapturedContext: false);
-                    T data3 = JsonConvert.DeserializeObject<T>(result);
-                    return data3;
+                    return JsonConvert.DeserializeObject<T>(result);
                 }
 
                 return default(T);
@@ -114,8 +112,7 @@ namespace RevenueCompanion.Infrastructure.Shared.Services
                 if (httpResponseMessage.IsSuccessStatusCode)
                 {
                     result = await httpResponseMessage.Content.ReadAsStringAsync().ConfigureAwait(continueOnCapturedContext: false);
-                    T data2 = JsonConvert.DeserializeObject<T>(result);
-                    return data2;
+                    return JsonConvert.DeserializeObject<T>(result);
                 }
                 return default;
             }
@@ -217,8 +214,7 @@ namespace RevenueCompanion.Infrastructure.Shared.Services
                 if (httpResponseMessage.IsSuccessStatusCode)
                 {
                     result = await httpResponseMessage.Content.ReadAsStringAsync().ConfigureAwait(continueOnCapturedContext: false);
-                    T data2 = JsonConvert.DeserializeObject<T>(result);
-                    return data2;
+                    return JsonConvert.DeserializeObject<T>(result);
                 }
                 return default;
             }
