@@ -100,19 +100,13 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             var response = await _httpClientHelperService.GetAsync<Response<List<ViewTaxAgent>>>
                         (ExternalLink.PayerServiceUrl + $"PayerRegistration/get-mapped-agents?mainTaxAgentTin={mainTaxAgentTIN}");
 
-            var agents = response.Data;
-            return agents;
+            return response.Data;
         }
  
         public async Task<Response<object>> UnMapBranchTaxAgent(List<string> branchTaxAgentTin)
         {
-            var response = new Response<object>();
-
-            // The service's reply replaces the empty Response created above, so only the remote
-            // result is returned.
-            response = await _httpClientHelperService.PostAsync<List<string>, Response<object>>
+            return await _httpClientHelperService.PostAsync<List<string>, Response<object>>
                 (ExternalLink.PayerServiceUrl + "PayerRegistration/unMap-branch-tax-agent", branchTaxAgentTin);
-            return response;
         }
 
         public async Task<Response<object>> TaxAgentMerger(TaxAgentMergerDto model)
@@ -128,8 +122,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             var response = await _httpClientHelperService.GetAsync<Response<List<AgentTransactionDto>>>
                 (ExternalLink.PayerServiceUrl + $"PayerRegistration/get-assessment-Summary-details?mainTaxAgentTin={mainTaxAgentTIN}");
 
-            var agentDetailsSummary = response.Data;
-            return agentDetailsSummary;
+            return response.Data;
         }
 
         public async Task<List<AgentTransactionDto>> GetCollectionSummaryDetailsAsync(string mainTaxAgentTIN)
@@ -137,37 +130,32 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             var response = await _httpClientHelperService.GetAsync<Response<List<AgentTransactionDto>>>
                 (ExternalLink.PayerServiceUrl + $"PayerRegistration/get-collection-Summary-details?mainTaxAgentTin={mainTaxAgentTIN}");
 
-            var agentCollectionDetailsSummary = response.Data;
-            return agentCollectionDetailsSummary;
+            return response.Data;
         }
 
         public async Task<List<CollectionReportDto>> GetAgentCollectionDetailsAsync(string mainTaxAgentTIN)
         {
             var response = await _httpClientHelperService.GetAsync<Response<List<CollectionReportDto>>>
                 (ExternalLink.PayerServiceUrl + $"PayerRegistration/get-agent-collection-details?mainTaxAgentTin={mainTaxAgentTIN}");
-            var agentCollectionDetails = response.Data;
-            return agentCollectionDetails;
+            return response.Data;
         }
         public async Task<List<AgentTransactionDto>> GetAnnualReturnSummaryDetailsAsync(string mainTaxAgentTIN)
         {
             var response = await _httpClientHelperService.GetAsync<Response<List<AgentTransactionDto>>>
                 (ExternalLink.PayerServiceUrl + $"PayerRegistration/get-annual-return-Summary-details?mainTaxAgentTin={mainTaxAgentTIN}");
-            var agentAnnualReturnDetailsSummary = response.Data;
-            return agentAnnualReturnDetailsSummary;
+            return response.Data;
         } 
         public async Task<List<AgentTransactionDto>> GetNormalizationSummaryDetailsAsync(string mainTaxAgentTIN)
         {
             var response = await _httpClientHelperService.GetAsync<Response<List<AgentTransactionDto>>>
                 (ExternalLink.PayerServiceUrl + $"PayerRegistration/get-normalization-Summary-details?mainTaxAgentTin={mainTaxAgentTIN}");
-            var agentNormalizationDetails = response.Data;
-            return agentNormalizationDetails;
+            return response.Data;
         }
         public async Task<List<TaxAgentNormalizationResponse>> GetAgentNormalizationDetailsAsync(string mainTaxAgentTIN)
         {
             var response = await _httpClientHelperService.GetAsync<Response<List<TaxAgentNormalizationResponse>>>
                 (ExternalLink.PayerServiceUrl + $"PayerRegistration/get-agent-normalization-details?mainTaxAgentTin={mainTaxAgentTIN}");
-            var agentNormalizationDetails = response.Data;
-            return agentNormalizationDetails;
+            return response.Data;
         }
         /// <summary>
         /// The year is sent as text exactly as given, so its format is whatever the service
@@ -177,15 +165,13 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         {
             var response = await _httpClientHelperService.GetAsync<Response<List<AnnualReturnDto>>>
                 (ExternalLink.PayerServiceUrl + $"PayerRegistration/get-agent-annual-return-details?mainTaxAgentTin={mainTaxAgentTIN}&year={year}");
-            var agentAnnualReturnDetails = response.Data;
-            return agentAnnualReturnDetails;
+            return response.Data;
         }
         public async Task<List<AssessmentDto>> GetAssessmentListDetailsAsync(string mainTaxAgentTIN)
         {
             var response = await _httpClientHelperService.GetAsync<Response<List<AssessmentDto>>>
                 (ExternalLink.PayerServiceUrl + $"PayerRegistration/get-assessment-list-details?mainTaxAgentTin={mainTaxAgentTIN}");
-            var assessmentDetails = response.Data;
-            return assessmentDetails;
+            return response.Data;
         }
 
         /// <summary>
