@@ -204,8 +204,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     res.Id = user.Key;
 
                     // Count occurrences of each initiator in the result
-                    var count = _context.UserMapping.Where(x=>x.InitiatorUserId==user.Key).ToList().Count();
-                    res.Count = count;
+                    res.Count = _context.UserMapping.Where(x=>x.InitiatorUserId==user.Key).ToList().Count();
 
                     Response.Add(res);
                 }
