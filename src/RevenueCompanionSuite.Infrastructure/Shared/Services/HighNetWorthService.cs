@@ -393,8 +393,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                 await _context.HighNetworthApprovalDetails.AddAsync(externalApproval);
                                 if (await _context.SaveChangesAsync() > 0)
                                 {
-                                    var finalCount = hni.CountOfAuthorized + 1;
-                                    hni.CountOfAuthorized = finalCount;
+                                    hni.CountOfAuthorized += 1;
                                     hni.ApprovedOn = DateTime.UtcNow;
                                     hni.IsApproved = true;
                                     _context.HighNetworthRequest.Update(hni);
@@ -432,8 +431,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         };
                         await _context.HighNetworthApprovalDetails.AddAsync(approval);
                         await _context.SaveChangesAsync();
-                        var newCount = hni.CountOfAuthorized + 1;
-                        hni.CountOfAuthorized = newCount;
+                        hni.CountOfAuthorized += 1;
                         // A disapproval from any authorizer closes the request. An approval leaves
                         // IsApproved null, so the request stays visible to the remaining
                         // authorizers.
@@ -531,9 +529,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 {
                     // The merchant code is passed both as an argument and as the Tss-Merchant
                     // header.
-                    var response = await _httpClientHelperService.
+                    return await _httpClientHelperService.
                         PostAsync<List<HighNetWorthExternalApprovalRequest>, HighNetWorthExternalApprovalResponse>($"{baseUrl}{endpoint}", data, null, null, merchant, otherHeader);
-                    return response;
                 }
                 catch (Exception ex)
                 {
