@@ -146,9 +146,7 @@ namespace CreditNote.Infrastructure.Persistence.Repositories
                     await _context.CreditNoteApprovalDetail.AddAsync(create);
                     await _context.SaveChangesAsync();
 
-                    int count = creditnote.CountOfAuthorized + 1;
-
-                    creditnote.CountOfAuthorized =count;
+                    creditnote.CountOfAuthorized += 1;
 
                     if (requestPayload.IsApproved == false)
                     {
@@ -289,13 +287,11 @@ namespace CreditNote.Infrastructure.Persistence.Repositories
         {
             try
             {
-                int intRoleId = (int)RoleId;
-
                 DynamicParameters filter = new DynamicParameters();
 
                 filter.Add("StatusId", Status.Rejected);
                 filter.Add("UserId", _caller);
-                filter.Add("RoleId", intRoleId);
+                filter.Add("RoleId", (int)RoleId);
 
                 var statistics = _dapper.Get<DashboardStatistic>(AssignedConstants.Sp_Dashboard, filter, commandType: CommandType.StoredProcedure);
                 return ApplicationConstants.SuccessMessage(statistics, "An error occured while dashboard statistics");
@@ -447,10 +443,8 @@ namespace CreditNote.Infrastructure.Persistence.Repositories
                 filter.Add("@ActionType", (int)StoreProcedureAction.GET_HISTORY);
                 filter.Add("@CreditNoteRequestId", CreditNote);
 
-                var details = _dapper.GetAll<CreditNoteApprovalDetailDTO>(AssignedConstants.Sp_CreditNote, param: filter,
+                return _dapper.GetAll<CreditNoteApprovalDetailDTO>(AssignedConstants.Sp_CreditNote, param: filter,
                                 commandType: CommandType.StoredProcedure);
-
-                return details;
             }
             catch(Exception ex)
             {
@@ -498,8 +492,6 @@ namespace CreditNote.Infrastructure.Persistence.Repositories
                 //get from appsettings
                 var baseUrl = _config.GetSection("ExternalLinks")["ProcessRequestBaseUrl"];
                 var endpointUrl = _config.GetSection("ExternalLinks")["ProcessRequestEndpointUrl"];
-
-                var payload = JsonConvert.SerializeObject(remoteObject);
 
                 try
                 {
