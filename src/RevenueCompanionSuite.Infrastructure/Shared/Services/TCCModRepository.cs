@@ -196,7 +196,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     response.Succeeded = true;
                     response.Message = "Record save successfully";
                 }
-                tcc = null;
 
             }
             catch (Exception ex)
@@ -315,9 +314,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     }
                 }
                 var isAdmin = _authenticatedUserService.RoleName == Enum.GetName(typeof(Roles), Roles.Admin);
-                var response = ApplicationConstants.SuccessMessage(isAdmin ? result : filteredResult, "List retrieved");
-
-                return response;
+                return ApplicationConstants.SuccessMessage(isAdmin ? result : filteredResult, "List retrieved");
             }
             catch (Exception ex)
             {
@@ -424,8 +421,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         };
                         await _context.TCCApprovalDetail.AddAsync(approval);
                         await _context.SaveChangesAsync();
-                        var counter = TCC.CountOfAuthorized + 1;
-                        TCC.CountOfAuthorized = counter;
+                        TCC.CountOfAuthorized += 1;
                         if (!model.IsApproved)
                         {
                             TCC.IsApproved = false;
@@ -510,8 +506,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var parameters = new DynamicParameters();
                 parameters.Add("@ActionType", (int)StoreProcedureAction.GET_HISTORY);
                 parameters.Add("@TCCId", tccId);
-                var result = _dapper.GetAll<TCCApprovalDetailDTO>($"{AssignedConstants.Sp_TCCModification}", parameters, commandType: System.Data.CommandType.StoredProcedure);
-                return result;
+                return _dapper.GetAll<TCCApprovalDetailDTO>($"{AssignedConstants.Sp_TCCModification}", parameters, commandType: System.Data.CommandType.StoredProcedure);
             }
             catch (Exception ex)
             {
@@ -528,7 +523,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var person = _indentitycontext.Users.FirstOrDefault(i => logUserId == i.Id);
                 var fullName = $"{person.FirstName} {person.LastName}";
                 var role = _authenticatedUserService.RoleName;
-                var filteredResult = new List<object>();
                 IQueryable<Domain.Entities.Modification.TCC> filter;
                 if (role.ToLower() == "initiator")
                 {
@@ -551,9 +545,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     requestedOn = t.CreatedOn,
 
                 }).ToListAsync();
-                var response = ApplicationConstants.SuccessMessage<object>(result, result.Count() > 0 ? "List retrieved" : "No record found");
-
-                return response;
+                return ApplicationConstants.SuccessMessage<object>(result, result.Count() > 0 ? "List retrieved" : "No record found");
             }
             catch (Exception ex)
             {
@@ -570,7 +562,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var person = _indentitycontext.Users.FirstOrDefault(i => logUserId == i.Id);
                 var fullName = $"{person.FirstName} {person.LastName}";
                 var role = _authenticatedUserService.RoleName;
-                var filteredResult = new List<object>();
                 IQueryable<Domain.Entities.Modification.TCC> filter;
                 if (role.ToLower() == "initiator")
                 {
@@ -598,9 +589,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                 };
                 var resultData = await queryData.ToListAsync();
                 var finalResult = resultData.GroupBy(x => x.TCCId).Select(y => y.OrderByDescending(d => d.approvedOn).First()).Distinct().ToList();
-                var response = ApplicationConstants.SuccessMessage<object>(finalResult, finalResult.Count() > 0 ? "List retrieved" : "No record found");
-
-                return response;
+                return ApplicationConstants.SuccessMessage<object>(finalResult, finalResult.Count() > 0 ? "List retrieved" : "No record found");
             }
             catch (Exception ex)
             {
@@ -617,7 +606,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var person = _indentitycontext.Users.FirstOrDefault(i => logUserId == i.Id);
                 var fullName = $"{person.FirstName} {person.LastName}";
                 var role = _authenticatedUserService.RoleName;
-                var filteredResult = new List<object>();
                 IQueryable<Domain.Entities.Modification.TCC> filter;
                 if (role.ToLower() == "initiator")
                 {
@@ -646,9 +634,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                 };
                 var resultData = await queryData.ToListAsync();
                 var finalResult = resultData.GroupBy(x => x.TCCId).Select(y => y.OrderByDescending(d => d.disapprovedOn).First()).Distinct().ToList();
-                var response = ApplicationConstants.SuccessMessage<object>(finalResult, finalResult.Count() > 0 ? "List retrieved" : "No record found");
-
-                return response;
+                return ApplicationConstants.SuccessMessage<object>(finalResult, finalResult.Count() > 0 ? "List retrieved" : "No record found");
             }
             catch (Exception ex)
             {
