@@ -95,7 +95,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         {
             try
             {
-                var moduleCode = _config.GetSection("ModuleCode")["PaymentSplitting"];
                 var moduleApproval = await (from c in _context.ModuleApprovalConfig
                                             join m in _context.Module
                                             on c.ModuleId equals m.ModuleId
@@ -214,8 +213,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         await _context.SplitPaymentApprovalDetail.AddAsync(approvalProcess);
                         await _context.SaveChangesAsync();
 
-                        var counter = request.CountOfChecked + 1;
-                        request.CountOfChecked = counter;
+                        request.CountOfChecked += 1;
                         _context.TempSplitReceipt.Update(request);
                         await _context.SaveChangesAsync();
                         await transaction.CommitAsync();
@@ -284,8 +282,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         await _context.SplitPaymentApprovalDetail.AddAsync(approvalProcess);
                         await _context.SaveChangesAsync();
 
-                        var counter = request.CountOfAuthorized + 1;
-                        request.CountOfAuthorized = counter;
+                        request.CountOfAuthorized += 1;
                         if (!isApproved)
                         {
                             request.IsApproved = false;
@@ -690,7 +687,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                             _logger.LogInformation(toProcessLogger);
                             var baseUrl = _config.GetSection("ExternalLinks")["SplitPaymentBaseUrl"];
                             var endpoint = _config.GetSection("ExternalLinks")["SplitPaymentEndPoint"];
-                            var payload = JsonConvert.SerializeObject(notifyCollectionRequest);
                             response = await _httpClientHelperService.PostAsync<NotifyCollectionRequest, ExternalApiResponse>(baseUrl + endpoint, notifyCollectionRequest, null, null);
                             var resString = JsonConvert.SerializeObject(response);
                             _logger.LogInformation("NOTIFY COLLECTION RESPONSE: "+ resString);
@@ -775,7 +771,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         var endPoint = _config.GetSection("ExternalLinks")["PrintLocalEndPoint"];
                         var data = new Dictionary<string, string>();
                         IsSplittedReceipt = IsSplittedReceipt.GetValueOrDefault() ? true : false;
-                        IsSplittedReceipt = (bool)IsSplittedReceipt;
                         data.Add("PaymentRefNo", paymentRefNo);
                         data.Add("IsSplittedReceipt", IsSplittedReceipt.ToString());
                         var callRemote = await _httpClientHelperService.PostAsync<NotifyCollectionRequest, ExternalApiResponse>(baseUrl + endPoint, null, null, null, null, data);
