@@ -185,8 +185,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             using var transaction = _context.Database.BeginTransaction();
             try
             {
-                var getRequest = await GetCreditNoteRequestById(NormalizationRequestId);
-                var request = getRequest;
+                var request = await GetCreditNoteRequestById(NormalizationRequestId);
 
                 if ((request.IsApproved == true && request.StatusId == (int)CreditNoteStatusConstant.Approved) || request.IsApproved == false)
                 {
@@ -197,10 +196,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 
                     if(isApproved) { 
                     //post to elvelix
-                    var response = new ExternalApiResponse();
-
-                        var postReq = await PostToExternalEndpoint(NormalizationRequestId, comment, _authenticatedUser.UserId, AppId.NormalizeCredit, paymentperiod);
-                            response = postReq;
+                        var response = await PostToExternalEndpoint(NormalizationRequestId, comment, _authenticatedUser.UserId, AppId.NormalizeCredit, paymentperiod);
                         if (response.Succeeded) {
 
                                 var getUser = await _userManager.FindByIdAsync(_authenticatedUser.UserId);
@@ -292,8 +288,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 await _context.ApprovalDetail.AddAsync(approvalDetails);
                 await _context.SaveChangesAsync();
 
-                var countofauthrized = request.CountOfAuthorized + 1;
-                request.CountOfAuthorized = countofauthrized;
+                request.CountOfAuthorized += 1;
 
                 if (!isApproved)
                 {
@@ -438,15 +433,13 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
                 var SearchFromReconciliationList = await SearchByPaymentRef(getNormalizationRequest.PaymentReferenceNumber, creditRequestId);
 
-                var result = new NormalizationDetail()
+                return new NormalizationDetail()
                 {
                     NormalizationRequest = getNormalizationRequest,
                     ApprovalDetails = getNormalizationApprovalList,
                     SearchFromAssessmentDTO = SearchFromAssessmentList.Data,
                     SearchFromReconciliationDTO = SearchFromReconciliationList.Data
                 };
-
-                return result;
             }
             catch (Exception ex)
             {
@@ -457,7 +450,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
         public async Task<List<NormalizationRequestDTO>> GetNormalizationRequestsNotAttendedToByUser(string userId)
         {
-            var Approval = await _context.NormalizationRequest
+            return await _context.NormalizationRequest
                              .Where(c => !_context.ApprovalDetail.Any(a => a.NormalizationRequestId == c.NormalizationRequestId && a.UserId == userId))
                              .Select(c => new NormalizationRequestDTO
                              {
@@ -481,8 +474,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                              })
                              .OrderByDescending(c => c.DateApproved)
                              .ToListAsync();
-
-            return Approval;
         }
 
 
@@ -490,7 +481,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         {
             try
             {
-                var result = new RepositoryResponseDTO<SearchFromReconciliationDTO>();
                 var reconciliationInfo = await _reconcileContext.Collection.Where(c => c.PaymentRefNumber.ToLower() == paymentRef.ToLower().Trim()).FirstOrDefaultAsync();
                 if (reconciliationInfo is null)
                 {
@@ -608,7 +598,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         {
             try
             {
-                var result = new RepositoryResponseDTO<SearchFromReconciliationDTO>();
                 var getPayment = await _icmaCollectionContext.CollectionReports
                     .FirstOrDefaultAsync(c => string.Equals(c.PaymentRefNumber, paymentRef));
 
@@ -619,8 +608,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
                     if (string.IsNullOrEmpty(getPayment.PayerUtin))
                     {
-                        _ = !string.IsNullOrEmpty(getPayment.PayerUtin) ? getPayment.PayerUtin : getPayment.PayerId;
-
                         return GetResponse((int)HttpStatusCode.BadRequest, $"This payment {paymentRef} has not been normalized, kindly normalize the payment and try again.", false);
                     }
 
@@ -976,15 +963,10 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     paymentChannel = extCollection.ChannelCode
                 };
 
-                var RequestId = "";
-                var Token = "";
                 var externalBaseUrl = _config.GetSection("ExternalLinks")["ProcessRequestBaseUrl"];
                 var externalUrl = _config.GetSection("ExternalLinks")["ProcessRequestEndpointUrl"];
-                string jsonPayload = JsonConvert.SerializeObject(request);
 
-                var ret = await _httpClientHelperService.PostAsync<ExternalPostRequestDTO, ExternalApiResponse>(externalBaseUrl + externalUrl, request, "", RequestId, Token);
-
-            return ret;
+                return await _httpClientHelperService.PostAsync<ExternalPostRequestDTO, ExternalApiResponse>(externalBaseUrl + externalUrl, request, "", "", "");
         }
 
         #region start of normalise payment
