@@ -454,7 +454,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
 
 
-            return ApplicationConstants.SuccessMessage(result.ToList(), "success");
+            return ApplicationConstants.SuccessMessage(result, "success");
         }
         #endregion
 
@@ -859,7 +859,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 DestinationAgencyCode = x.DestinationAgencyCode
             }).ToList();
 
-            return ApplicationConstants.SuccessMessage(result.ToList(), "success");
+            return ApplicationConstants.SuccessMessage(result, "success");
         }
 
         #endregion
