@@ -192,23 +192,23 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         .ToList();
 
 
-                var Response = new List<MappedUsersDTO>();
+                var initiators = new List<MappedUsersDTO>();
                 foreach (var user in userIds)
                 {
                     var res = new MappedUsersDTO();
                     // This is one round trip per initiator. If the initiator's user row no longer
-                    // exists, qq is null and the entry keeps only its id and count.
-                    var qq = await _identityContext.Users.FirstOrDefaultAsync(x => x.Id == user.Key);
-                    res.FirstName = qq?.FirstName;
-                    res.LastName = qq?.LastName;
+                    // exists, initiator is null and the entry keeps only its id and count.
+                    var initiator = await _identityContext.Users.FirstOrDefaultAsync(x => x.Id == user.Key);
+                    res.FirstName = initiator?.FirstName;
+                    res.LastName = initiator?.LastName;
                     res.Id = user.Key;
 
                     // Count occurrences of each initiator in the result
                     res.Count = _context.UserMapping.Where(x=>x.InitiatorUserId==user.Key).ToList().Count();
 
-                    Response.Add(res);
+                    initiators.Add(res);
                 }
-                return Response;
+                return initiators;
             }
             catch (Exception ex)
             {
@@ -225,9 +225,9 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         {
             try
             {
-                var response = await _context.UserMapping.Where(x => x.InitiatorUserId == initiatorUserId).ToListAsync();
-                var Response = new List<MappedUsersDTO>();
-                foreach (var user in response)
+                var mappings = await _context.UserMapping.Where(x => x.InitiatorUserId == initiatorUserId).ToListAsync();
+                var supervisors = new List<MappedUsersDTO>();
+                foreach (var user in mappings)
                 {
                     // For a supervisor with several roles, FirstOrDefault takes whichever joined
                     // row comes first. No ordering is applied, so RoleName may be any of that
@@ -255,9 +255,9 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         Id = user.SupervisorUserId,
                         RoleName = ur?.Name
                     };
-                    Response.Add(res);
+                    supervisors.Add(res);
                 }
-                return ApplicationConstants.SuccessMessage<List<MappedUsersDTO>>(Response, "Successful");
+                return ApplicationConstants.SuccessMessage<List<MappedUsersDTO>>(supervisors, "Successful");
             }
             catch (Exception ex)
             {
