@@ -469,19 +469,19 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     // A non-empty DestinationAgencyCode turns this call into a transfer request on
                     // an existing revenue, matched by RevenueCode; no new revenue row is created
                     // on this path.
-                    var revDecong = await _context.RevenueRequest.FirstOrDefaultAsync(r => r.RevenueCode == request.RevenueCode);
-                    if (revDecong != null)
+                    var revenueToTransfer = await _context.RevenueRequest.FirstOrDefaultAsync(r => r.RevenueCode == request.RevenueCode);
+                    if (revenueToTransfer != null)
                     {
                         // Clearing ApprovalDate and IsApproved puts the revenue back into the
                         // pending state, so the approval method will accept it again; an approved
                         // or disapproved revenue would otherwise be rejected there.
-                        revDecong.ApprovalDate = null;
-                        revDecong.IsApproved = null;
-                        revDecong.DestinationAgencyCode = request.DestinationAgencyCode;
-                        revDecong.DestinationAgencyName = request.DestinationAgencyName;
-                        revDecong.UpdatedBy = _authenticatedUser.UserId;
+                        revenueToTransfer.ApprovalDate = null;
+                        revenueToTransfer.IsApproved = null;
+                        revenueToTransfer.DestinationAgencyCode = request.DestinationAgencyCode;
+                        revenueToTransfer.DestinationAgencyName = request.DestinationAgencyName;
+                        revenueToTransfer.UpdatedBy = _authenticatedUser.UserId;
 
-                        _context.RevenueRequest.Update(revDecong);
+                        _context.RevenueRequest.Update(revenueToTransfer);
                         if (await _context.SaveChangesAsync() > 0)
                         {
                             await _auditRepository.CreateAudit(_authenticatedUser.UserId, "Requested Revenue Transfer: " + JsonConvert.SerializeObject(request));
