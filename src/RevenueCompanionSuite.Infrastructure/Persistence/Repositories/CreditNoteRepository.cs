@@ -183,31 +183,31 @@ namespace CreditNote.Infrastructure.Persistence.Repositories
                 {
                     var creditNoteRecord = await _context.CreditNote.Where(x => x.CreditNoteId == request.PreviousCreditNoteId).FirstOrDefaultAsync();
 
-                    var _request = _mapper.Map<CreditNoteRequest>(request);
-                    _request.NoOfCheckersRequired = 0;
-                    _request.CountOfChecked = 0;                    
+                    var resubmittedRequest = _mapper.Map<CreditNoteRequest>(request);
+                    resubmittedRequest.NoOfCheckersRequired = 0;
+                    resubmittedRequest.CountOfChecked = 0;                    
                     
-                    _request.NoOfAuthorizersRequired = 0;
-                    _request.CountOfAuthorized = 0;
-                    _request.IsApproved = null;
-                    _request.MerchantCode = _authenticatedUserService.MerchantCode;
-                    _request.NoOfAuthorizersRequired = parameter.NoOfAuthorizersRequired;
-                    _request.NoOfCheckersRequired = parameter.NoOfCheckersRequired;
-                    _request.StatusId = parameter.NoOfCheckersRequired < 1 ? (int)Status.Pending : (int)Status.New;
-                    _request.CreatedBy = _caller;
+                    resubmittedRequest.NoOfAuthorizersRequired = 0;
+                    resubmittedRequest.CountOfAuthorized = 0;
+                    resubmittedRequest.IsApproved = null;
+                    resubmittedRequest.MerchantCode = _authenticatedUserService.MerchantCode;
+                    resubmittedRequest.NoOfAuthorizersRequired = parameter.NoOfAuthorizersRequired;
+                    resubmittedRequest.NoOfCheckersRequired = parameter.NoOfCheckersRequired;
+                    resubmittedRequest.StatusId = parameter.NoOfCheckersRequired < 1 ? (int)Status.Pending : (int)Status.New;
+                    resubmittedRequest.CreatedBy = _caller;
                     if(creditNoteRecord != null)
                     {
                         if (creditNoteRecord.OriginCreditNoteId == null)
                         {
-                            _request.OriginCreditNoteId = request.PreviousCreditNoteId;
-                            _request.PreviousCreditNoteId = request.PreviousCreditNoteId;
-                            _request.RejectCounter = creditNoteRecord.RejectCounter == null ? 1 : creditNoteRecord.RejectCounter + 1;
+                            resubmittedRequest.OriginCreditNoteId = request.PreviousCreditNoteId;
+                            resubmittedRequest.PreviousCreditNoteId = request.PreviousCreditNoteId;
+                            resubmittedRequest.RejectCounter = creditNoteRecord.RejectCounter == null ? 1 : creditNoteRecord.RejectCounter + 1;
                         }
                         else if (creditNoteRecord.OriginCreditNoteId!= null)
                         {
-                            _request.OriginCreditNoteId = creditNoteRecord.OriginCreditNoteId;
-                            _request.PreviousCreditNoteId = request.PreviousCreditNoteId;
-                            _request.RejectCounter = creditNoteRecord.RejectCounter == null ? 1 : creditNoteRecord.RejectCounter + 1;
+                            resubmittedRequest.OriginCreditNoteId = creditNoteRecord.OriginCreditNoteId;
+                            resubmittedRequest.PreviousCreditNoteId = request.PreviousCreditNoteId;
+                            resubmittedRequest.RejectCounter = creditNoteRecord.RejectCounter == null ? 1 : creditNoteRecord.RejectCounter + 1;
                         }
                     }
                    
@@ -218,7 +218,7 @@ namespace CreditNote.Infrastructure.Persistence.Repositories
                         {
                             var file = new Document()
                             {
-                                CreditNoteId = _request.CreditNoteId,
+                                CreditNoteId = resubmittedRequest.CreditNoteId,
                                 DocumentDescription = document.DocumentDescription,
                                 DocumentFile = document.DocumentFile,
                                 DocumentName = document.DocumentName,
@@ -228,7 +228,7 @@ namespace CreditNote.Infrastructure.Persistence.Repositories
                             await _context.Document.AddAsync(file);
                         }
                     }
-                    await _context.CreditNote.AddAsync(_request);
+                    await _context.CreditNote.AddAsync(resubmittedRequest);
 
                     if(await _context.SaveChangesAsync()>0)
                         return ApplicationConstants.SuccessMessage("Credit note created successfully");
@@ -236,23 +236,23 @@ namespace CreditNote.Infrastructure.Persistence.Repositories
                 }
                 else
                 {
-                    var request4 = _mapper.Map<CreditNoteRequest>(request);
-                    request4.CreatedBy = _caller;
-                    request4.StatusId = (int)Status.New;
-                    request4.CreatedBy = _caller;
-                    request4.IsApproved = null;
-                    request4.MerchantCode = _authenticatedUserService.MerchantCode;
-                    request4.NoOfAuthorizersRequired = parameter.NoOfAuthorizersRequired;
-                    request4.NoOfCheckersRequired = parameter.NoOfCheckersRequired;
+                    var newRequest = _mapper.Map<CreditNoteRequest>(request);
+                    newRequest.CreatedBy = _caller;
+                    newRequest.StatusId = (int)Status.New;
+                    newRequest.CreatedBy = _caller;
+                    newRequest.IsApproved = null;
+                    newRequest.MerchantCode = _authenticatedUserService.MerchantCode;
+                    newRequest.NoOfAuthorizersRequired = parameter.NoOfAuthorizersRequired;
+                    newRequest.NoOfCheckersRequired = parameter.NoOfCheckersRequired;
 
-                    await _context.CreditNote.AddAsync(request4);
+                    await _context.CreditNote.AddAsync(newRequest);
                     if (request.Documents != null && request.Documents.Count > 0)
                     {
                         foreach (var document in request.Documents)
                         {
                             var file = new Document()
                             {
-                                CreditNoteId = request4.CreditNoteId,
+                                CreditNoteId = newRequest.CreditNoteId,
                                 DocumentDescription = document.DocumentDescription,
                                 DocumentFile = document.DocumentFile,
                                 DocumentName = document.DocumentName,
@@ -397,7 +397,7 @@ namespace CreditNote.Infrastructure.Persistence.Repositories
                 var query = _dapper.GetAll<CreditNoteResponseDTO>(AssignedConstants.Sp_CreditNote, param: filter,
                                commandType: CommandType.StoredProcedure);
 
-                var Final = new List<CreditNoteResponseDTO>();
+                var filteredResult = new List<CreditNoteResponseDTO>();
 
                 foreach (var item in query)
                 {
@@ -417,7 +417,7 @@ namespace CreditNote.Infrastructure.Persistence.Repositories
 
                         var credinote = _dapper.Get<CreditNoteResponseDTO>(AssignedConstants.Sp_CreditNote, param: filter, commandType: CommandType.StoredProcedure);
 
-                        Final.Add(credinote);
+                        filteredResult.Add(credinote);
                     }
                     
                 }
@@ -426,7 +426,7 @@ namespace CreditNote.Infrastructure.Persistence.Repositories
                     return ApplicationConstants.SuccessMessage(query,"List retrieved");
 
 
-                return ApplicationConstants.SuccessMessage(Final, "List retrieved");
+                return ApplicationConstants.SuccessMessage(filteredResult, "List retrieved");
 
             }
             catch (Exception ex)
