@@ -225,8 +225,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         {
                             if (isApproved)
                             {
-                                var  parentPayment = await _splitHelper.AssignPaymentRefToChildrenPayment(requestId);
-                                if (parentPayment)
+                                var  childrenAssigned = await _splitHelper.AssignPaymentRefToChildrenPayment(requestId);
+                                if (childrenAssigned)
                                 {
                                     var user = await _userManager.FindByIdAsync(_authenticatedUser.UserId);
                                     var parentApproval = new SplitPaymentApprovalDetail()
@@ -244,8 +244,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                     if (await _context.SaveChangesAsync() > 0)
                                     {
                                         await _auditRepository.CreateAudit(_authenticatedUser.UserId, "Approved a split payment request with payment ref number: " + request.PaymentRefNo);
-                                        var noti = await _icmaCollectionContext.CollectionReports.FirstOrDefaultAsync(x => x.PaymentRefNumber == request.PaymentRefNo);
-                                        noti.IsSplitted = true;
+                                        var collectionReport = await _icmaCollectionContext.CollectionReports.FirstOrDefaultAsync(x => x.PaymentRefNumber == request.PaymentRefNo);
+                                        collectionReport.IsSplitted = true;
                                         await _icmaCollectionContext.SaveChangesAsync();
                                         await DeleteTempRecord(requestId, SplitPaymentTable.TempSplitPayment);
                                         await transaction.CommitAsync();
