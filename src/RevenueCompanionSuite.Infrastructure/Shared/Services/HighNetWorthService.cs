@@ -493,7 +493,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             {
                 // The name sent to the remote service is that of the user who created the request,
                 // not the approver.
-                var existingRequest = await _userManager.FindByIdAsync(request.CreatedBy);
+                var creator = await _userManager.FindByIdAsync(request.CreatedBy);
                 List<HighNetWorthExternalApprovalRequest> data = new List<HighNetWorthExternalApprovalRequest>();
                 // A proposed income of zero or less means a new flag, type 1, which sends
                 // MinimumIncome. Anything above zero is an edit, type 2, which sends
@@ -502,7 +502,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 {
                     data.Add(new HighNetWorthExternalApprovalRequest
                     {
-                        ByWho = existingRequest.FirstName + " " + existingRequest.LastName,
+                        ByWho = creator.FirstName + " " + creator.LastName,
                         MinimumIncome = request.MinimumIncome,
                         TaxPayerReferenceNumber = request.TaxPayerReferenceNumber,
                         RequestType = (int)HNIRequestType.New
@@ -512,7 +512,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 {
                     data.Add(new HighNetWorthExternalApprovalRequest
                     {
-                        ByWho = existingRequest.FirstName + " " + existingRequest.LastName,
+                        ByWho = creator.FirstName + " " + creator.LastName,
                         ProposedMinimumIncome = request.ProposedMinimumIncome,
                         TaxPayerReferenceNumber = request.TaxPayerReferenceNumber,
                         RequestType = (int)HNIRequestType.Edit
