@@ -119,7 +119,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 if (getConfig != null)
                 {
                     
-                    var creditNote = new NormalizationRequest
+                    var normalizationRequest = new NormalizationRequest
                     {
                         ActualAmount = request.ActualAmount,
                         AmountUsed = request.AmountUsed,
@@ -145,7 +145,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         PaymentPeriod = request.PaymentPeriod
                     };
 
-                    await _context.NormalizationRequest.AddAsync(creditNote);
+                    await _context.NormalizationRequest.AddAsync(normalizationRequest);
                     await _context.SaveChangesAsync();
 
                     await _auditRepository.CreateAudit(_authenticatedUser.UserId, $"Created a new credit note request with PaymentRef number {request.PaymentReferenceNumber}");
