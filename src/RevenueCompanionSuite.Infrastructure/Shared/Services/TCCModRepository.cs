@@ -354,10 +354,10 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     var createdBy = _indentitycontext.Users.FirstOrDefault(i => logUserId == i.Id);
                     if ((TCC.CountOfAuthorized + 1) == TCC.NoOfAuthorizersRequired && model.IsApproved)
                     {
-                        TCCPostDTO Post = JsonSerializer.Deserialize<TCCPostDTO>(TCC.ModifiedDetails);
+                        TCCPostDTO modifiedDetails = JsonSerializer.Deserialize<TCCPostDTO>(TCC.ModifiedDetails);
                         ExternalTCCPost post = new ExternalTCCPost();
                         post.TccNo = TCC.TCCNo;
-                        post.BusinessName = Post.BusinessType;
+                        post.BusinessName = modifiedDetails.BusinessType;
                         var res = await _httpClientHelperService.PostAsync<ExternalTCCPost,ExternalApiResponse>(ExternalLink.TCCServiceUrl + "Invoice/update-tcc-businessName", post);
                         if (res.Succeeded)
                         {
