@@ -49,7 +49,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         private string constring;
         public IConfiguration _config { get; }
         private readonly IOptions<ConnectionStrings> myconnectionString;
-        private readonly IOptions<ExternalLinks> _processCreditNoteUrl;
+        private readonly IOptions<ExternalLinks> _externalLinks;
         private readonly IDapper _dapper;
         private readonly IMapper _mapper;
         private readonly AssessmentsContext _assessmentsContext;
@@ -65,7 +65,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             ILogger<string> logger,
             IAuthenticatedUserService authenticatedUser,
             IOptions<ConnectionStrings> connectionString,
-            IOptions<ExternalLinks> processCreditNoteUrl,
+            IOptions<ExternalLinks> externalLinks,
             IDapper dapper,
             IOptions<ModuleCode> modulecode,           
             ApplicationDbContext context,
@@ -82,7 +82,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             _logger = logger;
             _authenticatedUser = authenticatedUser;
             myconnectionString = connectionString;
-            _processCreditNoteUrl = processCreditNoteUrl;
+            _externalLinks = externalLinks;
             _dapper = dapper;
             _context = context;
             _auditRepository = auditRepository;

@@ -41,7 +41,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         private readonly IAuthenticatedUserService _authenticatedUser;
         string constring;
         private readonly IOptions<ConnectionStrings> myconnectionString;
-        private readonly IOptions<ExternalLinks> _processCreditNoteUrl;
+        private readonly IOptions<ExternalLinks> _externalLinks;
         private readonly IDapper _dapper;
         private readonly IMapper _mapper;
         private readonly ApplicationDbContext _context;
@@ -59,7 +59,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         public PaymentSplittingRepository(ILogger<string> logger,
                                    IAuthenticatedUserService authenticatedUser,
                                    IOptions<ConnectionStrings> connectionString,
-                                   IOptions<ExternalLinks> processCreditNoteUrl,
+                                   IOptions<ExternalLinks> externalLinks,
                                    IDapper dapper,
                                    IOptions<ModuleCode> modulecode,
                                    ApplicationDbContext context,
@@ -75,7 +75,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             _logger = logger;
             _authenticatedUser = authenticatedUser;
             myconnectionString = connectionString;
-            _processCreditNoteUrl = processCreditNoteUrl;
+            _externalLinks = externalLinks;
             _dapper = dapper;
             _context = context;
             _auditRepository = auditRepository;
