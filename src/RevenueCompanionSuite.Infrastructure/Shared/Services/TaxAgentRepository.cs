@@ -9,7 +9,6 @@ using RevenueCompanionSuite.Application.Interfaces.Repositories;
 using RevenueCompanionSuite.Application.Wrappers;
 using RevenueCompanionSuite.Domain.Entities.TaxAgent;
 using RevenueCompanionSuite.Domain.Settings;
-using RevenueCompanionSuite.Infrastructure.Persistence.Contexts;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -28,7 +27,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         public ExternalLinks ExternalLink { get; }
         private readonly IDapper _dapper;
         private readonly IMapper _mapper;
-        private readonly CentralRegistrationContext _context;
         private readonly IAuthenticatedUserService _authenticatedUser;
         private readonly IHttpClientHelperService _httpClientHelperService;
         private readonly string _caller;
