@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
 using System.Text.Json;
-using System.Threading;
 using System.Threading.Tasks;
 using RevenueCompanionSuite.Application.Constants;
 using RevenueCompanionSuite.Application.DTOs.Modification;
@@ -330,8 +329,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             try
             {
                 var pendingRequest = _context.TCC.Where(x => x.TCCId.Equals(model.TCCId));
-                var cancellationToken = default(CancellationToken);
-                var TCC = await pendingRequest.FirstOrDefaultAsync(cancellationToken);
+                var TCC = await pendingRequest.FirstOrDefaultAsync();
                 if (TCC == null)
                 {
                     return ApplicationConstants.FailureMessage($"Invalid TCC id {model.TCCId} provided");
@@ -447,8 +445,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             try
             {
                 var pendingPayer = _context.TCC.Where(x => x.TCCId.Equals(model.TCCId));
-                var cancellationToken = default(CancellationToken);
-                var payer = await pendingPayer.FirstOrDefaultAsync(cancellationToken);
+                var payer = await pendingPayer.FirstOrDefaultAsync();
                 if (payer == null)
                 {
                     return ApplicationConstants.FailureMessage("No request exist with this PayerId");
