@@ -650,7 +650,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var notified = false;
                 if (splitPayment.Count > 0)
                 {
-                    var toProcess = JsonConvert.SerializeObject(splitPayment);
                     foreach (var item in splitPayment)
                     {
                         var children = await _context.SplitReceipt.Where(x => x.ParentID == item.Id).ToListAsync();
