@@ -726,12 +726,12 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     }
 
 
-                    var ApprovalDetail = await _context.ApprovalDetail.Where(x => x.NormalizationRequestId == item.NormalizationRequestId).ToListAsync();
+                    var approvals = await _context.ApprovalDetail.Where(x => x.NormalizationRequestId == item.NormalizationRequestId).ToListAsync();
 
                     bool isUserExists = false;
-                    foreach (var approvedCreditNotes in ApprovalDetail)
+                    foreach (var approval in approvals)
                     {
-                        if (approvedCreditNotes.UserId == _authenticatedUser.UserId)
+                        if (approval.UserId == _authenticatedUser.UserId)
                         {
                             isUserExists = true;
                         }
