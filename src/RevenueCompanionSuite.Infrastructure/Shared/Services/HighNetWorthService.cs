@@ -393,8 +393,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                 await _context.HighNetworthApprovalDetails.AddAsync(externalApproval);
                                 if (await _context.SaveChangesAsync() > 0)
                                 {
-                                    var finalCount = hni.CountOfAuthorized + 1;
-                                    hni.CountOfAuthorized = finalCount;
+                                    hni.CountOfAuthorized += 1;
                                     hni.ApprovedOn = DateTime.UtcNow;
                                     hni.IsApproved = true;
                                     _context.HighNetworthRequest.Update(hni);
@@ -432,8 +431,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         };
                         await _context.HighNetworthApprovalDetails.AddAsync(approval);
                         await _context.SaveChangesAsync();
-                        var newCount = hni.CountOfAuthorized + 1;
-                        hni.CountOfAuthorized = newCount;
+                        hni.CountOfAuthorized += 1;
                         // A disapproval from any authorizer closes the request. An approval leaves
                         // IsApproved null, so the request stays visible to the remaining
                         // authorizers.
@@ -495,7 +493,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             {
                 // The name sent to the remote service is that of the user who created the request,
                 // not the approver.
-                var existingRequest = await _userManager.FindByIdAsync(request.CreatedBy);
+                var creator = await _userManager.FindByIdAsync(request.CreatedBy);
                 List<HighNetWorthExternalApprovalRequest> data = new List<HighNetWorthExternalApprovalRequest>();
                 // A proposed income of zero or less means a new flag, type 1, which sends
                 // MinimumIncome. Anything above zero is an edit, type 2, which sends
@@ -504,20 +502,20 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 {
                     data.Add(new HighNetWorthExternalApprovalRequest
                     {
-                        ByWho = existingRequest.FirstName + " " + existingRequest.LastName,
+                        ByWho = creator.FirstName + " " + creator.LastName,
                         MinimumIncome = request.MinimumIncome,
                         TaxPayerReferenceNumber = request.TaxPayerReferenceNumber,
-                        RequestType = 1
+                        RequestType = (int)HNIRequestType.New
                     });
                 }
                 else
                 {
                     data.Add(new HighNetWorthExternalApprovalRequest
                     {
-                        ByWho = existingRequest.FirstName + " " + existingRequest.LastName,
+                        ByWho = creator.FirstName + " " + creator.LastName,
                         ProposedMinimumIncome = request.ProposedMinimumIncome,
                         TaxPayerReferenceNumber = request.TaxPayerReferenceNumber,
-                        RequestType = 2
+                        RequestType = (int)HNIRequestType.Edit
                     });
                 }
                 var merchant = _config.GetSection("AppSettings")["MerchantCode"];
@@ -531,9 +529,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 {
                     // The merchant code is passed both as an argument and as the Tss-Merchant
                     // header.
-                    var response = await _httpClientHelperService.
+                    return await _httpClientHelperService.
                         PostAsync<List<HighNetWorthExternalApprovalRequest>, HighNetWorthExternalApprovalResponse>($"{baseUrl}{endpoint}", data, null, null, merchant, otherHeader);
-                    return response;
                 }
                 catch (Exception ex)
                 {

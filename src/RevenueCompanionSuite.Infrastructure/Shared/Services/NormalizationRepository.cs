@@ -24,6 +24,7 @@ using RevenueCompanionSuite.Application.Enums;
 using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
 using RevenueCompanionSuite.Application.Wrappers;
+using RevenueCompanionSuite.Domain.Constants;
 using RevenueCompanionSuite.Domain.Entities;
 using RevenueCompanionSuite.Domain.Entities.Assessment;
 using RevenueCompanionSuite.Domain.Entities.PaymentNormalisation;
@@ -48,7 +49,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         private string constring;
         public IConfiguration _config { get; }
         private readonly IOptions<ConnectionStrings> myconnectionString;
-        private readonly IOptions<ExternalLinks> _processCreditNoteUrl;
+        private readonly IOptions<ExternalLinks> _externalLinks;
         private readonly IDapper _dapper;
         private readonly IMapper _mapper;
         private readonly AssessmentsContext _assessmentsContext;
@@ -64,7 +65,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             ILogger<string> logger,
             IAuthenticatedUserService authenticatedUser,
             IOptions<ConnectionStrings> connectionString,
-            IOptions<ExternalLinks> processCreditNoteUrl,
+            IOptions<ExternalLinks> externalLinks,
             IDapper dapper,
             IOptions<ModuleCode> modulecode,           
             ApplicationDbContext context,
@@ -81,7 +82,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             _logger = logger;
             _authenticatedUser = authenticatedUser;
             myconnectionString = connectionString;
-            _processCreditNoteUrl = processCreditNoteUrl;
+            _externalLinks = externalLinks;
             _dapper = dapper;
             _context = context;
             _auditRepository = auditRepository;
@@ -118,7 +119,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 if (getConfig != null)
                 {
                     
-                    var creditNote = new NormalizationRequest
+                    var normalizationRequest = new NormalizationRequest
                     {
                         ActualAmount = request.ActualAmount,
                         AmountUsed = request.AmountUsed,
@@ -139,12 +140,12 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         RequestedByName = _authenticatedUser.Name,
                         AssessmentReferenceNumber = request.AssessmentReferenceNumber,
                         CreditNoteRequestTypeId = 1,
-                        StatusId = 1,
+                        StatusId = (int)CreditNoteStatusConstant.PendingValidation,
                         IsApprovalSequence = getConfig.IsApprovalSequence,
                         PaymentPeriod = request.PaymentPeriod
                     };
 
-                    await _context.NormalizationRequest.AddAsync(creditNote);
+                    await _context.NormalizationRequest.AddAsync(normalizationRequest);
                     await _context.SaveChangesAsync();
 
                     await _auditRepository.CreateAudit(_authenticatedUser.UserId, $"Created a new credit note request with PaymentRef number {request.PaymentReferenceNumber}");
@@ -184,8 +185,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             using var transaction = _context.Database.BeginTransaction();
             try
             {
-                var getRequest = await GetCreditNoteRequestById(NormalizationRequestId);
-                var request = getRequest;
+                var request = await GetCreditNoteRequestById(NormalizationRequestId);
 
                 if ((request.IsApproved == true && request.StatusId == (int)CreditNoteStatusConstant.Approved) || request.IsApproved == false)
                 {
@@ -196,10 +196,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 
                     if(isApproved) { 
                     //post to elvelix
-                    var response = new ExternalApiResponse();
-
-                        var postReq = await PostToExternalEndpoint(NormalizationRequestId, comment, _authenticatedUser.UserId, AppId.NormalizeCredit, paymentperiod);
-                            response = postReq;
+                        var response = await PostToExternalEndpoint(NormalizationRequestId, comment, _authenticatedUser.UserId, AppId.NormalizeCredit, paymentperiod);
                         if (response.Succeeded) {
 
                                 var getUser = await _userManager.FindByIdAsync(_authenticatedUser.UserId);
@@ -291,8 +288,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 await _context.ApprovalDetail.AddAsync(approvalDetails);
                 await _context.SaveChangesAsync();
 
-                var countofauthrized = request.CountOfAuthorized + 1;
-                request.CountOfAuthorized = countofauthrized;
+                request.CountOfAuthorized += 1;
 
                 if (!isApproved)
                 {
@@ -437,15 +433,13 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
                 var SearchFromReconciliationList = await SearchByPaymentRef(getNormalizationRequest.PaymentReferenceNumber, creditRequestId);
 
-                var result = new NormalizationDetail()
+                return new NormalizationDetail()
                 {
                     NormalizationRequest = getNormalizationRequest,
                     ApprovalDetails = getNormalizationApprovalList,
                     SearchFromAssessmentDTO = SearchFromAssessmentList.Data,
                     SearchFromReconciliationDTO = SearchFromReconciliationList.Data
                 };
-
-                return result;
             }
             catch (Exception ex)
             {
@@ -456,7 +450,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
         public async Task<List<NormalizationRequestDTO>> GetNormalizationRequestsNotAttendedToByUser(string userId)
         {
-            var Approval = await _context.NormalizationRequest
+            return await _context.NormalizationRequest
                              .Where(c => !_context.ApprovalDetail.Any(a => a.NormalizationRequestId == c.NormalizationRequestId && a.UserId == userId))
                              .Select(c => new NormalizationRequestDTO
                              {
@@ -480,8 +474,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                              })
                              .OrderByDescending(c => c.DateApproved)
                              .ToListAsync();
-
-            return Approval;
         }
 
 
@@ -489,7 +481,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         {
             try
             {
-                var result = new RepositoryResponseDTO<SearchFromReconciliationDTO>();
                 var reconciliationInfo = await _reconcileContext.Collection.Where(c => c.PaymentRefNumber.ToLower() == paymentRef.ToLower().Trim()).FirstOrDefaultAsync();
                 if (reconciliationInfo is null)
                 {
@@ -607,7 +598,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         {
             try
             {
-                var result = new RepositoryResponseDTO<SearchFromReconciliationDTO>();
                 var getPayment = await _icmaCollectionContext.CollectionReports
                     .FirstOrDefaultAsync(c => string.Equals(c.PaymentRefNumber, paymentRef));
 
@@ -618,8 +608,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
                     if (string.IsNullOrEmpty(getPayment.PayerUtin))
                     {
-                        _ = !string.IsNullOrEmpty(getPayment.PayerUtin) ? getPayment.PayerUtin : getPayment.PayerId;
-
                         return GetResponse((int)HttpStatusCode.BadRequest, $"This payment {paymentRef} has not been normalized, kindly normalize the payment and try again.", false);
                     }
 
@@ -713,12 +701,12 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 }
 
                 DynamicParameters param = new DynamicParameters();
-                param.Add("@ActionType", 1);
+                param.Add("@ActionType", (int)StoreProcedureAction.GET);
                 param.Add("@ModuleId", _modulecode.NormalizationModuleId);
                 param.Add("@MerchantCode", _authenticatedUser.MerchantCode);
                 param.Add("@RoleName", _authenticatedUser.RoleName.ToLower());
                 param.Add("@UserId", _authenticatedUser.UserId);
-                param.Add("@StatusId", (statusId_sp == 5) ? null : statusId_sp);
+                param.Add("@StatusId", (statusId_sp == (int)CreditNoteStatusConstant.Rejected) ? null : statusId_sp);
                 param.Add("@UserRankId", (Int32.Parse(_authenticatedUser.RankId)));
 
                 var response = _dapper.GetAll<NormalizationDTO>(AssignedConstants.Sp_Normalization, param, commandType: CommandType.StoredProcedure);
@@ -738,12 +726,12 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     }
 
 
-                    var ApprovalDetail = await _context.ApprovalDetail.Where(x => x.NormalizationRequestId == item.NormalizationRequestId).ToListAsync();
+                    var approvals = await _context.ApprovalDetail.Where(x => x.NormalizationRequestId == item.NormalizationRequestId).ToListAsync();
 
                     bool isUserExists = false;
-                    foreach (var approvedCreditNotes in ApprovalDetail)
+                    foreach (var approval in approvals)
                     {
-                        if (approvedCreditNotes.UserId == _authenticatedUser.UserId)
+                        if (approval.UserId == _authenticatedUser.UserId)
                         {
                             isUserExists = true;
                         }
@@ -753,7 +741,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     {
                         param = new DynamicParameters();
 
-                        param.Add("@ActionType", 2);
+                        param.Add("@ActionType", (int)StoreProcedureAction.ACTIONED_GET);
                         param.Add("@ModuleId", _modulecode.NormalizationModuleId);
                         param.Add("@MerchantCode", _authenticatedUser.MerchantCode);
                         param.Add("@RoleName", _authenticatedUser.RoleName.ToLower());
@@ -952,7 +940,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var request = new ExternalPostRequestDTO
                 {
                     platFormName = assessment.Platformcode,
-                    appId = 2,
+                    appId = (int)AppId.NormalizeCredit,
                     assessmentNo = assessment.AssessmentRefNo,
                     proposedAmount = (decimal?)requestObject.AmountUsed,
                     year = assessment.TaxYear,
@@ -975,15 +963,10 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     paymentChannel = extCollection.ChannelCode
                 };
 
-                var RequestId = "";
-                var Token = "";
                 var externalBaseUrl = _config.GetSection("ExternalLinks")["ProcessRequestBaseUrl"];
                 var externalUrl = _config.GetSection("ExternalLinks")["ProcessRequestEndpointUrl"];
-                string jsonPayload = JsonConvert.SerializeObject(request);
 
-                var ret = await _httpClientHelperService.PostAsync<ExternalPostRequestDTO, ExternalApiResponse>(externalBaseUrl + externalUrl, request, "", RequestId, Token);
-
-            return ret;
+                return await _httpClientHelperService.PostAsync<ExternalPostRequestDTO, ExternalApiResponse>(externalBaseUrl + externalUrl, request, "", "", "");
         }
 
         #region start of normalise payment

@@ -23,6 +23,7 @@ using RevenueCompanionSuite.Application.Interfaces;
 using RevenueCompanionSuite.Application.Interfaces.Repositories;
 using RevenueCompanionSuite.Application.Wrappers;
 using RevenueCompanionSuite.Domain.Common;
+using RevenueCompanionSuite.Domain.Constants;
 using RevenueCompanionSuite.Domain.Entities.PaymentSplitting;
 using RevenueCompanionSuite.Domain.ExternalEntities;
 using RevenueCompanionSuite.Domain.Settings;
@@ -40,7 +41,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         private readonly IAuthenticatedUserService _authenticatedUser;
         string constring;
         private readonly IOptions<ConnectionStrings> myconnectionString;
-        private readonly IOptions<ExternalLinks> _processCreditNoteUrl;
+        private readonly IOptions<ExternalLinks> _externalLinks;
         private readonly IDapper _dapper;
         private readonly IMapper _mapper;
         private readonly ApplicationDbContext _context;
@@ -58,7 +59,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         public PaymentSplittingRepository(ILogger<string> logger,
                                    IAuthenticatedUserService authenticatedUser,
                                    IOptions<ConnectionStrings> connectionString,
-                                   IOptions<ExternalLinks> processCreditNoteUrl,
+                                   IOptions<ExternalLinks> externalLinks,
                                    IDapper dapper,
                                    IOptions<ModuleCode> modulecode,
                                    ApplicationDbContext context,
@@ -74,7 +75,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             _logger = logger;
             _authenticatedUser = authenticatedUser;
             myconnectionString = connectionString;
-            _processCreditNoteUrl = processCreditNoteUrl;
+            _externalLinks = externalLinks;
             _dapper = dapper;
             _context = context;
             _auditRepository = auditRepository;
@@ -94,7 +95,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         {
             try
             {
-                var moduleCode = _config.GetSection("ModuleCode")["PaymentSplitting"];
                 var moduleApproval = await (from c in _context.ModuleApprovalConfig
                                             join m in _context.Module
                                             on c.ModuleId equals m.ModuleId
@@ -188,7 +188,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     var receiptNo = request.ReceiptNo;
                     if (request.IsApproved == true)
                     {
-                        if (request.StatusId == 4)
+                        if (request.StatusId == (int)PaymentProcessingStatus.Approved)
                             return ApplicationConstants.AlreadyExistMessage<string>(string.Empty, "The approval cannot be processed, The request has completed its approval life cycle.");
                     }
                     if (request.IsApproved == false)
@@ -213,8 +213,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         await _context.SplitPaymentApprovalDetail.AddAsync(approvalProcess);
                         await _context.SaveChangesAsync();
 
-                        var counter = request.CountOfChecked + 1;
-                        request.CountOfChecked = counter;
+                        request.CountOfChecked += 1;
                         _context.TempSplitReceipt.Update(request);
                         await _context.SaveChangesAsync();
                         await transaction.CommitAsync();
@@ -226,8 +225,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         {
                             if (isApproved)
                             {
-                                var  parentPayment = await _splitHelper.AssignPaymentRefToChildrenPayment(requestId);
-                                if (parentPayment)
+                                var  childrenAssigned = await _splitHelper.AssignPaymentRefToChildrenPayment(requestId);
+                                if (childrenAssigned)
                                 {
                                     var user = await _userManager.FindByIdAsync(_authenticatedUser.UserId);
                                     var parentApproval = new SplitPaymentApprovalDetail()
@@ -245,8 +244,8 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                     if (await _context.SaveChangesAsync() > 0)
                                     {
                                         await _auditRepository.CreateAudit(_authenticatedUser.UserId, "Approved a split payment request with payment ref number: " + request.PaymentRefNo);
-                                        var noti = await _icmaCollectionContext.CollectionReports.FirstOrDefaultAsync(x => x.PaymentRefNumber == request.PaymentRefNo);
-                                        noti.IsSplitted = true;
+                                        var collectionReport = await _icmaCollectionContext.CollectionReports.FirstOrDefaultAsync(x => x.PaymentRefNumber == request.PaymentRefNo);
+                                        collectionReport.IsSplitted = true;
                                         await _icmaCollectionContext.SaveChangesAsync();
                                         await DeleteTempRecord(requestId, SplitPaymentTable.TempSplitPayment);
                                         await transaction.CommitAsync();
@@ -283,12 +282,11 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         await _context.SplitPaymentApprovalDetail.AddAsync(approvalProcess);
                         await _context.SaveChangesAsync();
 
-                        var counter = request.CountOfAuthorized + 1;
-                        request.CountOfAuthorized = counter;
+                        request.CountOfAuthorized += 1;
                         if (!isApproved)
                         {
                             request.IsApproved = false;
-                            request.StatusId = 5;
+                            request.StatusId = (int)ApprovalStatusEnum.Rejected;
                         }
                         _context.TempSplitReceipt.Update(request);
                         await _context.SaveChangesAsync();
@@ -327,7 +325,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var paymentRefSearch = await _normalizationRepository.SearchPaymentRecordByPaymentRef(paymentRefNo);
                 if (paymentRefSearch == null)
                     return ApplicationConstants.NotFoundMessage<SearchFromReconciliationDTO>(null, $"No record found");
-                if (paymentRefSearch.ResponseCode != 200)
+                if (paymentRefSearch.ResponseCode != ApplicationConstants.SuccessStatusCode)
                     return ApplicationConstants.FailureMessage<SearchFromReconciliationDTO>(null, paymentRefSearch.Message);
                 if (string.IsNullOrEmpty(paymentRefSearch.Data.IcmaReceipt))
                     return ApplicationConstants.FailureMessage<SearchFromReconciliationDTO>(null, $"The ICMA Receipt is null for this payment reference number {paymentRefNo}");
@@ -405,7 +403,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             try
             {
                 DynamicParameters param = new DynamicParameters();
-                param.Add("@ActionType", 1);
+                param.Add("@ActionType", (int)StoreProcedureAction.GET);
                 param.Add("@ModuleId", moduleApproval.ModuleId);
                 param.Add("@MerchantCode", _authenticatedUser.MerchantCode);
                 param.Add("@RoleName", _authenticatedUser.RoleName.ToLower());
@@ -438,7 +436,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     }
                     if (!hasActed)
                     {
-                        param.Add("@ActionType", 2);
+                        param.Add("@ActionType", (int)StoreProcedureAction.ACTIONED_GET);
                         param.Add("@ModuleId", moduleApproval.ModuleId);
                         param.Add("@MerchantCode", _authenticatedUser.MerchantCode);
                         param.Add("@RoleName", _authenticatedUser.RoleName.ToLower());
@@ -547,7 +545,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var response = new ExternalApiResponse();
 
                 var request = new ExternalPostRequestDTO();
-                request.appId = 1;
+                request.appId = (int)AppId.MOP;
                 request.sourceId = 4;
                 request.requestedBy = requester.FirstName + " " + requester.LastName;
                 request.approvedBy = approvedByName.FirstName + " " + approvedByName.LastName;
@@ -652,7 +650,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var notified = false;
                 if (splitPayment.Count > 0)
                 {
-                    var toProcess = JsonConvert.SerializeObject(splitPayment);
                     foreach (var item in splitPayment)
                     {
                         var children = await _context.SplitReceipt.Where(x => x.ParentID == item.Id).ToListAsync();
@@ -689,7 +686,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                             _logger.LogInformation(toProcessLogger);
                             var baseUrl = _config.GetSection("ExternalLinks")["SplitPaymentBaseUrl"];
                             var endpoint = _config.GetSection("ExternalLinks")["SplitPaymentEndPoint"];
-                            var payload = JsonConvert.SerializeObject(notifyCollectionRequest);
                             response = await _httpClientHelperService.PostAsync<NotifyCollectionRequest, ExternalApiResponse>(baseUrl + endpoint, notifyCollectionRequest, null, null);
                             var resString = JsonConvert.SerializeObject(response);
                             _logger.LogInformation("NOTIFY COLLECTION RESPONSE: "+ resString);
@@ -743,7 +739,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
         public async Task<Response<List<ReceiptSplittedResponseDTO>>> GetDissapprovedSplittedPayment() {
             try
             {
-                var response = await _context.TempSplitReceipt.Where(x => x.IsApproved == false || x.StatusId == 5).ToListAsync();
+                var response = await _context.TempSplitReceipt.Where(x => x.IsApproved == false || x.StatusId == (int)ApprovalStatusEnum.Rejected).ToListAsync();
                 return ApplicationConstants.SuccessMessage<List<ReceiptSplittedResponseDTO>>(_mapper.Map<List<ReceiptSplittedResponseDTO>>(response), "Successfully retrieved list");
             }
             catch (Exception ex)
@@ -774,7 +770,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         var endPoint = _config.GetSection("ExternalLinks")["PrintLocalEndPoint"];
                         var data = new Dictionary<string, string>();
                         IsSplittedReceipt = IsSplittedReceipt.GetValueOrDefault() ? true : false;
-                        IsSplittedReceipt = (bool)IsSplittedReceipt;
                         data.Add("PaymentRefNo", paymentRefNo);
                         data.Add("IsSplittedReceipt", IsSplittedReceipt.ToString());
                         var callRemote = await _httpClientHelperService.PostAsync<NotifyCollectionRequest, ExternalApiResponse>(baseUrl + endPoint, null, null, null, null, data);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
 using System.Text.Json;
-using System.Threading;
 using System.Threading.Tasks;
 using RevenueCompanionSuite.Application.Constants;
 using RevenueCompanionSuite.Application.DTOs.Modification;
@@ -25,6 +24,7 @@ using Microsoft.Extensions.Options;
 using RevenueCompanionSuite.Application.DapperServices;
 using Microsoft.Extensions.Logging;
 using RevenueCompanionSuite.Domain.Settings;
+using RevenueCompanionSuite.Domain.Constants;
 
 namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 {
@@ -93,7 +93,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     response.Message = "Approval Setting not configured for this app module";
                     return response;
                 }
-                var exist = _context.TCC.Any(x => x.TCCNo == TCCNo && x.StatusId != 5 && x.StatusId != 4);
+                var exist = _context.TCC.Any(x => x.TCCNo == TCCNo && x.StatusId != (int)ApprovalStatusEnum.Rejected && x.StatusId != (int)ApprovalStatusEnum.Approved);
                 if (exist)
                 {
                     response.StatusId = 99;
@@ -142,7 +142,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     return ApplicationConstants.FailureMessage("Approval Setting not configured for this app module");
                 }
 
-                var exist = _context.TCC.Any(x => x.TCCNo == Tcc.TCCNo && x.StatusId != 5 && x.StatusId != 4);
+                var exist = _context.TCC.Any(x => x.TCCNo == Tcc.TCCNo && x.StatusId != (int)ApprovalStatusEnum.Rejected && x.StatusId != (int)ApprovalStatusEnum.Approved);
                 if (exist)
                 {
                     response.Succeeded = false;
@@ -158,7 +158,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 tcc.Reason = Tcc.Reason;
                 tcc.PayerName = Tcc.TCCSearchRecord.PayerName;
                 tcc.CreatedBy = $"{person.FirstName} {person.LastName}";
-                tcc.StatusId = (moduleInfo.NoOfCheckersRequired > 0) ? 1 : 2;
+                tcc.StatusId = (moduleInfo.NoOfCheckersRequired > 0) ? (int)ApprovalStatusEnum.Pending : (int)ApprovalStatusEnum.Submitted;
                 tcc.NoOfAuthorizersRequired = moduleInfo.NoOfAuthorizersRequired;
                 tcc.NoOfCheckersRequired = moduleInfo.NoOfCheckersRequired;
                 var listUpdatedField = new List<string>();
@@ -195,7 +195,6 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     response.Succeeded = true;
                     response.Message = "Record save successfully";
                 }
-                tcc = null;
 
             }
             catch (Exception ex)
@@ -283,7 +282,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
 
                 int moduleId = GetModuleId();
                 var parameters = new DynamicParameters();
-                parameters.Add("@ActionType", 1);
+                parameters.Add("@ActionType", (int)StoreProcedureAction.GET);
                 parameters.Add("@RoleName", _authenticatedUserService.RoleName.ToLower());
                 parameters.Add("@UserId", _authenticatedUserService.UserId);
                 parameters.Add("@UserRankId", int.Parse(_authenticatedUserService.RankId));
@@ -303,7 +302,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     }
                     if (!HasApprovedBefore)
                     {
-                        parameters.Add("@ActionType", 2);
+                        parameters.Add("@ActionType", (int)StoreProcedureAction.ACTIONED_GET);
                         parameters.Add("@RoleName", _authenticatedUserService.RoleName.ToLower());
                         parameters.Add("@UserId", _authenticatedUserService.UserId);
                         parameters.Add("@TCCId", item.TCCId);
@@ -314,9 +313,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     }
                 }
                 var isAdmin = _authenticatedUserService.RoleName == Enum.GetName(typeof(Roles), Roles.Admin);
-                var response = ApplicationConstants.SuccessMessage(isAdmin ? result : filteredResult, "List retrieved");
-
-                return response;
+                return ApplicationConstants.SuccessMessage(isAdmin ? result : filteredResult, "List retrieved");
             }
             catch (Exception ex)
             {
@@ -332,22 +329,21 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             try
             {
                 var pendingRequest = _context.TCC.Where(x => x.TCCId.Equals(model.TCCId));
-                var cancellationToken = default(CancellationToken);
-                var TCC = await pendingRequest.FirstOrDefaultAsync(cancellationToken);
+                var TCC = await pendingRequest.FirstOrDefaultAsync();
                 if (TCC == null)
                 {
                     return ApplicationConstants.FailureMessage($"Invalid TCC id {model.TCCId} provided");
                 }
                 else
                 {
-                    if (TCC.IsApproved.Equals(true) || TCC.StatusId.Equals(5))
+                    if (TCC.IsApproved.Equals(true) || TCC.StatusId.Equals((int)ApprovalStatusEnum.Rejected))
                     {
-                        if (TCC.StatusId.Equals(4) || TCC.StatusId.Equals(5))
+                        if (TCC.StatusId.Equals((int)ApprovalStatusEnum.Approved) || TCC.StatusId.Equals((int)ApprovalStatusEnum.Rejected))
                         {
                             return ApplicationConstants.AlreadyExistMessage("Approval can't be processed, The TCC authorization request has completed its approval life cycle");
                         }
                     }
-                    if (TCC.StatusId.Equals(1))
+                    if (TCC.StatusId.Equals((int)ApprovalStatusEnum.Pending))
                     {
                         return ApplicationConstants.FailureMessage("Approval can't be processed, The TCC modification request is still awaiting its checkers");
                     }
@@ -356,10 +352,10 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     var createdBy = _indentitycontext.Users.FirstOrDefault(i => logUserId == i.Id);
                     if ((TCC.CountOfAuthorized + 1) == TCC.NoOfAuthorizersRequired && model.IsApproved)
                     {
-                        TCCPostDTO Post = JsonSerializer.Deserialize<TCCPostDTO>(TCC.ModifiedDetails);
+                        TCCPostDTO modifiedDetails = JsonSerializer.Deserialize<TCCPostDTO>(TCC.ModifiedDetails);
                         ExternalTCCPost post = new ExternalTCCPost();
                         post.TccNo = TCC.TCCNo;
-                        post.BusinessName = Post.BusinessType;
+                        post.BusinessName = modifiedDetails.BusinessType;
                         var res = await _httpClientHelperService.PostAsync<ExternalTCCPost,ExternalApiResponse>(ExternalLink.TCCServiceUrl + "Invoice/update-tcc-businessName", post);
                         if (res.Succeeded)
                         {
@@ -381,7 +377,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                 if (counter == TCC.NoOfAuthorizersRequired)
                                 {
                                     TCC.CountOfAuthorized = counter;
-                                    TCC.StatusId = 4;
+                                    TCC.StatusId = (int)ApprovalStatusEnum.Approved;
                                     TCC.DateApproved = DateTime.Now;
                                     TCC.IsApproved = model.IsApproved;
                                     _context.TCC.Update(TCC);
@@ -400,7 +396,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         else
                         {
                             await transaction.RollbackAsync();
-                            return ApplicationConstants.FailureMessage<int>(400, "bad request");
+                            return ApplicationConstants.FailureMessage<int>(ApplicationConstants.BadRequestStatusCode, "bad request");
                         }
 
                     }
@@ -423,12 +419,11 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                         };
                         await _context.TCCApprovalDetail.AddAsync(approval);
                         await _context.SaveChangesAsync();
-                        var counter = TCC.CountOfAuthorized + 1;
-                        TCC.CountOfAuthorized = counter;
+                        TCC.CountOfAuthorized += 1;
                         if (!model.IsApproved)
                         {
                             TCC.IsApproved = false;
-                            TCC.StatusId = 5;
+                            TCC.StatusId = (int)ApprovalStatusEnum.Rejected;
                         }
                         _context.TCC.Update(TCC);
                         await _context.SaveChangesAsync();
@@ -450,8 +445,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             try
             {
                 var pendingPayer = _context.TCC.Where(x => x.TCCId.Equals(model.TCCId));
-                var cancellationToken = default(CancellationToken);
-                var payer = await pendingPayer.FirstOrDefaultAsync(cancellationToken);
+                var payer = await pendingPayer.FirstOrDefaultAsync();
                 if (payer == null)
                 {
                     return ApplicationConstants.FailureMessage("No request exist with this PayerId");
@@ -482,7 +476,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     if (counter.Equals(payer.NoOfCheckersRequired))
                     {
                         payer.CountOfChecked = counter;
-                        payer.StatusId = 2;
+                        payer.StatusId = (int)ApprovalStatusEnum.Submitted;
                         _context.TCC.Update(payer);
                     }
                     else if (payer.CountOfChecked < payer.NoOfCheckersRequired)
@@ -507,10 +501,9 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
             try
             {
                 var parameters = new DynamicParameters();
-                parameters.Add("@ActionType", 3);
+                parameters.Add("@ActionType", (int)StoreProcedureAction.GET_HISTORY);
                 parameters.Add("@TCCId", tccId);
-                var result = _dapper.GetAll<TCCApprovalDetailDTO>($"{AssignedConstants.Sp_TCCModification}", parameters, commandType: System.Data.CommandType.StoredProcedure);
-                return result;
+                return _dapper.GetAll<TCCApprovalDetailDTO>($"{AssignedConstants.Sp_TCCModification}", parameters, commandType: System.Data.CommandType.StoredProcedure);
             }
             catch (Exception ex)
             {
@@ -527,15 +520,14 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var person = _indentitycontext.Users.FirstOrDefault(i => logUserId == i.Id);
                 var fullName = $"{person.FirstName} {person.LastName}";
                 var role = _authenticatedUserService.RoleName;
-                var filteredResult = new List<object>();
                 IQueryable<Domain.Entities.Modification.TCC> filter;
                 if (role.ToLower() == "initiator")
                 {
-                    filter = _context.TCC.Where(t => t.StatusId == 1 || (t.StatusId == 2 && t.CreatedBy == fullName));
+                    filter = _context.TCC.Where(t => t.StatusId == (int)ApprovalStatusEnum.Pending || (t.StatusId == (int)ApprovalStatusEnum.Submitted && t.CreatedBy == fullName));
                 }
                 else
                 {
-                    filter = _context.TCC.Where(t => t.StatusId == 1 || (t.StatusId == 2));
+                    filter = _context.TCC.Where(t => t.StatusId == (int)ApprovalStatusEnum.Pending || (t.StatusId == (int)ApprovalStatusEnum.Submitted));
                 }
                 
                 var result = await filter.Select(t => new
@@ -550,9 +542,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                     requestedOn = t.CreatedOn,
 
                 }).ToListAsync();
-                var response = ApplicationConstants.SuccessMessage<object>(result, result.Count() > 0 ? "List retrieved" : "No record found");
-
-                return response;
+                return ApplicationConstants.SuccessMessage<object>(result, result.Count() > 0 ? "List retrieved" : "No record found");
             }
             catch (Exception ex)
             {
@@ -569,15 +559,14 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var person = _indentitycontext.Users.FirstOrDefault(i => logUserId == i.Id);
                 var fullName = $"{person.FirstName} {person.LastName}";
                 var role = _authenticatedUserService.RoleName;
-                var filteredResult = new List<object>();
                 IQueryable<Domain.Entities.Modification.TCC> filter;
                 if (role.ToLower() == "initiator")
                 {
-                    filter = _context.TCC.Where(t => t.StatusId == 4 && t.CreatedBy == fullName);
+                    filter = _context.TCC.Where(t => t.StatusId == (int)ApprovalStatusEnum.Approved && t.CreatedBy == fullName);
                 }
                 else
                 {
-                    filter = _context.TCC.Where(t => t.StatusId == 4);
+                    filter = _context.TCC.Where(t => t.StatusId == (int)ApprovalStatusEnum.Approved);
                 }
                 
                 var queryData = from t in filter
@@ -597,9 +586,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                 };
                 var resultData = await queryData.ToListAsync();
                 var finalResult = resultData.GroupBy(x => x.TCCId).Select(y => y.OrderByDescending(d => d.approvedOn).First()).Distinct().ToList();
-                var response = ApplicationConstants.SuccessMessage<object>(finalResult, finalResult.Count() > 0 ? "List retrieved" : "No record found");
-
-                return response;
+                return ApplicationConstants.SuccessMessage<object>(finalResult, finalResult.Count() > 0 ? "List retrieved" : "No record found");
             }
             catch (Exception ex)
             {
@@ -616,15 +603,14 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                 var person = _indentitycontext.Users.FirstOrDefault(i => logUserId == i.Id);
                 var fullName = $"{person.FirstName} {person.LastName}";
                 var role = _authenticatedUserService.RoleName;
-                var filteredResult = new List<object>();
                 IQueryable<Domain.Entities.Modification.TCC> filter;
                 if (role.ToLower() == "initiator")
                 {
-                    filter = _context.TCC.Where(t => t.StatusId == 5 && t.CreatedBy == fullName);
+                    filter = _context.TCC.Where(t => t.StatusId == (int)ApprovalStatusEnum.Rejected && t.CreatedBy == fullName);
                 }
                 else
                 {
-                    filter = _context.TCC.Where(t => t.StatusId == 5);
+                    filter = _context.TCC.Where(t => t.StatusId == (int)ApprovalStatusEnum.Rejected);
                 }
                 
                 var queryData = from t in filter
@@ -645,9 +631,7 @@ namespace RevenueCompanionSuite.Infrastructure.Shared.Services
                                 };
                 var resultData = await queryData.ToListAsync();
                 var finalResult = resultData.GroupBy(x => x.TCCId).Select(y => y.OrderByDescending(d => d.disapprovedOn).First()).Distinct().ToList();
-                var response = ApplicationConstants.SuccessMessage<object>(finalResult, finalResult.Count() > 0 ? "List retrieved" : "No record found");
-
-                return response;
+                return ApplicationConstants.SuccessMessage<object>(finalResult, finalResult.Count() > 0 ? "List retrieved" : "No record found");
             }
             catch (Exception ex)
             {
