@@ -21,7 +21,7 @@ namespace RevenueCompanionSuite.WebApi.Controllers.v1
         }
         [HttpGet("GetAllHighNetWorthIndividual")]
         [ProducesResponseType(typeof(Application.Wrappers.Response<Application.DTOs.CreditNote.SearchFromReconciliationDTO>), 200)]
-        public async Task<IActionResult> GetRequesGetAllHighNetWorthIndividualtList(DataSourceLoadOptions loadOptions, [FromQuery] bool includeInactive = false)
+        public async Task<IActionResult> GetAllHighNetWorthIndividual(DataSourceLoadOptions loadOptions, [FromQuery] bool includeInactive = false)
         {
             // Every matching entry is read into memory, and DevExtreme then filters, sorts and
             // pages it here. Large registers cost their full size on each grid request.

@@ -83,7 +83,7 @@ public class CreditNoteController : ControllerBase
     }
 
     [HttpGet("GetDashboardStatistics/{RoleId}")]
-    public async Task<IActionResult> GetDocumentByCreditNoteId([FromRoute] Roles RoleId)
+    public async Task<IActionResult> GetDashboardStatistics([FromRoute] Roles RoleId)
     {
         var response = await _repo.GetDashboardStatistics(RoleId);
         if (response != null)

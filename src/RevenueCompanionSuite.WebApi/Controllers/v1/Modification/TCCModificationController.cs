@@ -86,7 +86,7 @@ public class TCCModificationController(ITCCModRepository tccRepository) : Contro
     [ProducesResponseType(typeof(Response<string>), 200)]
     [ProducesResponseType(typeof(Response<string>), 500)]
     [ProducesResponseType(typeof(Response<string>), 404)]
-    public async Task<IActionResult> GetPaymentList()
+    public async Task<IActionResult> GetTCCList()
     {
         Response<List<TCCListDTO>> response = await _tccRepository.GetTCCList();
 
