@@ -54,14 +54,14 @@ namespace RevenueCompanionSuite.Application.Features.PaymentSplitting.Command
     /// Handles AddPaymentSplitCommand. A single repository call receives the parent and its
     /// children together.
     /// </summary>
-    public class AddCreditNoteRequestHandler : IRequestHandler<AddPaymentSplitCommand, Response<bool>>
+    public class AddPaymentSplitCommandHandler : IRequestHandler<AddPaymentSplitCommand, Response<bool>>
     {
         
         private readonly IMapper _mapper;
         private readonly IPaymentSplittingRepository _repository;
       
             
-        public AddCreditNoteRequestHandler(IPaymentSplittingRepository repository, IMapper mapper)
+        public AddPaymentSplitCommandHandler(IPaymentSplittingRepository repository, IMapper mapper)
         {
             _mapper = mapper;
             _repository = repository;
